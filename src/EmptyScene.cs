@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// A placeholder scene whose open always succeeds and which handles no events.
+/// </summary>
+public sealed class EmptyScene : Scene
+{
+	//-------------------------------------------------------
+	public	EmptyScene() : base(ESceneID.Empty)															{}
+			protected override bool OnOpen(object[] param)			{ return(true);					}
+			protected override void OnClose()						{}
+	public override bool OnEvent(int what)							{ return(false);				}
+}
