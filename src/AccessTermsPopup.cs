@@ -55,36 +55,36 @@ public sealed class AccessTermsPopup : MonoBehaviour
 		Inst.ChkAccessTerms.onStateChange = delegate(UICheckbox.FLAG flag)
 		{
 			// A state change marked NoSend is applied silently, without the click sound.
-			if ((UICheckbox.FLAG.NoSend & flag) != UICheckbox.FLAG.NoSend)
+			if ((UICheckbox.FLAG.FROM_INSPECTOR & flag) != UICheckbox.FLAG.FROM_INSPECTOR)
 			{
 				CommonSfxs.Play(CommonSfxs.ID.Ok1);
 			}
 			// Acceptance is tracked in statics that persist after Close. A checkbox only sets its
 			// own flag, and the popup closes once both flags are true.
-			IsAcceptAccessTerms = !(0 == (UICheckbox.FLAG.Checked & flag));
+			IsAcceptAccessTerms = !(0 == (UICheckbox.FLAG.CURRENT_IS_ON & flag));
 			OnCheckAcceptAll();
 		};
 		Inst.ChkPrivacyPolicy.onStateChange = delegate(UICheckbox.FLAG flag)
 		{
-			if ((UICheckbox.FLAG.NoSend & flag) != UICheckbox.FLAG.NoSend)
+			if ((UICheckbox.FLAG.FROM_INSPECTOR & flag) != UICheckbox.FLAG.FROM_INSPECTOR)
 			{
 				CommonSfxs.Play(CommonSfxs.ID.Ok1);
 			}
-			IsAcceptPrivacyPolicy = !(0 == (UICheckbox.FLAG.Checked & flag));
+			IsAcceptPrivacyPolicy = !(0 == (UICheckbox.FLAG.CURRENT_IS_ON & flag));
 			OnCheckAcceptAll();
 		};
 	}
 
 	IEnumerator OnLoadTextList()
 	{
-		yield return NFLU.LoadYield(NFLU.FSI.Web, 0, "policy/access_terms_kr.txt", delegate(NFL.Result r)
+		yield return NFLU.LoadYield((int)NFLU.PATH_T.Cache, 0, "policy/access_terms_kr.txt", delegate(NFL.Result r)
 		{
 			string text = r[0].Utf8WithoutBom;
 			// Each text is split into separate labels at every @BLOCK@ marker line.
 			AccessTermsTextList.ListSorter.SetText(text, "\n@BLOCK@\n", new Vector3(-160, 120, 0), LabelPrefab);
 			AccessTermsTextList.Reset();
 		});
-		yield return NFLU.LoadYield(NFLU.FSI.Web, 0, "policy/privacy_policy_kr.txt", delegate(NFL.Result r)
+		yield return NFLU.LoadYield((int)NFLU.PATH_T.Cache, 0, "policy/privacy_policy_kr.txt", delegate(NFL.Result r)
 		{
 			string text = r[0].Utf8WithoutBom;
 			PrivacyPolicyTextList.ListSorter.SetText(text, "\n@BLOCK@\n", new Vector3(-160, 120, 0), LabelPrefab);

@@ -125,14 +125,14 @@ public static class BgmPlayer
     }
 
 
-	public static LLAudio Play(string name, bool loop, float volume)
+	public static LLAudio Play(string name, bool loop, float volume = 1.0f)
 	{
 		SB.Length = 0;
 		return PlayInternal(SB.Append(BgmFolder).Append(name).ToString(), name, loop, volume, true);
 	}
 	
 
-	public static LLAudio PlayCustomFolder(string name, bool loop, float volume)
+	public static LLAudio PlayCustomFolder(string name, bool loop, float volume = 1.0f)
 	{
         return PlayInternal(name, name, loop, volume, true);
     }

@@ -12,6 +12,9 @@ public sealed class CSNSSystem
 {
 	//SLAPI
 	private const string PluginName = "PlatformSystem";
+	public const int SNS_SUCCESS = 0;	// what UpdateGS answers when a request has ended well
+	public const int SYSTEM_KAKAO = 0;	// the SNS index the callers pass (0)
+	public static class DEFINE { public static class SNS { public const int KAKAO = SYSTEM_KAKAO; } }
 
 	//SNS Initialize, 얘만 꼭 부르면 됨(Unity 시작 시 Start()에서 한번만)
 	[DllImport (PluginName)] public static extern bool SNS_Init();
@@ -37,6 +40,8 @@ public sealed class CSNSSystem
 	//Extra SNS Information(we have not use them yet. Will be debugged if we need)
 	[DllImport (PluginName)] public static extern IntPtr GetNickName(int iSNSIdx);
 	[DllImport (PluginName)] public static extern IntPtr GetUserImgUrl(int iSNSIdx);
+	public static IntPtr GetNickName() { return GetNickName(SYSTEM_KAKAO); }
+	public static IntPtr GetUserImgUrl() { return GetUserImgUrl(SYSTEM_KAKAO); }
 	[DllImport (PluginName)] public static extern IntPtr GetUserID(int iSNSIdx);
 
 

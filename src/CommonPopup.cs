@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 
-using BuildEvent;
 
 
 public class CommonPopup : MonoBehaviour
@@ -794,7 +793,7 @@ public class CommonPopup : MonoBehaviour
 
 		switch(what)
 		{
-		case (int)CommonEventSystem.EVENT_ID.ESCAPE_KEY:
+		case Scene.EVENT_BACK:
 			{
 				if(IsEventEnabled)
 				{
@@ -818,9 +817,9 @@ public class CommonPopup : MonoBehaviour
 
 		switch(what)
 		{
-		case (int)CommonMessageCenter.MessageEventID.ON_CLICK_START:
-		case (int)CommonMessageCenter.MessageEventID.ON_CLICK_STATE:
-		case (int)CommonMessageCenter.MessageEventID.ON_CLICK_END:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			{
 				CommonPopup popup			= Inst;
 				GameObject argGameObject	= (GameObject)data;

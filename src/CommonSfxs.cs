@@ -110,7 +110,7 @@ public class CommonSfxs
 		LLAudio aud = Player.AudioList[(int)id];
 
 		if (null != aud)
-			return aud.Play(vol, off, pan, false);
+			return aud.Play(vol, pan, off, false);
 
 		return -1;
 	}

@@ -8,8 +8,8 @@ using TALRARA;
 public sealed class DMQInput : OBRAZOInputBase
 {
     public DMQInput() :
-        base(genreCount: 1,
-             valueCounts: new int[] { 6 })
+        base(touchTypeMax: 1,
+             pressMax: new int[] { 6 })
     {
     }
 

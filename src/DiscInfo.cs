@@ -1,6 +1,9 @@
 using System;
 using UnityEngine;
 
+// Disc ids Startup passes as the root of the dummy DLC; the disc content lies in the download folder.
+public enum DISC_ID_DEF { DISC_ID_DJMAX = (int)NFLU.PATH_T.Cache, }
+
 /// <summary>
 /// 아이템 디스크 정보
 /// </summary>
@@ -344,7 +347,7 @@ public sealed class DiscInfo
 		{
 			if (string.IsNullOrEmpty(_InstallPathFull))
 			{
-				_InstallPathFull = NFL.MakePath(NFL.MAKEPATH_OPTION.USERDATA, InstallPath);
+				_InstallPathFull = NFL.MakePath((int)NFLU.PATH_T.Cache, InstallPath);
 			}
 			return _InstallPathFull;
 		}
@@ -390,7 +393,7 @@ public sealed class DiscInfo
 		{
 			if (string.IsNullOrEmpty(_BgaPathFull))
 			{
-				_BgaPathFull = NFL.MakePath(NFL.MAKEPATH_OPTION.USERDATA, BgaPath);
+				_BgaPathFull = NFL.MakePath((int)NFLU.PATH_T.Cache, BgaPath);
 			}
 			return _BgaPathFull;
 		}
@@ -402,7 +405,7 @@ public sealed class DiscInfo
 		get
 		{
 			if (string.IsNullOrEmpty(_BgaUriFull))
-				_BgaUriFull = NFL.MakeUrl(NFL.MAKEPATH_OPTION.USERDATA, BgaPath);
+				_BgaUriFull = NFL.MakeUrl((int)NFLU.PATH_T.Cache, BgaPath);
 			return _BgaUriFull;
 		}
 	}

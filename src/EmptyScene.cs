@@ -6,7 +6,7 @@ using UnityEngine;
 public sealed class EmptyScene : Scene
 {
 	//-------------------------------------------------------
-	public	EmptyScene() : base(ESceneID.Empty)															{}
+	public	EmptyScene() : base(GameDefine.ENUM_SCENE_EMPTY)															{}
 			protected override bool OnOpen(object[] param)			{ return(true);					}
 			protected override void OnClose()						{}
 	public override bool OnEvent(int what)							{ return(false);				}

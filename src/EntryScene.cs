@@ -7,13 +7,15 @@ public class EntryScene : SceneUnity
 		public EntrySceneConfig		Config;
 	}
 	public EntryScene.LoadedData LD = null;
+	/// <summary>Frame counts the delayed steps wait at least (AddDelayEvent's delayFrameCount).</summary>
+	private enum SEQ { OPEN = 1, }
 	/// <summary>
 	/// Seconds for the logo to fade from full alpha to zero.
 	/// </summary>
 	private float DelayTime = 1.4f;
 
 #region ◆メソッド
-	public EntryScene() : base(ESceneID.Entry)														{}
+	public EntryScene() : base(GameDefine.ENUM_SCENE_ENTRY)														{}
 	protected override bool OnOpen(object[] param)
 	{
 		if(!base.OnOpen(param))		{ return(false); }
@@ -75,7 +77,7 @@ public class EntryScene : SceneUnity
 			this.SetState( (SceneUnity.State)null );
 			this.AddDelayEvent( null, 300, (int)SEQ.OPEN, delegate( object x ) 
 								{	
-									SceneManager.OpenScene(ESceneID.Menu, false);
+									SceneManager.OpenScene(GameDefine.ENUM_SCENE_LOGIN, false);
 								});
 		}
 	}

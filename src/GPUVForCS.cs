@@ -151,6 +151,7 @@ public class GPUVForCS
     public const GPUI GPUV_PLAY_STATE_PAUSED = 103;
     /// <summary>播放器播放状态-结束</summary>
     public const GPUI GPUV_PLAY_STATE_END = 104;
+    public enum State { READY_TO_PLAY = GPUV_PLAY_STATE_PLAYING, } // the state a Create callback gets once the video shows
     /// <summary>渲染器选项-无</summary>
     public const GPUI GPUV_RENDER_OPTION_NONE = 0;
     /// <summary>渲染器选项-可用</summary>

@@ -59,7 +59,12 @@ public static class GameDefine{
         Tablet = 0,
         Phone,
         Desktop,
+        WINDOWS,
+        Cabinet,
+        WinPC = WINDOWS, // the title's name for the Windows PC build
     }
+
+    public enum CONTROLLER_ID { User = 0, } // touch type index given to OBRAZOInputBase
 
     public static MAJOR_PLATFORM MajorPlatform { get; private set; }
 

@@ -106,7 +106,7 @@ public sealed class GiftPopup : MonoBehaviour
                                                         CGameSystem.Req_Gift(SelectedIndex, Guid);
 
                                                         SceneManager.GetCurrentScene().SetState(null);
-                                                        SceneManager.GetCurrentScene().SetState(new State(() =>
+                                                        SceneManager.GetCurrentScene().SetState(new Scene.State(() =>
                                                             {
                                                                 int result = CGameSystem.UpdateGS();
                                                                 if (result == 0)

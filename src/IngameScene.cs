@@ -278,8 +278,8 @@ public sealed class IngameScene : SceneUnity
 		CommonSfxs.Restore();
 		// MOTION プレビュー終了時に開いているストリーミングファイルを
 		// 閉じる(ただし、次のシーンで利用される場合は閉じない)
-		if (SceneManager.NextSceneId != (int)SCENE_ID.RESULT
-			&& SceneManager.NextSceneId != (int)SCENE_ID.INGAME) {
+		if (SceneManager.NextSceneId != GameDefine.ENUM_SCENE_RESULT
+			&& SceneManager.NextSceneId != GameDefine.ENUM_SCENE_INGAME) {
 			DiscInfo.ClosePackAll();
 		}
 		Application.runInBackground = false;
@@ -375,7 +375,7 @@ public sealed class IngameScene : SceneUnity
 						Debug.LogError("LOGIC_ERROR: " + LD.LoadingState);
 					}
 				} else {
-					GoNextScene((int)SCENE_ID.SELECTMUSIC, 0.4f, true);
+					GoNextScene(GameDefine.ENUM_SCENE_QUICK_PLAY, 0.4f, true);
 				}
 			});
 		}
@@ -401,7 +401,7 @@ public sealed class IngameScene : SceneUnity
 						// is fetched instead of reusing the one that failed.
 						StartNetwork2();
 					} else {
-						GoNextScene((int)SCENE_ID.SELECTMUSIC, 0.4f, true);
+						GoNextScene(GameDefine.ENUM_SCENE_QUICK_PLAY, 0.4f, true);
 					}
 				});
 			}
@@ -829,7 +829,7 @@ public sealed class IngameScene : SceneUnity
 		if (LD.Player != null) {
 			LD.Player.Update(true);
 			if (LD.Player.End) {
-				GoNextScene((int)SCENE_ID.RESULT, 0.4f);
+				GoNextScene(GameDefine.ENUM_SCENE_RESULT, 0.4f);
 			}
 			// Game over is handled only while the player is still Playing; OnEventGameover pauses
 			// it, so this fires only once.
@@ -881,7 +881,7 @@ public sealed class IngameScene : SceneUnity
 					// session ends at the top screen.
 					if (LD.IsGuestMode && LD.IsGuestModeGameOverEnd) {
 						SceneHistory.ClearHistory();
-						GoNextScene((int)SCENE_ID.TOP, 0.5f);
+						GoNextScene(GameDefine.ENUM_SCENE_TITLE, 0.5f);
 					}
 				}
 				break;
@@ -915,21 +915,21 @@ public sealed class IngameScene : SceneUnity
 				LD.LoadingEyecatch.Close();
 				LD.LoadingEyecatch = null;
 			}
-			if (NextsceneId == (int)SCENE_ID.RESTART) {
+			if (NextsceneId == GameDefine.ENUM_SCENE_INGAME) {
 				// リスタート
 				StartRestart();
 			} else if (TestMode) {
 				Application.Quit();
-			} else if (LD.IsGuestMode || NextsceneId == (int)SCENE_ID.TOP) {
+			} else if (LD.IsGuestMode || NextsceneId == GameDefine.ENUM_SCENE_TITLE) {
 				// JUMP
 				SceneHistory.ClearHistory();
 				Startup.Restart();
 			} else {
 				LoadingIndicator.Open(true, true);
-				if (NextsceneId == (int)SCENE_ID.RESULT) {
+				if (NextsceneId == GameDefine.ENUM_SCENE_RESULT) {
 					// Result
 					SceneManager.OpenScene(
-						(int)SCENE_ID.RESULT, true, LD.PlayerProgram.CurrentPlayData);
+						GameDefine.ENUM_SCENE_RESULT, true, LD.PlayerProgram.CurrentPlayData);
 				} else {
 					// SaelctMusic
 					SceneManager.OpenScene(NextsceneId, true, param);
@@ -1034,13 +1034,13 @@ public sealed class IngameScene : SceneUnity
 		config.PopupPause.AnimationPlayAndShow(false);
 		config.PopupPauseCount.AnimationPlayAndShow(false);
 		LD.PopupState = INGAME_POPUP_STATE.None;
-		GoNextScene((int)SCENE_ID.RESTART, 0.25f);
+		GoNextScene(GameDefine.ENUM_SCENE_INGAME, 0.25f);
 	}
 
 	public void OnEventSelectMusic()
 	{
 		CommonSfxs.Play(CommonSfxs.ID.Ok1);
-		GoNextScene((int)SCENE_ID.SELECTMUSIC, 0.4f, true);
+		GoNextScene(GameDefine.ENUM_SCENE_QUICK_PLAY, 0.4f, true);
 	}
 
 	public void OnEventShop()
@@ -1052,7 +1052,7 @@ public sealed class IngameScene : SceneUnity
 		         new TPM.OnResultCallback((TPM.STATE state) => {
 			switch (state) {
 			case TPM.STATE.GoToCash:
-				GoNextScene((int)SCENE_ID.SETTING, 0.4f, ItemTable.CATEGORY.Point, 0);
+				GoNextScene(GameDefine.ENUM_SCENE_SHOP, 0.4f, ItemTable.CATEGORY.Point, 0);
 				break;
 			case TPM.STATE.Succeed:
 				TDM.My.ItemCollection.EquipItems(

@@ -102,18 +102,18 @@ public sealed class IngameSceneConfig : SceneUnityConfig {
 		// disconnects it. CompareTo is culture-sensitive; it equals 0 for matching names, and an
 		// unmatched name does nothing.
 		if( STR_BTN_PAUSE.CompareTo(go.name) == 0 ) {
-			SceneManager.GetCurrentScene().OnEvent(SceneEvent.SHOW_PAUSE);
+			SceneManager.GetCurrentScene().OnEvent(IngameScene.EVENT_PAUSE);
 		
 		} else if( STR_BTN_RESUME.CompareTo(go.name) == 0 ) {
-			SceneManager.GetCurrentScene().OnEvent(SceneEvent.RESUME_GAME);
+			SceneManager.GetCurrentScene().OnEvent(IngameScene.EVENT_RESUME);
 		
 		} else if( STR_BTN_RESTART.CompareTo(go.name) == 0 ) {
-			SceneManager.GetCurrentScene().OnEvent(SceneEvent.RESTART);
+			SceneManager.GetCurrentScene().OnEvent(IngameScene.EVENT_RESTART);
 		
 		} else if( STR_BTN_SELECTMUSIC.CompareTo(go.name) == 0 ) {
-			SceneManager.GetCurrentScene().OnEvent(SceneEvent.SELECTMUSIC);
+			SceneManager.GetCurrentScene().OnEvent(IngameScene.EVENT_SELECTMUSIC);
 		} else if( STR_BTN_SHOP.CompareTo(go.name) == 0 ) {
-			SceneManager.GetCurrentScene().OnEvent(SceneEvent.GOTO_SHOP);
+			SceneManager.GetCurrentScene().OnEvent(IngameScene.EVENT_SHOP);
 		}
 	}
 	#endregion

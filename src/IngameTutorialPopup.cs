@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Prebuild;
+// using Prebuild;
 
 /// <summary>
 /// Tutorial popup that pages through sprites in a circular list; opening is staged over several
@@ -165,9 +165,9 @@ public class IngameTutorialPopup : MonoBehaviour, ISceneMessage
 
 		switch (what)
 		{
-		case (int)Constant.ON.CLICK:
-		case (int)Constant.ON.PRESS_UP:
-		case (int)Constant.ON.DOUBLE_CLICK:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_PRESS:
 			var go = (GameObject)data;
 			if (go == BtnClose)
 			{

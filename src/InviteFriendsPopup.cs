@@ -260,9 +260,9 @@ public class InviteFriendsPopup : MonoBehaviour {
 		if (IsOpened == false)
 			return false;
 
-		switch ((Constant.EVENT)what)
+		switch (what)
 		{
-		case Constant.EVENT.DEVICE_BACK:
+		case Scene.EVENT_BACK:
 			CommonSfxs.Play(CommonSfxs.ID.Esc);
 			Close();
 			return true;
@@ -279,9 +279,9 @@ public class InviteFriendsPopup : MonoBehaviour {
 
 		switch (what)
 		{
-		case (int)Constant.ON.CLICK:
-		case (int)Constant.ON.PRESS_UP:
-		case (int)Constant.ON.DOUBLE_CLICK:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_PRESS:
 			var go = (GameObject)data;
 			if (go == thiz.BtnBack)
 			{

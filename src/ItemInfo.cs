@@ -191,6 +191,7 @@ public class ItemInfo
 		Ingame							,
 		Etc								,
 		MaxNum							,
+		Character = Partner, Drone = Partner, // other names of the partner slot (ItemPopup, ShopSmallSlot)
 	};
 
 	public int Id { get; protected set; }

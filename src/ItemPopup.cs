@@ -128,9 +128,9 @@ public class ItemPopup : MonoBehaviour
 
 		switch (what)
 		{			
-		case (int)Constant.ON.CLICK:
-		case (int)Constant.ON.PRESS_UP:
-		case (int)Constant.ON.DOUBLE_CLICK:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_PRESS:
 			var	go = (GameObject)data;
 
 			if (go == BtnUse)

@@ -32,10 +32,10 @@ public static class ItemPopupDmqExtend
 					switch(result)
 					{
 					case TPM.STATE.GoToCash:
-						SceneHistory.OpenSceneAndSaveHistory((int)ESceneID.Reward, false, (int)ItemTable.CATEGORY.Point, 0);
+						SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_SHOP, false, (int)ItemTable.CATEGORY.Point, 0);
 						break;
 					case TPM.STATE.Succeed:
-						SceneHistory.OpenSceneAndSaveHistory((int)ESceneID.MyPage, true, (int)MyPageScene.PAGE.InventoryDirect);
+						SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_MYPAGE, true, (int)MyPageScene.PAGE.InventoryDirect);
 						break;
 					}
 				});

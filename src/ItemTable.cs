@@ -151,6 +151,7 @@ public sealed class ItemTable
 
         return GetSimpleProductByItemId(id, out item);
     }
+    public static ProductInfo GetSimpleProductByItemId(long id) { return TDM.ItemTable.GetSimpleProductByItemId((int)id); } // for callers that name the type: the open table
 
     //--------------------------------------------------------------------------------
     /*!

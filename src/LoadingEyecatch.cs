@@ -39,7 +39,7 @@ public class LoadingEyecatch : MonoBehaviour
 	}
 	//============================= Static =============================
 
-	public static LoadingEyecatch Open(Transform baseObject, Texture mainTexture)
+	public static LoadingEyecatch Open(Transform baseObject, Texture mainTexture = null)
 	{
 		// Load model
 		UnityEngine.Object loading = ResourcesLoader.Load("Prefabs/GUI/LoadingEyecatch");

@@ -107,7 +107,17 @@ public class LoadingIndicator : MonoBehaviour
 	}
 	//------------------------------------
 
-	public static void Open(bool useBlind, bool useLock)
+	public enum OverWrite { KeepOther, }	// KeepOther: an indicator already open keeps its own settings
+	public enum BackGround { UseAlpha, }	// UseAlpha: the half-transparent blind is shown behind the circle
+	public static void Open(OverWrite overWrite, BackGround backGround)
+	{
+		if (OverWrite.KeepOther == overWrite && IsOpened)
+			return;
+		Open(BackGround.UseAlpha == backGround, true);
+	}
+	//----
+
+	public static void Open(bool useBlind, bool useLock = true)
 	{
 		if (!IsLoaded)
 			Load();

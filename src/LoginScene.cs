@@ -16,7 +16,7 @@ public sealed class LoginScene : SceneUnity
 
     public DateTime lastLoginTime = DateTime.Now;
 
-    public LoginScene() : base(SceneManager.SCENE_ID.LOGIN)
+    public LoginScene() : base(GameDefine.ENUM_SCENE_LOGIN)
     {
         CGameSystem.Open();
     }
@@ -1219,14 +1219,14 @@ public sealed class LoginScene : SceneUnity
             {
                 SceneUnity.OpenFadeOut(0.19f, 0.0f, 0.1f, delegate {
 
-                    SceneManager.OpenScene(SceneManager.SCENE_ID.TITLE, false);
+                    SceneManager.OpenScene(GameDefine.ENUM_SCENE_TITLE, false);
 
                     SceneUnity.CloseFadeOut(false);
                 }, null);
             }
             else
             {
-                SceneManager.OpenScene(SceneManager.SCENE_ID.TITLE, false);
+                SceneManager.OpenScene(GameDefine.ENUM_SCENE_TITLE, false);
             }
 
         });

@@ -1,7 +1,4 @@
 using UnityEngine;
-using TOJ;
-using TOJ.GUI;
-using MIROVIA;
 
 /// <summary>
 /// Holds the login screen's scene objects: main panel, next-scene tap area, status label and the

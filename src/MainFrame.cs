@@ -148,7 +148,7 @@ public sealed class MainFrame : MonoBehaviour
         MainFrame main = MainFrame.Inst;
         switch (what)
         {
-            case SceneManager.Event.Back:
+            case Scene.EVENT_BACK:
                 if (TutorialPopup.IsOpened)
                 {
                     if (!TutorialPopup.GetSingleton().IsClosing)

@@ -29,6 +29,7 @@ public class MusicRankingScene : MonoBehaviour
 	public string[] STR_PATTERN_LINE { get { return GameDefine.MajorPlatform == GameDefine.MAJOR_PLATFORM.Phone ? STR_PATTERN_LINE_PHONE : STR_PATTERN_LINE_TABLET; } }
 
 	public int MyRank;		//< 내 순위.
+	public static class MODE { public const int FRIENDS_PAGE = 0; }	//< the page Open's last argument asks for (the friends' ranking)
 
 	protected static MusicRankingScene Inst = null;
 
@@ -110,7 +111,7 @@ public class MusicRankingScene : MonoBehaviour
 		MainFrame.Inst.RankingFrame.Close();
 		MainFrame.Inst.BackgroundFrame.Open();			// 몽키 문 배경.
 		MainFrame.EndSceneChange();
-		SceneUnity unity = SceneManager.GetCurrentScene();
+		SceneUnity unity = SceneManager.GetCurrentScene() as SceneUnity;
 		// The current scene is disabled while the ranking covers it. GoToQuickPlay enables it
 		// again.
 		unity.SetActive(false);
@@ -205,7 +206,7 @@ public class MusicRankingScene : MonoBehaviour
 		MainFrame.Inst.SubMemuFrame.ShowTutorialButton(false);
 		MainFrame.Inst.SubMemuFrame.ShowTutorialSpecialButton(true);
 		MainFrame.EndSceneChange();
-		SceneUnity unity = SceneManager.GetCurrentScene();
+		SceneUnity unity = SceneManager.GetCurrentScene() as SceneUnity;
 		unity.SetActive(true);
 		if (null != Inst.ItemPopup)
 		{
@@ -292,9 +293,9 @@ public class MusicRankingScene : MonoBehaviour
 		}
 		switch (what)
 		{
-		case NGUIScreen.MessageIdx.OnHover:
-		case NGUIScreen.MessageIdx.OnHoverFrame:
-		case NGUIScreen.MessageIdx.OnClickButton:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_CLICK:
 			GameObject obj = (GameObject)data;
 			// The back button does not return here. It falls through the checks below and ends
 			// with break.

@@ -13,6 +13,7 @@ public sealed class MyInfo
 {
     // Singleton
     public static OptionData OPTION_INSTANCE = new OptionData();
+    public enum ITEM_NOT_EQUIP { Partner = 0, AddOn = 0, NoteSkin = 0, StatusBarSkin = 0, } // an empty slot holds id 0 (GetEquipId)
 
     public uint BefMusicRank;
 

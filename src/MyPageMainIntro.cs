@@ -54,9 +54,9 @@ public class MyPageMainIntro : MonoBehaviour, ISceneMessage, MyPageScene.IPageIn
 
         switch (what)
         {
-            case IDC.ON_CLICK:
-            case IDC.ON_PRESS:
-            case IDC.ON_RELEASE:
+            case SceneButton.MSG_SCENEBTN_CLICK:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
                 // Press and release are handled the same as click, so a single touch can trigger
                 // the page change more than once.
                 GameObject go = (GameObject)data;

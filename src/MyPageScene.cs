@@ -182,9 +182,9 @@ public sealed class MyPageScene : SceneUnity
 
         switch (what)
         {
-            case IDC.ON_CLICK:
-            case IDC.ON_PRESS:
-            case IDC.ON_RELEASE:
+            case SceneButton.MSG_SCENEBTN_CLICK:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
                 GameObject go = (GameObject)data;
                 // Tabs[0] is the inventory tab and Tabs[1] the achievements tab, matching the
                 // radio indices used in SetPage.

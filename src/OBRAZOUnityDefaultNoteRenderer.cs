@@ -22,7 +22,7 @@ public class OBRAZOUnityDefaultNoteRenderer : MonoBehaviour
 
 	public void EndRender(OBRAZOScorePlayer scorePlayer, OBRAZOUnityRenderer renderMgr)
 	{
-		int[] sort = renderMgr.RenderNotesSorter.UpdateRenderingOrder();
+		var sort = renderMgr.RenderNotesSorter.UpdateRenderingOrder();
 		DefaultNoteBatchSprite.EndUpdate(sort);
 	}
 

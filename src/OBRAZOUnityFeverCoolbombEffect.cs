@@ -27,7 +27,7 @@ public class OBRAZOUnityFeverCoolbombEffect : MonoBehaviour
 
 	public void EndRender(OBRAZOScorePlayer scorePlayer, OBRAZOUnityRenderer renderMgr)
 	{
-		int[] sort = renderMgr.RenderNotesSorter.UpdateRenderingOrder();
+		var sort = renderMgr.RenderNotesSorter.UpdateRenderingOrder();
 		FeverCoolbombEffectBatchSprite.EndUpdate(sort);
 	}
 

@@ -257,18 +257,18 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 		}
 
 		// 판정텍스트 생성.
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.BREAK] = new CachedGameObjectForNGUI(this.JudgementTextBREAK);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX001] = new CachedGameObjectForNGUI(this.JudgementTextMAX001);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX010] = new CachedGameObjectForNGUI(this.JudgementTextMAX010);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX020] = new CachedGameObjectForNGUI(this.JudgementTextMAX020);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX030] = new CachedGameObjectForNGUI(this.JudgementTextMAX030);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX040] = new CachedGameObjectForNGUI(this.JudgementTextMAX040);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX050] = new CachedGameObjectForNGUI(this.JudgementTextMAX050);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX060] = new CachedGameObjectForNGUI(this.JudgementTextMAX060);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX070] = new CachedGameObjectForNGUI(this.JudgementTextMAX070);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX080] = new CachedGameObjectForNGUI(this.JudgementTextMAX080);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX090] = new CachedGameObjectForNGUI(this.JudgementTextMAX090);
-		this.JudgementTextInst[(int)OBRAZODefine.JUDGEMENT.MAX100] = new CachedGameObjectForNGUI(this.JudgementTextMAX100);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_BREAK] = new CachedGameObjectForNGUI(this.JudgementTextBREAK);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX1] = new CachedGameObjectForNGUI(this.JudgementTextMAX001);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX10] = new CachedGameObjectForNGUI(this.JudgementTextMAX010);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX20] = new CachedGameObjectForNGUI(this.JudgementTextMAX020);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX30] = new CachedGameObjectForNGUI(this.JudgementTextMAX030);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX40] = new CachedGameObjectForNGUI(this.JudgementTextMAX040);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX50] = new CachedGameObjectForNGUI(this.JudgementTextMAX050);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX60] = new CachedGameObjectForNGUI(this.JudgementTextMAX060);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX70] = new CachedGameObjectForNGUI(this.JudgementTextMAX070);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX80] = new CachedGameObjectForNGUI(this.JudgementTextMAX080);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX90] = new CachedGameObjectForNGUI(this.JudgementTextMAX090);
+		this.JudgementTextInst[(int)OBRAZODefine.ENUM_JUDGEMENT_MAX100] = new CachedGameObjectForNGUI(this.JudgementTextMAX100);
 		this.JudgementTextFeverInst = new CachedGameObjectForNGUI(this.JudgementTextFEVER);
 		this.JudgementTextLuckyInst = new CachedGameObjectForNGUI(this.JudgementTextLucky);
 
@@ -571,7 +571,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 			return;
 		}
 
-		if(OBRAZOScorePlayer.STATE.RUN == scorePlayer.State)
+		if(OBRAZOScorePlayer.STATE.Playing == scorePlayer.State)
 		{
 			bool isRightCurTick = scorePlayer.IsRightCurTick;
 			// 이벤트 gap.
@@ -627,23 +627,23 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 
 					switch(noteEvent.NoteType)
 					{
-					case OBRAZODefine.NOTE_TYPE_DEFAULT:
+					case OBRAZODefine.ENUM_NOTETYPE_DEFAULT:
 						this.RendererDefaultNote.Render(scorePlayer, this, noteEvent);
 						break;
-					case OBRAZODefine.NOTE_TYPE_PRESS:
+					case OBRAZODefine.ENUM_NOTETYPE_PRESS:
 						this.RendererPressNote.Render(scorePlayer, this, noteEvent);
 						break;
-					case OBRAZODefine.NOTE_TYPE_HOLD:
-					case OBRAZODefine.NOTE_TYPE_HOLD_AUTO:
-					case OBRAZODefine.NOTE_TYPE_HOLD_SHOWHAND:
+					case OBRAZODefine.ENUM_NOTETYPE_HOLD:
+					case OBRAZODefine.ENUM_NOTETYPE_FORCED_FRONT_HOLD:
+					case OBRAZODefine.ENUM_NOTETYPE_FORCED_REAR_HOLD:
 						this.RendererHoldNote.Render(scorePlayer, this, noteEvent);
 						break;
-					case OBRAZODefine.NOTE_TYPE_DRAG:
+					case OBRAZODefine.ENUM_NOTETYPE_DRAG:
 						this.RendererDragNote.Render(scorePlayer, this, noteEvent);
 						break;
-					case OBRAZODefine.NOTE_TYPE_ONE_POINT:
-					case OBRAZODefine.NOTE_TYPE_ONE_POINT_AUTO:
-					case OBRAZODefine.NOTE_TYPE_ONE_POINT_SHOWHAND:
+					case OBRAZODefine.ENUM_NOTETYPE_ONEPOINT:
+					case OBRAZODefine.ENUM_NOTETYPE_FORCED_FRONT_ONEPOINT:
+					case OBRAZODefine.ENUM_NOTETYPE_FORCED_REAR_ONEPOINT:
 						this.RendererOnePointNote.Render(scorePlayer, this, noteEvent);
 						break;
 					}
@@ -1431,23 +1431,23 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 		// Coolbombs
 		switch(noteEvent.NoteType)
 		{
-		case OBRAZODefine.NOTE_TYPE_DEFAULT:
+		case OBRAZODefine.ENUM_NOTETYPE_DEFAULT:
 			this.RenderCoolbombDefault(scorePlayer, noteEvent, ngPos);
 			break;
-		case OBRAZODefine.NOTE_TYPE_PRESS:
+		case OBRAZODefine.ENUM_NOTETYPE_PRESS:
 			this.RenderCoolbombPress(scorePlayer, noteEvent, ngPos);
 			break;
-		case OBRAZODefine.NOTE_TYPE_HOLD:
-		case OBRAZODefine.NOTE_TYPE_HOLD_AUTO:
-		case OBRAZODefine.NOTE_TYPE_HOLD_SHOWHAND:
+		case OBRAZODefine.ENUM_NOTETYPE_HOLD:
+		case OBRAZODefine.ENUM_NOTETYPE_FORCED_FRONT_HOLD:
+		case OBRAZODefine.ENUM_NOTETYPE_FORCED_REAR_HOLD:
 			this.RenderCoolbombHold(scorePlayer, noteEvent, ngPos);
 			break;
-		case OBRAZODefine.NOTE_TYPE_DRAG:
+		case OBRAZODefine.ENUM_NOTETYPE_DRAG:
 			this.RenderCoolbombDrag(scorePlayer, noteEvent, ngPos);
 			break;
-		case OBRAZODefine.NOTE_TYPE_ONE_POINT:
-		case OBRAZODefine.NOTE_TYPE_ONE_POINT_AUTO:
-		case OBRAZODefine.NOTE_TYPE_ONE_POINT_SHOWHAND:
+		case OBRAZODefine.ENUM_NOTETYPE_ONEPOINT:
+		case OBRAZODefine.ENUM_NOTETYPE_FORCED_FRONT_ONEPOINT:
+		case OBRAZODefine.ENUM_NOTETYPE_FORCED_REAR_ONEPOINT:
 			if(noteEvent.IsLongNote)
 			{
 				this.RenderCoolbombOnePointLong(scorePlayer, noteEvent, ngPos);
@@ -1682,8 +1682,8 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	
 	public void RenderCoolbombDefault(OBRAZOScorePlayer scorePlayer, OBRAZOScoreEvent noteEvent, Vector2 pos)
 	{
-		if(noteEvent.Judgement != OBRAZODefine.JUDGEMENT.PASS
-		&& noteEvent.Judgement != OBRAZODefine.JUDGEMENT.MISS)
+		if(noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_NONE
+		&& noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_BREAK)
 		{
 			// Special2 == 1 marks a Lucky note, which gets its own burst.
 			if(1 == noteEvent.Special2)			// Lucky
@@ -1699,8 +1699,8 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	
 	public void RenderCoolbombPress(OBRAZOScorePlayer scorePlayer, OBRAZOScoreEvent noteEvent, Vector2 pos)
 	{
-		if(noteEvent.Judgement != OBRAZODefine.JUDGEMENT.PASS
-		&& noteEvent.Judgement != OBRAZODefine.JUDGEMENT.MISS)
+		if(noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_NONE
+		&& noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_BREAK)
 		{
 			this.PlayCoolbomb(this.CoolbombInstDefault[noteEvent.TrackIdx], pos, WrapMode.Default);
 		}
@@ -1709,8 +1709,8 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	public void RenderCoolbombOnePoint(OBRAZOScorePlayer scorePlayer, OBRAZOScoreEvent noteEvent, Vector2 pos)
 	{
 		int trackIdx = (int)noteEvent.TrackIdx;
-		if(noteEvent.Judgement != OBRAZODefine.JUDGEMENT.PASS
-		&& noteEvent.Judgement != OBRAZODefine.JUDGEMENT.MISS)
+		if(noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_NONE
+		&& noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_BREAK)
 		{
 			Vector2 realPos = noteEvent.FirstNote.RealPosition.ToVector2();
 			Vector2 firstNgPos = NGUIPosition.PixelPosToNGUILocalPos(realPos);
@@ -1727,8 +1727,8 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	public void RenderCoolbombOnePointLong(OBRAZOScorePlayer scorePlayer, OBRAZOScoreEvent noteEvent, Vector2 pos)
 	{
 		int trackIdx = (int)noteEvent.TrackIdx;
-		if(noteEvent.Judgement != OBRAZODefine.JUDGEMENT.PASS
-		&& noteEvent.Judgement != OBRAZODefine.JUDGEMENT.MISS)
+		if(noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_NONE
+		&& noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_BREAK)
 		{
 			Vector2 realPos = noteEvent.FirstNote.RealPosition.ToVector2();
 			Vector2 firstNgPos = NGUIPosition.PixelPosToNGUILocalPos(realPos);
@@ -1794,8 +1794,8 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	public void RenderCoolbombHold(OBRAZOScorePlayer scorePlayer, OBRAZOScoreEvent noteEvent, Vector2 pos)
 	{
 		int trackIdx = (int)noteEvent.TrackIdx;
-		if(noteEvent.Judgement != OBRAZODefine.JUDGEMENT.PASS
-		&& noteEvent.Judgement != OBRAZODefine.JUDGEMENT.MISS)
+		if(noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_NONE
+		&& noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_BREAK)
 		{
 			if(!noteEvent.IsEndJudgement)
 			{
@@ -1862,8 +1862,8 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	public void RenderCoolbombDrag(OBRAZOScorePlayer scorePlayer, OBRAZOScoreEvent noteEvent, Vector2 pos)
 	{
 		int trackIdx = (int)noteEvent.TrackIdx;
-		if(noteEvent.Judgement != OBRAZODefine.JUDGEMENT.PASS
-		&& noteEvent.Judgement != OBRAZODefine.JUDGEMENT.MISS)
+		if(noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_NONE
+		&& noteEvent.Judgement != OBRAZODefine.ENUM_JUDGEMENT_BREAK)
 		{
 			if(!noteEvent.IsEndJudgement)
 			{
@@ -1908,7 +1908,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	
 	private void StopJudgementTextAll()
 	{
-		for(int i=0; i<(int)OBRAZODefine.JUDGEMENT.MAX; ++i)
+		for(int i=0; i<(int)OBRAZODefine.ENUM_JUDGEMENT_TOTAL; ++i)
 		{
 			CachedGameObjectForNGUI select = this.JudgementTextInst[i];
 			if(null != select)
@@ -1961,11 +1961,11 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 		// Judgement Text의 픽셀 단위시.
 		int width = 380;
 		int height = 100;
-		if(OBRAZODefine.JUDGEMENT.LUCKY == judgement)
+		if(this.JudgementTextLuckyInst == play)
 		{
 			width = 390;
 		}
-		if(OBRAZODefine.JUDGEMENT.FEVER == judgement)
+		if(this.JudgementTextFeverInst == play)
 		{
 			height = 60;
 		}
@@ -2023,7 +2023,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 		Vector2 tempPos = pixelPos;
 		// Lifts the text above the judgement point by one scaled text height of 100.
 		tempPos.y -= 100.0f * scorePlayer.ResolutionScaleH;		// 판정위의 메시지로 출력, 판정 높이 100 / 2.
-		if(OBRAZODefine.JUDGEMENT.BREAK == judgement)
+		if(OBRAZODefine.ENUM_JUDGEMENT_BREAK == judgement)
 		{
 			this.PlayJudgementText(scorePlayer, this.JudgementTextInst[(int)judgement], tempPos, judgement, -1);
 		}
@@ -2117,7 +2117,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 	{
 		switch(lineIdx)
 		{
-		case OBRAZODefine.TIMELINE_EFFECT_BASE_IDX:
+		case OBRAZODefine.ENUM_TIMELINE_UP:
 			if(this.AntiEffector)
 			{
 				return true;
@@ -2133,7 +2133,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 			}
 			break;
 			
-		case OBRAZODefine.TIMELINE_EFFECT_PLUS_IDX:
+		case OBRAZODefine.ENUM_TIMELINE_DOWN:
 			if(this.AntiEffector)
 			{
 				return false;
@@ -2707,7 +2707,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 			this.CoolbombInstDragLast[i].transform.localScale				= this.CoolbombPrefabDragLast.transform.localScale.ScaleXY(_line_y, _line_y);
 		}
 		
-		for(int i=0; i<(int)OBRAZODefine.JUDGEMENT.MAX; ++i)
+		for(int i=0; i<(int)OBRAZODefine.ENUM_JUDGEMENT_TOTAL; ++i)
 		{
 			if(null != this.JudgementTextInst[i])
 			{

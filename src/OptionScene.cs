@@ -1,5 +1,5 @@
 using System.Text;
-using TDM;
+using static TDM;
 using UnityEngine;
 
 ///
@@ -653,7 +653,7 @@ public sealed class OptionScene : SceneUnity
 												MainFrame.Inst.TopBarFrame.SetPoints(TDM.My.Point, TDM.My.Cash);
 											}
 										
-											ProductInfo product = null;
+											ProductInfo product = default(ProductInfo);
 											// When the product is not in ProductMap, no success
 											// popup appears, though the points were refreshed.
 											if (TDM.ItemTable.ProductMap.TryGetValue(CGameSystem.RewardProductID(), out product))

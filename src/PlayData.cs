@@ -32,7 +32,7 @@ public class PlayData
     public FixedValueArray<FeverTime> FeverTimes = new FixedValueArray<FeverTime>(16);
 
     public bool IsPerfect { get { return 1f == Accuracy; } }
-    public bool IsAllcombo { get { return 0 == JudgementCnt[(int)RankingMethod.JUDGEMENT.BREAK]; } }
+    public bool IsAllcombo { get { return 0 == JudgementCnt[(int)TALRARA.OBRAZODefine.ENUM_JUDGEMENT_BREAK]; } }
 
     public void Clear()
     {

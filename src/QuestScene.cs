@@ -26,7 +26,7 @@ public sealed class QuestScene : SceneUnity
 	/// </summary>
 	private bool[]		  PreloadCheckArr = new bool[1];
 	
-	public QuestScene() : base( SceneId.Quest ) {}
+	public QuestScene() : base( GameDefine.ENUM_SCENE_QUEST ) {}
 
 	/// <summary>
 	/// Shared scratch buffer for mission completion flags; a quest with more than 16 missions would
@@ -143,9 +143,9 @@ public sealed class QuestScene : SceneUnity
 		switch( what )
 		{
 		// ユーザータップ
-		case (int)MainFrame.MESSAGE.UserTap:
-		case (int)MainFrame.MESSAGE.QuickMenuUserTap:
-		case (int)MainFrame.MESSAGE.SubMenuUserTap:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			{
 				var	gobj = (GameObject)data;
 				// The first three slots map one-to-one onto categories 0-2; a tap on a disabled

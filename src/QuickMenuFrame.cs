@@ -67,9 +67,9 @@ public class QuickMenuFrame : FrameBase
 
         switch (what)
         {
-            case UIEvent.Clicked:
-            case UIEvent.Pressed:
-            case UIEvent.LongPressed:
+            case SceneButton.MSG_SCENEBTN_CLICK:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
 
                 // For these events data is the GameObject that was touched.
                 GameObject go = (GameObject)data;
@@ -101,7 +101,7 @@ public class QuickMenuFrame : FrameBase
                     }
                     //01120 04000 通報対応終了
 
-                    SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Select, false);
+                    SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
                     return true;
                 }
                 else if (go == BtnGoAlbum)
@@ -115,7 +115,7 @@ public class QuickMenuFrame : FrameBase
                     }
                     //01120 04000 通報対応終了
 
-                    SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Album, false);
+                    SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_ALBUM, false);
                     return true;
                 }
                 else if (go == BtnGoSetting)
@@ -129,12 +129,12 @@ public class QuickMenuFrame : FrameBase
                     }
                     //01120 04000 通報対応終了
 
-                    SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Option, false);
+                    SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_OPTION, false);
                     return true;
                 }
                 else if (go == BtnBack)
                 {
-                    SceneManager.GetCurrentScene().OnEvent(SceneManager.Event.Back);
+                    SceneManager.GetCurrentScene().OnEvent(Scene.EVENT_BACK);
                     return true;
                 }
 
@@ -151,9 +151,9 @@ public class QuickMenuFrame : FrameBase
     public void ChangeView(int sceneId)
     {        
         ImgQuickMenuPopupBase.SetActive(false);
-        BtnGoQuickPlayComponent.enabledImmediate    = (SceneManager.Scene.Select != SceneManager.CurrentSceneId);
-        BtnGoAlbumComponent.enabledImmediate        = (SceneManager.Scene.Album  != SceneManager.CurrentSceneId);
-        BtnGoSettingComponent.enabledImmediate       = (SceneManager.Scene.Option != SceneManager.CurrentSceneId);
+        BtnGoQuickPlayComponent.enabledImmediate    = (GameDefine.ENUM_SCENE_QUICK_PLAY != SceneManager.CurrentSceneId);
+        BtnGoAlbumComponent.enabledImmediate        = (GameDefine.ENUM_SCENE_ALBUM  != SceneManager.CurrentSceneId);
+        BtnGoSettingComponent.enabledImmediate       = (GameDefine.ENUM_SCENE_OPTION != SceneManager.CurrentSceneId);
     }
 
     /// <summary>

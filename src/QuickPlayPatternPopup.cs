@@ -851,7 +851,7 @@ public class QuickPlayPatternPopup : MonoBehaviour
 							BgmPlayer.StopAll();
 							// Confirming leaves for the item shop's Point category. Stopping all
 							// BGM first also ends the preview sound.
-							SceneHistory.OpenSceneAndSaveHistory(SceneTable.ITEMSHOP, false, new object[]{ItemTable.CATEGORY.Point, 0});
+							SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_SHOP, false, new object[]{ItemTable.CATEGORY.Point, 0});
 						}
 					});
 				}else if(upgrade > 9)

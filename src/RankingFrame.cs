@@ -59,9 +59,9 @@ public class RankingFrame : FrameBase
 
         switch (what)
         {
-            case UIEvent.Clicked:
-            case UIEvent.Pressed:
-            case UIEvent.LongPressed:
+            case SceneButton.MSG_SCENEBTN_CLICK:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
 
                 GameObject go = (GameObject)data;
                 // Guests are stopped after the sound. While a loading indicator is up the tap is
@@ -96,7 +96,7 @@ public class RankingFrame : FrameBase
                                 LoadingIndicator.Close();
                                 SceneManager.GetCurrentScene().SetState(null);
 
-                                SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Ranking, false, false);
+                                SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_TOTAL_RANKING, false, false);
                             }
                             else if (CGameSystem.IsError(response))
                             {

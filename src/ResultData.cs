@@ -8,7 +8,7 @@ public sealed class ResultData
     /// </summary>
     public ResultData(PlayInfo playInfo, PlayData playData)
     {
-        BreakCount = playData.JudgementCnt[(int)RankingMethod.JUDGEMENT.BREAK];
+        BreakCount = playData.JudgementCnt[(int)TALRARA.OBRAZODefine.ENUM_JUDGEMENT_BREAK];
         Accuracy = playData.Accuracy;
         MaxCombo = playData.MaxCombo;
     }

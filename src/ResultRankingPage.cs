@@ -1,5 +1,5 @@
 using System;
-using SWIG;
+// using SWIG;
 using UnityEngine;
 
 //-----------------------------------------------------------------------------
@@ -161,9 +161,9 @@ public class ResultRankingPage : MonoBehaviour	, ISceneMessage , ResultScene.IPa
 		}
 
 		switch(what) {
-		case (int)UI_EVENT.ON_CLICK:
-		case (int)UI_EVENT.ON_PRESS:
-		case (int)UI_EVENT.ON_SELECT:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			GameObject obj = (GameObject)data;
 			if( obj == BtnNext ) {
 				CommonSfxs.Play(CommonSfxs.ID.Ok2);

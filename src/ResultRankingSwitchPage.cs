@@ -1,5 +1,5 @@
 using System;
-using SWIG;
+// using SWIG;
 using UnityEngine;
 
 using System.Text;
@@ -120,7 +120,7 @@ public class ResultRankingSwitchPage : MonoBehaviour	, ISceneMessage , ResultSce
 				TDM.My.DJ.ProfilePhotoUrl,
 				0,
 				delegate(WWWImage.Result ret) {
-					if(SceneManager.CurrentSceneId != SceneManager.ID.Result)
+					if(SceneManager.CurrentSceneId != GameDefine.ENUM_SCENE_RESULT)
 						return;
 					if(false == ret.Value.IsSucceed )
 						return;
@@ -143,7 +143,7 @@ public class ResultRankingSwitchPage : MonoBehaviour	, ISceneMessage , ResultSce
 					0,
 					true,
 					delegate(WWWImage.Result ret) {
-						if(SceneManager.CurrentSceneId != SceneManager.ID.Result)
+						if(SceneManager.CurrentSceneId != GameDefine.ENUM_SCENE_RESULT)
 							return;
 						if(false == ret.Value.IsSucceed )
 							return;
@@ -178,9 +178,9 @@ public class ResultRankingSwitchPage : MonoBehaviour	, ISceneMessage , ResultSce
 		if( !IsOpened ) { return false; }
 
 		switch(what) {
-		case (int)UI_EVENT.ON_CLICK:
-		case (int)UI_EVENT.ON_PRESS:
-		case (int)UI_EVENT.ON_SELECT:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			GameObject obj = (GameObject)data;
 			if( obj == BtnNext ) {
 				OnNext();
@@ -213,7 +213,7 @@ public class ResultRankingSwitchPage : MonoBehaviour	, ISceneMessage , ResultSce
 						// SB is shared and static, so it is cleared before every format.
 						SB.Length = 0;
 						message = SB.AppendFormat( StringTable.Inst[StringTable.ID.KAKAO_MESSAGE_003_RANKCHANGE] , SongName , LineName).ToString();
-						CSNSSystem.SNS_sendItem( (int)CSNSSystem.SNSTYPE.KAKAO , UserID , message );
+						CSNSSystem.SNS_sendItem( CSNSSystem.SYSTEM_KAKAO , UserID , message );
 
 						// 카카오 스토리 클릭하면 날림. 모달에서 바로 버튼 숨기기
 						BtnBoast.SetActive(false);

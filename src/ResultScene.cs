@@ -24,7 +24,8 @@ public sealed class ResultScene : SceneUnity
 
 		Page,
 
-		MaxNum
+		MaxNum,
+		HighScore = NewRecord, TimeTrial = Graph, RecordRoll = Page, ScoreRoll = Score, GradeRoll = Class, // ResultPage's names for the slots above
 	}
 
 	public enum PAGE

@@ -43,7 +43,7 @@ public static class SceneHistory
 	/// <summary>
 	/// シーンの履歴を残しつつ画面遷移
 	/// </summary>
-	public static void OpenSceneAndSaveHistory(int sceneId, bool updateGC, params object[] param)
+	public static void OpenSceneAndSaveHistory(int sceneId, bool updateGC = false, params object[] param)
 	{
 		// The root scene and reopening the current scene push nothing, so back from the root never
 		// returns to a prior screen and no entry points at the screen already shown.

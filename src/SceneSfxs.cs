@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class SceneSfxs
 {
+	/// <summary>Slots of the sounds a scene opens, in the order it hands them to Open (the pattern popup's three).</summary>
+	public static class ID { public const int CPat0_Original = 0, CPat1_Premium = 1, CPat2_Signature = 2; }
 	/// <summary>
 	/// The SE player is fetched anew on each access, so Play throws when no player is open.
 	/// </summary>
@@ -10,7 +12,7 @@ public class SceneSfxs
 	/// Reuses the open player after emptying it, or opens one with 32 channels, then adds the given
 	/// files in order.
 	/// </summary>
-	public static void Open(string[] files)
+	public static void Open(params string[] files)
 	{
 		LLAudioPlayer player = Player;
 		if(null == player)
@@ -71,7 +73,7 @@ public class SceneSfxs
 		LLAudio audio = Player.AudioList[idx];
 		if(null != audio)
 		{
-			return(audio.Play(vol, off, pan, false));
+			return(audio.Play(vol, pan, off, false));
 		}
 		return(-1);
 	}

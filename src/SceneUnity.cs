@@ -423,7 +423,7 @@ public abstract class SceneUnity : Scene
 	
 	/// <summary>フェードアウト画面：フェードアウトを開始する。（IsFadeOutが真を返すようになる）</summary>
 	protected static void OpenFadeOut(float animationTime, float animationOffset, float foCompletedBlackScreenDelayTime,
-		                              OnFadeOutCompletedCallback foCompletedCallback, object foCompletedCallbackParam)
+		                              OnFadeOutCompletedCallback foCompletedCallback, object foCompletedCallbackParam = null)
 	{
 		// Only one fade at a time; a second call is ignored along with its callback.
 		if (IsFadeOut) return;
@@ -450,7 +450,7 @@ public abstract class SceneUnity : Scene
 
 
 	/// <summary>フェードアウト画面：フェードアウトを終了する。即時終了したいときは true にしておく。（IsFadeOut が偽を返すようになる）</summary>
-	public static void CloseFadeOut(bool immediate)
+	public static void CloseFadeOut(bool immediate = false)
 	{
 		if (!IsFadeOut) return;
 

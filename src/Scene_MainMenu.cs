@@ -1,13 +1,11 @@
 using System;
-using TOJ;
-using TOJ.GUI;
 using UnityEngine;
 
 public sealed class MainMenuScene : SceneUnity
 {
 	public MainMenuScene.LoadedData LD =  null;
 
-	public MainMenuScene() : base( SceneIndex.MAINMENU )
+	public MainMenuScene() : base( GameDefine.ENUM_SCENE_MAIN_MENU )
 	{
 	}
 
@@ -137,7 +135,7 @@ public sealed class MainMenuScene : SceneUnity
 
 		if( TPM.GuestLogin ) {
 			CommonPopup.OpenOneBtnEx(
-				(int)CommonPopup.Type.None,
+				(int)CommonPopup.POPUP_TYPE.None,
 				null, null,
 				StringTable.Inst[StringTable.ID.GUESTLOGIN_MESSAGE_001_ALERT],
 				true,
@@ -177,9 +175,9 @@ public sealed class MainMenuScene : SceneUnity
 
 		MainMenuSceneConfig config = LD.Config;
 		switch (what) {
-		case (int)eMsg.MSG_CONTROL_CLICK:
-		case (int)eMsg.MSG_CONTROL_PRESS:
-		case (int)eMsg.MSG_CONTROL_LONGPRESS:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			GameObject go = (GameObject)data;
 			if (go == config.BtnQuickPlay) {
 				OnClickBtnQuickPlay();
@@ -199,7 +197,7 @@ public sealed class MainMenuScene : SceneUnity
 
 	public void OnClickBtnQuickPlay() {
 		CommonSfxs.Play(CommonSfxs.ID.Ok2);
-		SceneHistory.OpenSceneAndSaveHistory(SceneIndex.SELECTMUSIC, false);
+		SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
 	}
 
 	public void OnClickBtnAlbum()
@@ -211,7 +209,7 @@ public sealed class MainMenuScene : SceneUnity
 			return;
 		}
 
-		SceneHistory.OpenSceneAndSaveHistory(SceneIndex.MYPAGE, false);
+		SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_MYPAGE, false);
 	}
 
 	public void OnClickBtnRanking()
@@ -246,7 +244,7 @@ public sealed class MainMenuScene : SceneUnity
 			if (result == 0) {
 				SetState( null );
 				LoadingIndicator.Close();
-				SceneHistory.OpenSceneAndSaveHistory( SceneIndex.RANKING, false, false ); 
+				SceneHistory.OpenSceneAndSaveHistory( GameDefine.ENUM_SCENE_TOTAL_RANKING, false, false ); 
 			} else if( CGameSystem.IsError( result ) ) {
 				SetState( null );
 				LoadingIndicator.Close();

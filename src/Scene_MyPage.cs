@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using TOJ;
 using UnityEngine;
 
 
@@ -188,9 +187,9 @@ public class MyPageAchievement : MonoBehaviour, ISceneMessage, MyPageScene.IPage
 
 		switch (what)
 		{
-		case (int)eMsg.MSG_CONTROL_CLICK:
-		case (int)eMsg.MSG_CONTROL_PRESS:
-		case (int)eMsg.MSG_CONTROL_LONGPRESS:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			GameObject go = (GameObject)data;
 			break ;
 		}
@@ -479,7 +478,7 @@ public class MyPageInventory : MonoBehaviour, ISceneMessage, MyPageScene.IPageIn
 		}
 
 		// When the page was opened from the item shop, back returns to the previous scene.
-		if( (int)SceneManager.SceneParam[0] == (int)MyPageScene.PAGE.ItemShop )
+		if( (int)SceneManager.SceneParam[0] == (int)MyPageScene.PAGE.InventoryDirect )
 		{
 			SceneHistory.OpenPrevScene();
 			return true ;
@@ -501,9 +500,9 @@ public class MyPageInventory : MonoBehaviour, ISceneMessage, MyPageScene.IPageIn
 
 		switch (what)
 		{
-		case (int)eMsg.MSG_CONTROL_CLICK:
-		case (int)eMsg.MSG_CONTROL_PRESS:
-		case (int)eMsg.MSG_CONTROL_LONGPRESS:
+		case SceneButton.MSG_SCENEBTN_CLICK:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
 			GameObject go = (GameObject)data;
 
 			if( null != BtnRepairAll &&
@@ -536,7 +535,7 @@ public class MyPageInventory : MonoBehaviour, ISceneMessage, MyPageScene.IPageIn
 				ItemPopup.Open(
 					item.RawData,
 					item,
-					isEquip ? ItemPopup.STATE.Equip : ItemPopup.STATE.Unuse,
+					isEquip ? ItemPopup.STATE.Equip : ItemPopup.STATE.UnEquip,
 					delegate (ItemPopup.STATE state, int id) {
 						if (state == ItemPopup.STATE.Equip) {
 							OnEquipItem(id);
@@ -553,7 +552,7 @@ public class MyPageInventory : MonoBehaviour, ISceneMessage, MyPageScene.IPageIn
 			{
 				CommonSfxs.Play(CommonSfxs.ID.Ok2);
 				SceneHistory.OpenSceneAndSaveHistory( 
-					SceneIndex.ITEMSHOP,
+					GameDefine.ENUM_SCENE_SHOP,
 					false,
 					ItemTable.CATEGORY.Partner,
 					0);

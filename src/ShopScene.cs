@@ -41,7 +41,7 @@ public sealed class ShopScene : SceneUnity
     public LoadedData LD;
 
     public ShopScene()
-        : base(GameSceneChangeManager.SCENE_INDEX.SHOP)
+        : base(GameDefine.ENUM_SCENE_SHOP)
     { }
 
     /// <summary>
@@ -216,9 +216,9 @@ public sealed class ShopScene : SceneUnity
 
         switch (what)
         {
-            case (int)UIEventTrigger.EVENT.CLICK:
-            case (int)UIEventTrigger.EVENT.CONTINUED_PRESSED:
-            case (int)UIEventTrigger.EVENT.PRESS_UP:
+            case SceneButton.MSG_SCENEBTN_CLICK:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
                 {
                     GameObject obj = (GameObject)data;
 
@@ -1219,7 +1219,7 @@ public sealed class ShopScene : SceneUnity
     {
         uint count = 0;
 
-        for (var i = ItemTable.CATEGORY.BundlePack; i < ItemTable.CATEGORY.Max; ++i)
+        for (var i = ItemTable.CATEGORY.BundlePack; i < ItemTable.CATEGORY.ShopCategoryMaxNum; ++i)
         {
             FastValueArray<int> ids = TDM.ItemTable.GetItemListByCategoryType(i);
             for (int n = 0, nMax = ids.Count; n < nMax; ++n)

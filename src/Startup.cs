@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
-using Coroutines;
 using TALRARA;
-using TALRARA.Drawing;
 using TORVOTEC;
 
 public class Startup : MonoBehaviour
@@ -127,7 +125,7 @@ public class Startup : MonoBehaviour
                     new EmptyScene(),null,null,null,null,null,
                     new IngameScene(),null,new MyPageScene(),null,null,null,
                     null,null,null,null,null,null,null,null,null,null
-                }, (int)GAME_SCENE.INGAME, music_name, bytes_file, true, start_tick, false, null, false, false);
+                }, GameDefine.ENUM_SCENE_INGAME, music_name, bytes_file, true, start_tick, false, null, false, false);
                 InitializeStep3();
             });
 

@@ -85,11 +85,11 @@ public class SubMemuFrame : FrameBase
     /// </summary>
     protected override void OnOpen()
     {
-        BtnSelectedFriends.SetActive(  SceneManager.CurrentSceneId == SceneManager.Scene.Friends );
-        BtnSelectedProfile.SetActive(  SceneManager.CurrentSceneId == SceneManager.Scene.MyPage );
-        BtnSelectedOption.SetActive(   SceneManager.CurrentSceneId == SceneManager.Scene.Option );
-        BtnSelectedQuest.SetActive(    SceneManager.CurrentSceneId == SceneManager.Scene.Quest );
-        BtnSelectedShop.SetActive(     SceneManager.CurrentSceneId == SceneManager.Scene.Shop );
+        BtnSelectedFriends.SetActive(  SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_FRIEND );
+        BtnSelectedProfile.SetActive(  SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_MYPAGE );
+        BtnSelectedOption.SetActive(   SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_OPTION );
+        BtnSelectedQuest.SetActive(    SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUEST );
+        BtnSelectedShop.SetActive(     SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_SHOP );
 
         if (this.IsOpened == true)
         {
@@ -137,9 +137,9 @@ public class SubMemuFrame : FrameBase
 
         switch (what)
         {
-            case UIEvent.Clicked:
-            case UIEvent.Pressed:
-            case UIEvent.LongPressed:
+            case SceneButton.MSG_SCENEBTN_CLICK:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
 
                 GameObject go = (GameObject)data;
                 if (go == BtnProfile)
@@ -198,7 +198,7 @@ public class SubMemuFrame : FrameBase
         }
         //01120 04000 通報対応終了
 
-        SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.MyPage, false, new object[] { MyPageScene.PAGE.MainIntro });
+        SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_MYPAGE, false, new object[] { MyPageScene.PAGE.MainIntro });
     }
 
     /// <summary>
@@ -215,7 +215,7 @@ public class SubMemuFrame : FrameBase
         }
         //01120 04000 通報対応終了
 
-        SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Quest);
+        SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_QUEST);
     }
 
     /// <summary>
@@ -232,7 +232,7 @@ public class SubMemuFrame : FrameBase
         }
         //01120 04000 通報対応終了
 
-        SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Shop);
+        SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_SHOP);
     }
 
     /// <summary>
@@ -283,7 +283,7 @@ public class SubMemuFrame : FrameBase
                     LoadingIndicator.Close();
 
                     //シーン遷移のシーケンスに遷移
-                    SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Friends );
+                    SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_FRIEND );
                 }
                 else if (CGameSystem.IsError(response))
                 {
@@ -321,7 +321,7 @@ public class SubMemuFrame : FrameBase
         }
         //01120 04000 通報対応終了
 
-        SceneHistory.OpenSceneAndSaveHistory(SceneManager.Scene.Option);
+        SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_OPTION);
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ public sealed class TitleScene : SceneUnity
 
 
 	// ctor
-	public TitleScene() : base((int)SceneUnity.ORDER.NoFade)
+	public TitleScene() : base(GameDefine.ENUM_SCENE_TITLE)
 	{
 	}
 
@@ -67,7 +67,7 @@ public sealed class TitleScene : SceneUnity
 			conf.TouchToStart.AnimationPlayAndShow(true);
 
 			if(GameDefine.MajorPlatform == GameDefine.MAJOR_PLATFORM.WinPC){
-				var path = NFL.MakePath(NFL.Move.FOLLOW_GAME_MODE, "bga/title.webm");
+				var path = NFL.MakePath((int)NFLU.PATH_T.StreamingAssets, "bga/title.webm");
 				// The renderer stays hidden until the video reports ready, so an empty texture is
 				// never shown.
 				conf.BackgroundVideoRenderer.gameObject.SetActive(false);
@@ -121,9 +121,9 @@ public sealed class TitleScene : SceneUnity
 		}
 		
 		switch(what){
-		case (int)SceneEventWhat.ButtonPressDown:
-		case (int)SceneEventWhat.ButtonPressUp:
-		case (int)SceneEventWhat.ButtonClick:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_CLICK:
 			var go = (GameObject)data;
 			if(go == LD.Config.btnNextSceneRect){
 				OnClickTouchToStart();
@@ -153,7 +153,7 @@ public sealed class TitleScene : SceneUnity
 		
 		SceneUnity.OpenFadeOut(0.7f, 0f, 1.2f, _=>
 		{
-			SceneManager.OpenScene((int)SCENE_ID.MainMenu, true);
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_MAIN_MENU, true);
 		}, null);
 	}
 

@@ -87,14 +87,14 @@ public class TopBarFrame : FrameBase
 					CommonSfxs.Play(CommonSfxs.ID.Ok1);
 					if ( TPM.GuestLogin == true ) return true;
 					// 포인트 충전 화면
-					SceneHistory.OpenSceneAndSaveHistory((int)SceneType.Shop, false, ItemTable.CATEGORY.Point, 0);
+					SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_SHOP, false, ItemTable.CATEGORY.Point, 0);
 					return true;
 
 				} else if ( go == BtnItemSlot ) {
 					CommonSfxs.Play(CommonSfxs.ID.Ok1);
 					if ( TPM.GuestLogin == true ) return true;
 					
-					SceneHistory.OpenSceneAndSaveHistory((int)SceneType.Mypage, false, MyPageScene.PAGE.InventoryDirect);
+					SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_MYPAGE, false, MyPageScene.PAGE.InventoryDirect);
 				}
 				break;
 			}
@@ -121,38 +121,38 @@ public class TopBarFrame : FrameBase
 		UISprite target = null;
 		switch ( sceneId )
 		{
-		case (int)SceneType.Menu_Select:			//메뉴
+		case GameDefine.ENUM_SCENE_MAIN_MENU:			//메뉴
 			target = ImgSceneNameMenuSelect;
 			break;
 
-		case (int)SceneType.Quick_Play_Entrance:	//퀵플레이
+		case GameDefine.ENUM_SCENE_QUICK_PLAY:	//퀵플레이
 			target = ImgSceneNameQuickPlay;
 			break;
 
-		case (int)SceneType.Mypage:					//My페이지
+		case GameDefine.ENUM_SCENE_MYPAGE:					//My페이지
 			target = ImgSceneNameMyPage;
 			break;
 
-		case (int)SceneType.Album:					//사진첩
+		case GameDefine.ENUM_SCENE_ALBUM:					//사진첩
 			target = ImgSceneNameAlbum;
 			break;
 
-		case (int)SceneType.Shop:					//상점
+		case GameDefine.ENUM_SCENE_SHOP:					//상점
 			target = ImgSceneNameShop;
 			break;
 
-		case (int)SceneType.Friends:				//친구목록
+		case GameDefine.ENUM_SCENE_FRIEND:				//친구목록
 			target = ImgSceneNameFriends;
 			break;
 
-		case (int)SceneType.Option:					//옵션화면
+		case GameDefine.ENUM_SCENE_OPTION:					//옵션화면
 			target = ImgSceneNameOption;
 			break;
-		case (int)SceneType.Quest:					//퀘스트
+		case GameDefine.ENUM_SCENE_QUEST:					//퀘스트
 			target = ImgSceneNameQuest;
 			break;
 
-		case (int)SceneType.TotalRanking:			//통합 랭킹
+		case GameDefine.ENUM_SCENE_TOTAL_RANKING:			//통합 랭킹
 			target = ImgSceneNameTotalRanking;
 			break;
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TDM;
 
 /// <summary>
 /// Ranking scene with three tabs (overall, three-line, four-line). Row 1 is drawn in a separate
@@ -63,7 +62,7 @@ public sealed class TotalRankingScene : SceneUnity
     //=========================================================================
     // セットアップ
     //=========================================================================
-    public TotalRankingScene() : base((int)PANEL.TotalRanking)
+    public TotalRankingScene() : base(GameDefine.ENUM_SCENE_TOTAL_RANKING)
     {}
 
     //=========================================================================

@@ -352,7 +352,7 @@ public class UIBatchSprite : MonoBehaviour
 		return spr;
 	}
 	
-	public Rect CalcSpriteUV(int sprIdx, int xMinOffset, int xMaxOffset, int yMinOffset, int yMaxOffset)
+	public Rect CalcSpriteUV(int sprIdx, int xMinOffset, int xMaxOffset, int yMinOffset = 0, int yMaxOffset = 0)
 	{
 		Rect uvRect = Atlas.spriteList[SpriteIndexes[sprIdx]].outer;
 		

@@ -169,7 +169,7 @@ public sealed class UIDlcSprite
 
                     NativeFileLoaderResult = NFL.Load(
                         NativePathType,
-                        NFL.Target.Storage,
+                        (int)NFLU.RES_T.AssetBundle,
                         SubPath, (NFL.Result ret) =>
                         {
                             NativeFileLoaderResult = null;
@@ -717,6 +717,7 @@ public sealed class UIDlcSprite
         return RegistDlcAtlas(atlasName, nativePathType, subPath, managedType, bundle);
     }
 
+    public static bool RegistDlcAtlas(string atlasName, uint nativePathType, string subPath, MANAGE_TYPE managedType) { return RegistDlcAtlas(atlasName, (int)nativePathType, subPath, managedType, null); }
     public static bool RegistDlcAtlas( string atlasName, int nativePathType, string subPath, MANAGE_TYPE managedType, AssetBundle bundle)
     {
         // A name that is already registered is refused and the old entry stays as it is.
@@ -756,7 +757,7 @@ public sealed class UIDlcSprite
     /// </summary>
     /// <param name="atlasName"></param>
     /// <returns></returns>
-    public static bool EnableAtlas(string atlasName, ENABLE_OPTION option, OnAtlasLoadCompleteCallback completeCallback)
+    public static bool EnableAtlas(string atlasName, ENABLE_OPTION option, OnAtlasLoadCompleteCallback completeCallback = null)
     {
         DlcRefObj value;
         if (Map.TryGetValue(atlasName, out value))

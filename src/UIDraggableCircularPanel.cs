@@ -295,7 +295,10 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
 		}
 	}
 
-	public void SetItemCount (int count, float scrollPosition, bool forceUpdate)
+	// resetAnchor: true starts the list again from its first item, false keeps the current scroll.
+	public void SetItemCount (int count, bool resetAnchor) { SetItemCount (count, resetAnchor ? 0.0f : this.CurrentScrollPosition, true); }
+
+	public void SetItemCount (int count, float scrollPosition = 0.0f, bool forceUpdate = true)
 	{
 		// Data may arrive before Unity calls Awake; the flag makes SetScroll skip until the later
 		// Awake call clears it and refreshes.

@@ -32,6 +32,7 @@ public class UINumber : UnityEngine.MonoBehaviour
     {
         return value == 0 ? 1 : (uint)(UnityEngine.Mathf.Log10(value) + 1.0f);
     }
+    public static uint CalcDigitCount(uint value) { return value == 0 ? 1 : (uint)(System.Math.Log10(value) + 1.0); }
     protected uint ValueBuff;
     public uint Value
     {

@@ -1247,7 +1247,7 @@ namespace TALRARA
 			if( State == STATE.Closed || State == STATE.Stop )
 				return;
 
-			if( State == STATE.Played )
+			if( State == STATE.Playing )
 			{
 				// 位置情報更新
 				UpdatePos();

@@ -1,0 +1,190 @@
+// The start: does the Unity player's part. It builds what the game's first scene holds, sets Startup's
+// inspector fields from the options, and runs frames at 60 a second, reading typed commands from stdin.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+	static readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+	static int Main(string[] args)
+	{
+		string root = FindRoot();
+		string data = Path.Combine(root, "player", "data");
+		int scene = 1;
+		var build = GameDefine.BUILD_PLATFORM.iPad;
+		bool test = false, clean = false;
+		string chart = null;
+		int tick = 0;
+		for (int i = 0; i < args.Length; ++i) {
+			switch (args[i]) {
+			case "--scene": scene = int.Parse(args[++i]); break;
+			case "--platform": build = (GameDefine.BUILD_PLATFORM)Enum.Parse(typeof(GameDefine.BUILD_PLATFORM), args[++i]); break;
+			case "--data": data = Path.GetFullPath(args[++i]); break;
+			case "--clean": clean = true; break;
+			case "--test": test = true; chart = Path.GetFullPath(args[++i]); if (i + 1 < args.Length && !args[i + 1].StartsWith("-")) tick = int.Parse(args[++i]); break;
+			default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+			}
+		}
+		if (clean && Directory.Exists(data)) Directory.Delete(data, true);
+		Application.streamingAssetsPath = Path.Combine(root, "src", "StreamingAssets");
+		Application.temporaryCachePath = Path.Combine(data, "cache");
+		Application.persistentDataPath = Path.Combine(data, "persist");
+		Directory.CreateDirectory(Application.temporaryCachePath);
+		Directory.CreateDirectory(Application.persistentDataPath);
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_ROOT") == null)
+			Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", Path.Combine(root, "stubs", "server"));
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_SAVE") == null)
+			Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(data, "server"));
+		Directory.CreateDirectory(Environment.GetEnvironmentVariable("GAME_SERVER_SAVE"));
+
+		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+		Boot(scene, build, test, chart, tick);
+		var clock = Stopwatch.StartNew();
+		double next = 0, waitUntil = 0;
+		const double frame = 1000.0 / 60;
+		while (!PlayerLoop.QuitRequested) {
+			if (clock.Elapsed.TotalMilliseconds >= waitUntil) {
+				if (!lines.TryTake(out string line, 0)) {
+					if (lines.IsCompleted) { Application.Quit(); break; }
+				} else if (!Command(line.Trim(), clock.Elapsed.TotalMilliseconds, ref waitUntil)) {
+					Application.Quit();
+					break;
+				}
+			}
+			double now = clock.Elapsed.TotalMilliseconds;
+			if (now < next) { Thread.Sleep((int)Math.Ceiling(next - now)); continue; }
+			next += frame;
+			FeedTouches(now);
+			PlayerLoop.RunFrame((float)(frame / 1000));
+			if (PlayerLoop.LevelLoadRequested) Boot(scene, build, test, chart, tick);
+		}
+		PlayerLoop.RunFrame((float)(frame / 1000));
+		return 0;
+	}
+
+	// What the first Unity scene holds.
+	static void Boot(int scene, GameDefine.BUILD_PLATFORM build, bool test, string chart, int tick)
+	{
+		PlayerLoop.LevelLoadRequested = false;
+		var screen = new GameObject("NGUIScreen");
+		screen.SetActive(false);
+		var camera = new GameObject("Camera");
+		camera.transform.parent = screen.transform;
+		var ngui = screen.AddComponent<NGUIScreen>();
+		ngui.Root = screen.AddComponent<UIRoot>();
+		ngui.RootObj = screen;
+		ngui.RootTrans = screen.transform;
+		ngui.Camera = camera.AddComponent<Camera>();
+		ngui.CameraUI = camera.AddComponent<UICamera>();
+		ngui.CameraTrans = camera.transform;
+		screen.SetActive(true);
+
+		new GameObject("kakaodelegate").AddComponent<kakaodelegate>();
+
+		var proto = new GameObject("Prototype");
+		proto.SetActive(false);
+		var startup = proto.AddComponent<Startup>();
+		startup.startScene = scene;
+		startup.build = build;
+		startup.testMode = test;
+		startup.testPatternPath = chart;
+		startup.testStartTick = tick;
+		proto.AddComponent<BeginUpdater>();
+		proto.AddComponent<PostUpdater>();
+		proto.AddComponent<PPResDelegate>();
+		proto.AddComponent<CoroutineTaskManager>();
+		proto.SetActive(true);
+	}
+
+	class Held { public int id; public Vector2 at; public double end; public bool begun, ended; }
+	static readonly List<Held> touches = new List<Held>();
+	static int nextFinger;
+
+	// A typed touch begins on the next frame, stays until its time is up, then ends.
+	static void FeedTouches(double now)
+	{
+		var list = new List<Touch>();
+		touches.RemoveAll(h => h.ended);
+		foreach (Held h in touches) {
+			h.ended = h.begun && now >= h.end;
+			list.Add(new Touch(h.id, h.at, !h.begun ? TouchPhase.Began : h.ended ? TouchPhase.Ended : TouchPhase.Stationary));
+			h.begun = true;
+		}
+		Input.SetTouches(list.ToArray());
+	}
+
+	// One typed command; false ends the run.
+	static bool Command(string line, double now, ref double waitUntil)
+	{
+		string[] w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0) return true;
+		switch (w[0]) {
+		case "quit": return false;
+		case "wait": waitUntil = now + double.Parse(w[1]); break;
+		case "key": if (w[1] == "escape") Input.SetKeyDown(KeyCode.Escape); break;
+		case "touch": string[] t = line.Split(' ', StringSplitOptions.RemoveEmptyEntries); touches.Add(new Held { id = nextFinger++, at = new Vector2(float.Parse(t[1]), float.Parse(t[2])), end = now + double.Parse(t[3]) }); break;
+		case "pause": case "resume": PlayerLoop.Pause(w[0] == "pause"); break;
+		case "show": Show(); break;
+		case "click": Click(Find(w[1])); break;
+		case "type": Type(Find(w[1]), w.Length > 2 ? w[2] : string.Empty); break;
+		default: Console.WriteLine("unknown command: " + line); break;
+		}
+		return true;
+	}
+
+	static GameObject Find(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null) Console.WriteLine("no object " + name);
+		return go;
+	}
+
+	// The NGUI click: the object's own widget reacts, and the scene gets SceneButton's messages.
+	static void Click(GameObject go)
+	{
+		if (go == null) return;
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Scene scene = SceneManager.GetCurrentScene();
+		if (scene == null) return;
+		scene.OnMessage(SceneButton.MSG_SCENEBTN_PRESS, go);
+		scene.OnMessage(SceneButton.MSG_SCENEBTN_RELEASE, go);
+		scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
+	}
+
+	// As SceneInput does on submit.
+	static void Type(GameObject go, string text)
+	{
+		if (go == null) return;
+		UIInput input = go.GetComponent<UIInput>();
+		if (input != null) input.text = text;
+		Scene scene = SceneManager.GetCurrentScene();
+		if (scene != null) scene.OnMessage(SceneInput.MSG_SCENEINPUT_SUMMIT, new SceneInput.InputEvent { input = input, text = text });
+	}
+
+	static void Show()
+	{
+		var sb = new StringBuilder();
+		Scene scene = SceneManager.GetCurrentScene();
+		sb.AppendLine("scene: " + (scene == null ? "none" : scene.GetType().Name));
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+				sb.AppendLine("  " + label.name + ": " + label.text);
+		Console.Write(sb.ToString());
+	}
+
+	static string FindRoot()
+	{
+		for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+			if (File.Exists(Path.Combine(d.FullName, "Game.sln"))) return d.FullName;
+		return Directory.GetCurrentDirectory();
+	}
+}
