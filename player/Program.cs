@@ -65,7 +65,6 @@ static class Program
 			PlayerLoop.RunFrame((float)(frame / 1000));
 			if (PlayerLoop.LevelLoadRequested) Boot(scene, build, test, chart, tick);
 		}
-		PlayerLoop.RunFrame((float)(frame / 1000));
 		return 0;
 	}
 

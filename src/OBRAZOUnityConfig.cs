@@ -19,8 +19,8 @@ public sealed class OBRAZOUnityConfig : MonoBehaviour, IDMTConfig
 	{
 		public float GAME_RECT_LEFT;
 		public float GAME_RECT_TOP;
-		public float GAME_RECT_RIGHT;
-		public float GAME_RECT_BOTTOM;
+		public float GAME_RECT_RIGHT = 1;
+		public float GAME_RECT_BOTTOM = 1;
 
 		[Serializable]
 		public sealed class Padding
@@ -30,24 +30,24 @@ public sealed class OBRAZOUnityConfig : MonoBehaviour, IDMTConfig
 			public float CENTER_DOWN;
 			public float BOTTOM;
 		}
-		public Padding[] GAME_RECT_PADDING;
+		public Padding[] GAME_RECT_PADDING = { new Padding(), new Padding(), new Padding() };
 
 		public float TIMELINE_LR_START;
-		public float TIMELINE_LR_END;
-		public float TIMELINE_RL_START;
+		public float TIMELINE_LR_END = 1;
+		public float TIMELINE_RL_START = 1;
 		public float TIMELINE_RL_END;
 
-		public int SPEED1_MEASURE_COUNT;
-		public int SPEED2_MEASURE_COUNT;
+		public int SPEED1_MEASURE_COUNT = 2;
+		public int SPEED2_MEASURE_COUNT = 1;
 		public int DEFAULT_MEASURE;
-		public int BEAT_PER_COMBO;
+		public int BEAT_PER_COMBO = 4;
 		public int LONG_NO_BREAK;
-		public int FRONT_TOUCH_DISTANCE;
+		public int FRONT_TOUCH_DISTANCE = 80;
 		public int BACK_TOUCH_DISTANCE;
-		public int DEFAULT_DRAG_ATTR;
-		public float LIFE_MAX;
-		public int FEVER_MS;
-		public float FEVER_COUNT;
+		public int DEFAULT_DRAG_ATTR = 100;
+		public float LIFE_MAX = 100;
+		public int FEVER_MS = 10000;
+		public float FEVER_COUNT = 1;
 	}
 	public Inspector Info = new Inspector();
 

@@ -17,7 +17,7 @@ public class RankingFrame : FrameBase
     public GameObject RankBase;             // 総合ランク
     public UINumber NumRank;
     public UISprite ImgOrdinalNumber;       // 序数サフィックス文字画像
-    public string[] StrOrdinalSpriteName;   // 序数サフィックス文字
+    public string[] StrOrdinalSpriteName = { "st", "nd", "rd", "th" };   // 序数サフィックス文字
     public GameObject StatusUpBase;         // ランク状況
     public UINumber NumStatusUp;
     public GameObject StatusHoldBase;

@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		static readonly Dictionary<string, object> standIns = new Dictionary<string, object>();
 		static bool pluginsLoaded;
@@ -81,7 +81,7 @@ namespace UnityEngine
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args, typeof(void)); }
 		public T CallStatic<T>(string methodName, params object[] args) { return (T)Invoke(methodName, args, typeof(T)); }
 		public T GetStatic<T>(string fieldName) { return Get<T>(fieldName); }
-		public T Get<T>(string fieldName)
+		T Get<T>(string fieldName)
 		{
 			if (target != null)
 			{
@@ -93,7 +93,6 @@ namespace UnityEngine
 			}
 			return (T)Invoke(fieldName, null, typeof(T));
 		}
-		public void Dispose() { }
 
 		/// <summary>com.unity3d.player.UnityPlayer, answered by the engine stand-in.</summary>
 		sealed class UnityPlayer

@@ -6,35 +6,25 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Color = 2 }
 
+	/// <summary>As the NGUI camera: orthographic, one unit is half the screen height.</summary>
 	public class Camera : Behaviour
 	{
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public CameraClearFlags clearFlags = CameraClearFlags.Color;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public int eventMask = -1;
-		public bool orthographic;
-		public float orthographicSize = 5f, nearClipPlane = 0.3f, fieldOfView = 60f;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		// view space: x right, y up, z forward (distance from the camera)
-		Vector3 ScreenToView(Vector3 p)
-		{
-			float nx = p.x / Screen.width * 2f - 1f, ny = p.y / Screen.height * 2f - 1f;
-			if (orthographic) return new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, p.z);
-			float h = (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f) * p.z;
-			return new Vector3(nx * h * aspect, ny * h, p.z);
-		}
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.TransformPoint(ScreenToView(p)); }
 		public Ray ScreenPointToRay(Vector3 p)
 		{
-			Vector3 a = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), b = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane + 1f));
-			return new Ray(a, b - a);
+			float x = (p.x / Screen.width * 2f - 1f) * Screen.width / Screen.height, y = p.y / Screen.height * 2f - 1f;
+			Vector3 a = transform.TransformPoint(new Vector3(x, y, 0f));
+			return new Ray(a, transform.TransformPoint(new Vector3(x, y, 1f)) - a);
 		}
 	}
 
 	public class Material : Object { }
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+	public enum TextureFormat { RGB24 = 3 }
 
 	public class Texture : Object
 	{
@@ -49,13 +39,12 @@ namespace UnityEngine
 	{
 		int w, h;
 		Color32[] pixels;
-		public TextureFormat format = TextureFormat.RGBA32;
 		public Texture2D(int width, int height) { w = width; h = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; this.format = format; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; }
 		public override int width { get { return w; } set { } }
 		public override int height { get { return h; } set { } }
 		Color32[] Pixels { get { if (pixels == null || pixels.Length != w * h) pixels = new Color32[w * h]; return pixels; } }
-		public bool Resize(int width, int height) { w = width; h = height; pixels = null; return true; }
+		internal void Resize(int width, int height) { w = width; h = height; pixels = null; }
 
 		/// <summary>Reads the size from a PNG (IHDR) or JPEG (SOFn) header; the pixels stay blank.</summary>
 		public bool LoadImage(byte[] data)
@@ -117,12 +106,11 @@ namespace UnityEngine
 		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public class AnimationClip : Object
 	{
-		public float length = 1f, frameRate = 30f;
-		public WrapMode wrapMode;
+		public float length = 1f;
 	}
 
 	/// <summary>A clip's play state; its time runs with Time.time while it plays.</summary>
@@ -131,12 +119,9 @@ namespace UnityEngine
 		internal Animation owner;
 		internal bool playing;
 		float baseTime, startAt, spd = 1f;
-		public AnimationClip clip { get; internal set; }
-		public string name { get { return clip.name; } }
-		public float length { get { return clip.length; } }
-		public WrapMode wrapMode = WrapMode.Default;
-		WrapMode Mode { get { return wrapMode != WrapMode.Default ? wrapMode : owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip.wrapMode; } }
-		bool Ends { get { WrapMode m = Mode; return m != WrapMode.Loop && m != WrapMode.PingPong && m != WrapMode.ClampForever; } }
+		internal AnimationClip clip;
+		float length { get { return clip.length; } }
+		bool Ends { get { return owner.wrapMode != WrapMode.Loop; } }
 		internal void Check()
 		{
 			if (playing && Ends && (spd >= 0 ? RawTime >= length : RawTime <= 0)) { playing = false; baseTime = 0; }
@@ -145,15 +130,14 @@ namespace UnityEngine
 		public float time { get { Check(); return RawTime; } set { baseTime = value; startAt = Time.time; } }
 		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 		public float speed { get { return spd; } set { baseTime = RawTime; startAt = Time.time; spd = value; } }
-		public bool enabled { get { Check(); return playing; } set { if (value == playing) return; baseTime = RawTime; startAt = Time.time; playing = value; } }
-		public float weight = 1f;
+		internal bool enabled { get { Check(); return playing; } set { if (value == playing) return; baseTime = RawTime; startAt = Time.time; playing = value; } }
 		internal void Play() { if (!playing) { startAt = Time.time; if (Ends && (baseTime >= length || baseTime < 0)) baseTime = 0; } playing = true; }
 	}
 
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
-		public List<AnimationClip> clips = new List<AnimationClip>();
+		internal List<AnimationClip> clips = new List<AnimationClip>();
 		public WrapMode wrapMode;
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
@@ -176,7 +160,7 @@ namespace UnityEngine
 			}
 		}
 		public bool Play() { return (object)clip != null && Play(clip.name); }
-		public bool Play(string name)
+		bool Play(string name)
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
@@ -185,22 +169,17 @@ namespace UnityEngine
 			return true;
 		}
 		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
 		public void Sample() { }
 		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
-		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }
 	}
 
 	public class AudioClip : Object
 	{
-		public int samples { get; private set; }
-		public int channels { get; private set; }
-		public int frequency { get; private set; }
+		int samples, channels;
 		float[] data;
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels };
 		}
 		public bool SetData(float[] d, int offsetSamples)
 		{
@@ -208,20 +187,15 @@ namespace UnityEngine
 			Array.Copy(d, 0, data, Math.Min(offsetSamples * channels, data.Length), Math.Min(d.Length, data.Length - Math.Min(offsetSamples * channels, data.Length)));
 			return true;
 		}
-		public bool GetData(float[] d, int offsetSamples) { if (data != null) Array.Copy(data, Math.Min(offsetSamples * channels, data.Length), d, 0, Math.Min(d.Length, data.Length - Math.Min(offsetSamples * channels, data.Length))); return true; }
 	}
 
+	/// <summary>Holds its clip and settings; sounds nothing.</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
+		public float volume = 1f;
 		public bool loop;
-		bool playing; float startAt;
-		public float time { get { float t = playing ? Time.time - startAt : 0; return clip != null && loop && clip.length > 0 ? t % clip.length : t; } set { startAt = Time.time - value; } }
-		public bool isPlaying { get { if (playing && !loop && (clip == null || Time.time - startAt >= clip.length)) playing = false; return playing; } }
-		public void Play() { playing = true; startAt = Time.time; }
-		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
+		public void Play() { }
 	}
 
 	public static class AudioSettings
@@ -234,16 +208,11 @@ namespace UnityEngine
 		public bool enabled = true;
 	}
 
-	public class BoxCollider : Collider
-	{
-		public Vector3 center = Vector3.zero, size = Vector3.one;
-	}
+	public class BoxCollider : Collider { }
 
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public float distance;
-		public Collider collider;
 	}
 
 	/// <summary>Immediate-mode GUI: draws nothing; Button is never pressed.</summary>

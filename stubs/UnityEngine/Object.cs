@@ -14,7 +14,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
+		internal Type m_Type0;
 		public RequireComponent(Type t) { m_Type0 = t; }
 	}
 
@@ -52,8 +52,7 @@ namespace UnityEngine
 			if (!Alive(obj)) return;
 			PlayerLoop.QueueDestroy(obj, Time.time + t);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { if (Alive(obj)) obj.DestroyNow(); }
+		public static void DestroyImmediate(Object obj) { if (Alive(obj)) obj.DestroyNow(); }
 		/// <summary>The live components of type T on active objects.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
@@ -75,7 +74,6 @@ namespace UnityEngine
 		public bool placeholder;
 		internal int depth;
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool asset)
@@ -114,7 +112,7 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type t)
+		internal Component AddComponent(Type t)
 		{
 			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
 				if ((object)GetComponent(rc.m_Type0) == null && !rc.m_Type0.IsAbstract) AddComponent(rc.m_Type0);
@@ -129,23 +127,15 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(Type t)
+		internal Component GetComponent(Type t)
 		{
 			foreach (Component c in components) if (!c.destroyed && t.IsInstanceOfType(c)) return c;
 			return placeholder ? Placeholders.AddBlank(this, t) : null;
 		}
 		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
-		public Component[] GetComponents(Type t) { return components.FindAll(c => !c.destroyed && t.IsInstanceOfType(c)).ToArray(); }
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component GetComponentInChildren(Type t)
-		{
-			foreach (Component c in GetComponentsInChildren(t, false)) return c;
-			return placeholder ? Placeholders.AddBlank(this, t) : null;
-		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		internal Component[] GetComponents(Type t) { return components.FindAll(c => !c.destroyed && t.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c); }
-		public Component[] GetComponentsInChildren(Type t) { return GetComponentsInChildren(t, false); }
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive)
+		internal Component[] GetComponentsInChildren(Type t, bool includeInactive)
 		{
 			List<Component> r = new List<Component>();
 			Collect(this, t, includeInactive, r);
@@ -159,7 +149,6 @@ namespace UnityEngine
 		}
 		internal Component GetComponentNoBlank(Type t) { foreach (Component c in components) if (!c.destroyed && t.IsInstanceOfType(c)) return c; return null; }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -189,23 +178,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return (object)go == null ? null : go.transform; } }
 		public override string name { get { return (object)go == null ? "" : go.name; } set { if ((object)go != null) go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public Animation animation { get { return go.animation; } }
 		public Collider collider { get { return go.collider; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type t) { return go.GetComponents(t); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
-		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type t) { return go.GetComponentsInChildren(t); }
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return go.GetComponentsInChildren(t, includeInactive); }
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 		internal override void DestroyNow()
 		{
 			if (destroyed || dying) return;
@@ -240,7 +218,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	/// <summary>A running coroutine: a stack of iterators (nested IEnumerators run in place) and what it waits for.</summary>
@@ -303,8 +280,8 @@ namespace UnityEngine
 		}
 		public Quaternion rotation
 		{
-			get { return (object)parentT == null ? lrot : parentT.rotation * lrot; }
-			set { lrot = (object)parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+			get { return (object)parentT == null ? lrot : Quaternion.Mul(parentT.rotation, lrot); }
+			set { lrot = (object)parentT == null ? value : Quaternion.Mul(Quaternion.Inverse(parentT.rotation), value); }
 		}
 		public Vector3 lossyScale { get { return (object)parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale); } }
 		public Matrix4x4 localToWorldMatrix
@@ -312,11 +289,10 @@ namespace UnityEngine
 			get { Matrix4x4 m = Matrix4x4.TRS(lpos, lrot, lscale); return (object)parentT == null ? m : parentT.localToWorldMatrix * m; }
 		}
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
+		internal Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
+		internal void SetParent(Transform p, bool worldPositionStays)
 		{
 			if ((object)p == (object)parentT) return;
 			Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;

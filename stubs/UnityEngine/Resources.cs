@@ -3,18 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
-		public TextAsset(byte[] bytes) { data = bytes ?? new byte[0]; }
-		public string text { get { return Encoding.UTF8.GetString(data); } }
+		internal TextAsset(byte[] bytes) { data = bytes; }
 		public byte[] bytes { get { return data; } }
-		public override string ToString() { return text; }
 	}
 
 	public static class Resources
@@ -24,7 +20,6 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
 		public static Object Load(string path) { return Load(path, null); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		/// <summary>Reads RootPath/path.(any extension): text → TextAsset, .png/.jpg → Texture2D. A GameObject or component
 		/// request (or an untyped one under a Prefabs folder) with no file gives a blank placeholder prefab named after the path's last part.</summary>
 		public static Object Load(string path, Type type)
@@ -155,16 +150,12 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		internal byte[] data;
-		public Object mainAsset { get { return null; } }
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
 		{
 			return new AssetBundleCreateRequest { assetBundle = new AssetBundle { data = binary, name = "AssetBundle" }, isDone = true };
 		}
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle { data = binary }; }
-		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
+		internal static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle { data = binary }; }
 		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type type) { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
 	}
 }

@@ -13,8 +13,7 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> pending = new List<KeyValuePair<Object, float>>();
-		static bool quitSent;
-		static int levelToLoad = -1;
+		static bool quitSent, loadPending;
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested { get; set; }
 		/// <summary>Set by Application.LoadLevel; all objects are destroyed at the end of that frame. The start boots again and clears it.</summary>
@@ -41,12 +40,12 @@ namespace UnityEngine
 				if (m.onEnabled && m.started && !m.destroyed) Behaviours.Call(m, "LateUpdate", null);
 			foreach (KeyValuePair<Object, float> p in pending.ToArray())
 				if (p.Value <= Time.time) { pending.Remove(p); p.Key.DestroyNow(); }
-			if (levelToLoad >= 0) { levelToLoad = -1; DestroyAll(); }
+			if (loadPending) { loadPending = false; DestroyAll(); }
 		}
 
 		internal static void QueueDestroy(Object o, float at) { pending.Add(new KeyValuePair<Object, float>(o, at)); }
 
-		internal static void LoadLevel(int level) { levelToLoad = level; LevelLoadRequested = true; }
+		internal static void LoadLevel() { loadPending = LevelLoadRequested = true; }
 
 		internal static void Quit()
 		{
@@ -57,10 +56,12 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to the live behaviours (as the device would).</summary>
-		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
-		/// <summary>Sends OnApplicationFocus(focus) to the live behaviours.</summary>
-		public static void Focus(bool focus) { Broadcast("OnApplicationFocus", focus); }
+		/// <summary>The app goes to the background (true) or comes back: OnApplicationFocus and OnApplicationPause to the live behaviours, as a device sends them.</summary>
+		public static void Pause(bool paused)
+		{
+			if (paused) { Broadcast("OnApplicationFocus", false); Broadcast("OnApplicationPause", true); }
+			else { Broadcast("OnApplicationPause", false); Broadcast("OnApplicationFocus", true); }
+		}
 		static void Broadcast(string name, object arg)
 		{
 			foreach (MonoBehaviour m in behaviours.ToArray()) if (!m.destroyed && m.go.activeInHierarchy) Behaviours.Call(m, name, new object[] { arg });
@@ -77,7 +78,7 @@ namespace UnityEngine
 		{
 			DestroyAll();
 			behaviours.Clear(); routines.Clear(); GameObject.all.Clear();
-			QuitRequested = LevelLoadRequested = quitSent = false; levelToLoad = -1; ExceptionCount = 0;
+			QuitRequested = LevelLoadRequested = quitSent = loadPending = false; ExceptionCount = 0;
 			Time.Reset(); Input.Clear(); Resources.loaded.Clear();
 		}
 	}
@@ -212,7 +213,7 @@ namespace UnityEngine
 		static GameObject Make(GameObject src, Transform parent, Dictionary<object, object> map)
 		{
 			GameObject g = new GameObject(src.name, false);
-			g.active = src.active; g.placeholder = src.placeholder; g.depth = src.depth; g.layer = src.layer; g.tag = src.tag;
+			g.active = src.active; g.placeholder = src.placeholder; g.depth = src.depth; g.layer = src.layer;
 			map[src] = g; map[src.transform] = g.transform;
 			Transform t = g.transform, st = src.transform;
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
@@ -284,12 +285,12 @@ namespace UnityEngine
 		public static float time { get { return t; } }
 		public static float deltaTime { get { return dt; } }
 		public static float realtimeSinceStartup { get { return real; } }
-		public static int frameCount { get { return frames; } }
+		internal static int frameCount { get { return frames; } }
 		internal static void Advance(float d) { dt = d; t += d; real += d; frames++; }
 		internal static void Reset() { t = dt = real = 0; frames = 0; }
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -309,7 +310,8 @@ namespace UnityEngine
 		public static bool runInBackground;
 		public static int targetFrameRate = -1;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static void LoadLevel(int index) { PlayerLoop.LoadLevel(index); }
+		/// <summary>All objects are destroyed at the end of the frame; PlayerLoop.LevelLoadRequested tells the start to boot again.</summary>
+		public static void LoadLevel(int index) { PlayerLoop.LoadLevel(); }
 		public static void Quit() { PlayerLoop.Quit(); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void CaptureScreenshot(string filename)
@@ -319,12 +321,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+	public enum ScreenOrientation { AutoRotation = 5 }
 
 	public static class Screen
 	{
 		public static int width = 1024, height = 768;
-		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+		public static ScreenOrientation orientation = ScreenOrientation.AutoRotation;
 		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
 	}
 
@@ -342,10 +344,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+		Escape = 27
 	}
 
 	/// <summary>Input fed by the start or a test: SetTouches/SetKeyDown apply to the next frame only.</summary>
@@ -371,13 +370,9 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild = true;
 		public static void Log(object message) { Console.Out.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { PlayerLoop.ExceptionCount++; Console.Error.WriteLine("Exception: " + exception); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 	}
 
 	/// <summary>Kept in persistentDataPath/PlayerPrefs.json.</summary>
@@ -400,7 +395,6 @@ namespace UnityEngine
 		}
 		static string Get(string key, char kind) { string v; return Values.TryGetValue(key, out v) && v.Length > 0 && v[0] == kind ? v.Substring(2) : null; }
 		public static void SetInt(string key, int value) { Values[key] = "i:" + value; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v == null ? defaultValue : int.Parse(v); }
 		public static void Save()
 		{

@@ -12,8 +12,7 @@ namespace UnityEngine
 		readonly string err;
 		public string url { get; private set; }
 
-		public WWW(string url) : this(url, (byte[])null) { }
-		public WWW(string url, byte[] postData)
+		public WWW(string url)
 		{
 			this.url = url;
 			frame = Time.frameCount;
@@ -23,7 +22,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The file that answers a URL: file:// paths as they are, http(s)://HOST/PATH under GAME_SERVER_ROOT.</summary>
-		public static string LocalPath(string url)
+		internal static string LocalPath(string url)
 		{
 			if (url.StartsWith("file://")) return Uri.UnescapeDataString(url.Substring(7));
 			int s = url.IndexOf("://");
@@ -53,6 +52,5 @@ namespace UnityEngine
 		public AssetBundle assetBundle { get { return isDone && data != null ? AssetBundle.CreateFromMemoryImmediate(data) : null; } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return System.Net.WebUtility.UrlDecode(s); }
 	}
 }
