@@ -245,7 +245,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		}
 
         NumberSprites.Sort(SortSprite);
-        CalculateBounds();
+        if (0 < NumberSprites.Count) CalculateBounds(); // blank placeholder art has no digits
         Refresh();
     }
 

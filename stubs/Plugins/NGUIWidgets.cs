@@ -70,7 +70,7 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-	protected UIAtlas mAtlas;
+	[SerializeField] protected UIAtlas mAtlas;
 	protected string mSpriteName;
 	protected UIAtlas.Sprite mSprite;
 	protected Rect mOuter;

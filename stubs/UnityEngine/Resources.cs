@@ -110,18 +110,23 @@ namespace UnityEngine
 			return found;
 		}
 
-		/// <summary>A blank component's null inspector fields of GameObject/Component type (and arrays of them) get blank children named after the field.</summary>
+		/// <summary>A blank component's null inspector fields of GameObject/Component type (and arrays of them) get blank children named after the field;
+		/// string arrays get names after the field, other arrays are empty.</summary>
 		internal static void Fill(Component c)
 		{
 			if (c is Animation an && (object)an.clip == null) { an.clip = new AnimationClip { name = c.go.name }; an.clips.Add(an.clip); }
-			if (c.go.depth >= MaxDepth || c is Transform) return;
+			if (c is Transform) return;
+			bool deep = c.go.depth >= MaxDepth;
 			for (Type t = c.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(HideInInspector), false)) continue;
 					if (f.GetValue(c) != null) continue;
 					Type ft = f.FieldType;
-					if (ft.IsArray && Blankable(ft.GetElementType()))
+					if (ft == typeof(string[])) { string[] n = new string[ArrayCount]; for (int i = 0; i < ArrayCount; i++) n[i] = f.Name + i; f.SetValue(c, n); } // names of blank art
+					else if (ft.IsArray && (deep || !Blankable(ft.GetElementType()))) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); // serialized arrays are never null
+					else if (deep) continue;
+					else if (ft.IsArray)
 					{
 						Array a = Array.CreateInstance(ft.GetElementType(), ArrayCount);
 						for (int i = 0; i < ArrayCount; i++) a.SetValue(Blank(c.go, f.Name + i, ft.GetElementType()), i);
@@ -155,7 +160,8 @@ namespace UnityEngine
 			return new AssetBundleCreateRequest { assetBundle = new AssetBundle { data = binary, name = "AssetBundle" }, isDone = true };
 		}
 		internal static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle { data = binary }; }
-		public Object[] LoadAll() { return new Object[0]; }
+		/// <summary>Missing art: one blank placeholder prefab named after the bundle.</summary>
+		public Object[] LoadAll() { return new Object[] { Placeholders.Make(name ?? "AssetBundle") }; }
 		public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
 	}
 }

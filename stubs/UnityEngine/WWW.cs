@@ -18,6 +18,7 @@ namespace UnityEngine
 			frame = Time.frameCount;
 			string path = LocalPath(url);
 			if (path != null && File.Exists(path)) data = File.ReadAllBytes(path);
+			else if (path != null && path.EndsWith(".unity3d")) data = new byte[0]; // missing art: a blank bundle
 			else err = url.StartsWith("file:") ? "Couldn't open file " + path : "404 Not Found";
 		}
 

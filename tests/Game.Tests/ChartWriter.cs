@@ -56,13 +56,17 @@ namespace Game.Tests
 			return ms.ToArray();
 		}
 
-		/// The smallest chart that plays (ingame.md §2): BGM and a kick, two taps on lane 0 and two on
-		/// lane 1, the BGM started on track 19; 120 BPM, 768 ticks, 8 s.
+		/// The small chart shipped as stubs/server/charts/tiny.bytes: BGM and a kick, four lanes, one tap on
+		/// each lane in each of the two screen lines (ticks 192-336 and 480-624, every 48 ticks), the tempo
+		/// and the BGM at tick 0; 120 BPM, 768 ticks, 8 s.
 		public static byte[] Tiny()
 		{
 			return Write(120f, 768, 8f, new[] { "bgm.ogg", "kick.ogg" },
-				new Event(0, 192, NOTE, Note(2, 0, 6)), new Event(0, 384, NOTE, Note(2, 0, 6)),
-				new Event(1, 288, NOTE, Note(2, 0, 6)), new Event(1, 480, NOTE, Note(2, 0, 6)),
+				new Event(0, 192, NOTE, Note(2, 0, 6)), new Event(1, 240, NOTE, Note(2, 0, 6)),
+				new Event(2, 288, NOTE, Note(2, 0, 6)), new Event(3, 336, NOTE, Note(2, 0, 6)),
+				new Event(0, 480, NOTE, Note(2, 0, 6)), new Event(1, 528, NOTE, Note(2, 0, 6)),
+				new Event(2, 576, NOTE, Note(2, 0, 6)), new Event(3, 624, NOTE, Note(2, 0, 6)),
+				new Event(16, 0, TEMPO, Tempo(120f)),
 				new Event(19, 0, NOTE, Note(1, 150, 6)));
 		}
 	}

@@ -93,73 +93,79 @@ public class QuickPlaySceneTests
 		proto.AddComponent<PPResDelegate>();
 		proto.AddComponent<CoroutineTaskManager>();
 		proto.SetActive(true);
-		Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
-		// The empty scene has no config to end its switch; end it as SceneUnityConfig.Start does.
-		SceneManager.CloseScene();
+		try
+		{
+			Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
+			// The empty scene has no config to end its switch; end it as SceneUnityConfig.Start does.
+			SceneManager.CloseScene();
 
-		bool opened = false;
-		TDM.Open(() => opened = true);
-		Frames(() => opened);
+			bool opened = false;
+			TDM.Open(() => opened = true);
+			Frames(() => opened);
 
-		// Song 1, owned by the server stand-in's test account, installed: pack, video, eyecatch.
-		DiscInfo disc = TDM.DiscStock[1];
-		Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
-		using (var fs = File.Create(disc.InstallPathFull))
-		using (var tar = new TarWriter(fs, TarEntryFormat.Ustar))
-			tar.WriteEntry(Path.Combine(Application.streamingAssetsPath, "sfx", "com_start.ogg"), disc.Name + ".p.ogg");
-		File.WriteAllBytes(disc.BgaPathFull, new byte[16]);
-		Directory.CreateDirectory(Path.GetDirectoryName(disc.FullEyecatchPathFull));
-		File.Copy(Path.Combine(Root(), "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", disc.Name + ".png"), disc.FullEyecatchPathFull);
-		Assert.True(disc.IsInstalled);
+			// Song 1, owned by the server stand-in's test account, installed: pack, video, eyecatch.
+			DiscInfo disc = TDM.DiscStock[1];
+			Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
+			using (var fs = File.Create(disc.InstallPathFull))
+			using (var tar = new TarWriter(fs, TarEntryFormat.Ustar))
+				tar.WriteEntry(Path.Combine(Application.streamingAssetsPath, "sfx", "com_start.ogg"), disc.Name + ".p.ogg");
+			File.WriteAllBytes(disc.BgaPathFull, new byte[16]);
+			Directory.CreateDirectory(Path.GetDirectoryName(disc.FullEyecatchPathFull));
+			File.Copy(Path.Combine(Root(), "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", disc.Name + ".png"), disc.FullEyecatchPathFull);
+			Assert.True(disc.IsInstalled);
 
-		BuildPages(3, 4);
-		SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
-		Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
-		var scene = (QuickPlayScene)SceneManager.GetCurrentScene();
-		QuickPlaySceneConfig conf = scene.LD.Config;
+			BuildPages(3, 4);
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
+			var scene = (QuickPlayScene)SceneManager.GetCurrentScene();
+			QuickPlaySceneConfig conf = scene.LD.Config;
 
-		// The list holds the songs of DiscStock in id order; each cell shows its song.
-		Assert.Equal(1, scene.LD.List[0]);
-		MiniEyecatch cell = null;
-		foreach (QuickPlayPage page in conf.Pages)
-			for (int i = 0; i < page.Locked.Length; ++i)
-				if (page.Locked[i].discId == 1) cell = page.MiniEyecatches[i];
-		Assert.NotNull(cell);
-		Assert.Equal(disc.FullName, cell.TitleName.text);
+			// The list holds the songs of DiscStock in id order; each cell shows its song.
+			Assert.Equal(1, scene.LD.List[0]);
+			MiniEyecatch cell = null;
+			foreach (QuickPlayPage page in conf.Pages)
+				for (int i = 0; i < page.Locked.Length; ++i)
+					if (page.Locked[i].discId == 1) cell = page.MiniEyecatches[i];
+			Assert.NotNull(cell);
+			Assert.Equal(disc.FullName, cell.TitleName.text);
 
-		// A tap on the cell fetches the line scores, then opens the pattern popup on that song.
-		scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, cell.Button.gameObject);
-		QuickPlayPatternPopup popup = conf.PatternPopup;
-		Frames(() => popup.IsOpened);
-		Assert.Equal(1, popup.DiscId);
-		Assert.Equal(3, popup.PatternLine);
+			// A tap on the cell fetches the line scores, then opens the pattern popup on that song.
+			scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, cell.Button.gameObject);
+			QuickPlayPatternPopup popup = conf.PatternPopup;
+			Frames(() => popup.IsOpened);
+			Assert.Equal(1, popup.DiscId);
+			Assert.Equal(3, popup.PatternLine);
 
-		// Its play button: SelectPatternType and PlayGameStart, then IngameScene.
-		scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, popup.BtnPlayGame[0]);
-		Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_INGAME);
+			// Its play button: SelectPatternType and PlayGameStart, then IngameScene.
+			scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, popup.BtnPlayGame[0]);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_INGAME);
 
-		PlayInfo info = TDM.PlayInfo;
-		Assert.Equal(1, info.DiscId);
-		Assert.Equal(popup.PatternType, info.PatternType);
-		Assert.Equal(popup.EffectFadeId, info.EffectFade);
-		Assert.Equal(popup.EffectTimelineId, info.EffectTimeline);
-		Assert.Equal(popup.EffectBlinkId, info.EffectBlink);
-		Assert.Equal(disc.FullEyecatchPathFull, info.FullEyecatchPath);
-		Assert.NotNull(info.FullEyecatchTexture);
-		Assert.Equal(string.Empty, info.PatternDirectPlayPath);
+			PlayInfo info = TDM.PlayInfo;
+			Assert.Equal(1, info.DiscId);
+			Assert.Equal(DiscInfo.PATTERN_TYPE._3_1, info.PatternType);
+			Assert.Equal(popup.EffectFadeId, info.EffectFade);
+			Assert.Equal(popup.EffectTimelineId, info.EffectTimeline);
+			Assert.Equal(popup.EffectBlinkId, info.EffectBlink);
+			Assert.Equal(disc.FullEyecatchPathFull, info.FullEyecatchPath);
+			Assert.NotNull(info.FullEyecatchTexture);
+			Assert.Equal(string.Empty, info.PatternDirectPlayPath);
 
-		object[] param = SceneManager.SceneParam;
-		Assert.Equal(8, param.Length);
-		Assert.Equal(disc.Name, param[0]);
-		Assert.Equal(string.Empty, param[1]);
-		Assert.Equal(false, param[2]);
-		Assert.Equal(0u, param[3]);
-		Assert.Equal(TDM.My.Option.Video, param[4]);
-		Assert.Null(param[5]);
-		Assert.Equal(!TPM.GuestLogin && 5 > TDM.My.TotalPlayCount, param[6]);
-		Assert.Equal(TPM.GuestLogin, param[7]);
-		Assert.True(disc.IsPackOpened);
-
-		PlayerLoop.Reset();
+			object[] param = SceneManager.SceneParam;
+			Assert.Equal(8, param.Length);
+			Assert.Equal(disc.Name, param[0]);
+			Assert.Equal(string.Empty, param[1]);
+			Assert.Equal(false, param[2]);
+			Assert.Equal(0u, param[3]);
+			Assert.Equal(TDM.My.Option.Video, param[4]);
+			Assert.Null(param[5]);
+			Assert.Equal(!TPM.GuestLogin && 5 > TDM.My.TotalPlayCount, param[6]);
+			Assert.Equal(TPM.GuestLogin, param[7]);
+			Assert.True(disc.IsPackOpened);
+		}
+		finally
+		{
+			Application.Quit();
+			PlayerLoop.Reset();
+		}
 	}
 }

@@ -1,0 +1,88 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Tests share the engine stand-in's and the game's static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The boot from Startup through the logo and the login to the title, on the stand-ins, as the start runs it.
+public class BootTests
+{
+	[Fact]
+	public void BootsFromStartupToTheTitle()
+	{
+		var root = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(root.FullName, "Game.sln")))
+			root = root.Parent;
+		string data = Path.Combine(Path.GetTempPath(), "boot_" + Guid.NewGuid().ToString("N"));
+		Application.streamingAssetsPath = Path.Combine(root.FullName, "src", "StreamingAssets");
+		Application.temporaryCachePath = Path.Combine(data, "cache");
+		Application.persistentDataPath = Path.Combine(data, "persist");
+		Directory.CreateDirectory(Application.temporaryCachePath);
+		Directory.CreateDirectory(Application.persistentDataPath);
+		Directory.CreateDirectory(Path.Combine(data, "server"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", Path.Combine(root.FullName, "stubs", "server"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(data, "server"));
+		PlayerLoop.Reset();
+
+		// What the first Unity scene holds (as player/Program.cs builds it).
+		var screen = new GameObject("NGUIScreen");
+		screen.SetActive(false);
+		var camera = new GameObject("Camera");
+		camera.transform.parent = screen.transform;
+		var ngui = screen.AddComponent<NGUIScreen>();
+		ngui.Root = screen.AddComponent<UIRoot>();
+		ngui.RootObj = screen;
+		ngui.RootTrans = screen.transform;
+		ngui.Camera = camera.AddComponent<Camera>();
+		ngui.CameraUI = camera.AddComponent<UICamera>();
+		ngui.CameraTrans = camera.transform;
+		screen.SetActive(true);
+		new GameObject("kakaodelegate").AddComponent<kakaodelegate>();
+		var proto = new GameObject("Prototype");
+		proto.SetActive(false);
+		var startup = proto.AddComponent<Startup>();
+		startup.startScene = GameDefine.ENUM_SCENE_ENTRY;
+		startup.build = GameDefine.BUILD_PLATFORM.iPad;
+		proto.AddComponent<BeginUpdater>();
+		proto.AddComponent<PostUpdater>();
+		proto.AddComponent<PPResDelegate>();
+		proto.AddComponent<CoroutineTaskManager>();
+		proto.SetActive(true);
+
+		try
+		{
+			// The scenes wait on the clock (delays, fades, downloads): frames run at 60 a second.
+			var clock = Stopwatch.StartNew();
+			bool sawEntry = false, sawLogin = false;
+			while (!(SceneManager.GetCurrentScene() is TitleScene) && clock.Elapsed.TotalSeconds < 60 && !PlayerLoop.QuitRequested)
+			{
+				PlayerLoop.RunFrame(1f / 60);
+				sawEntry |= SceneManager.GetCurrentScene() is EntryScene;
+				sawLogin |= SceneManager.GetCurrentScene() is LoginScene;
+				Thread.Sleep(16);
+			}
+			for (int i = 0; i < 30; ++i)
+				PlayerLoop.RunFrame(1f / 60);
+
+			Assert.IsType<TitleScene>(SceneManager.GetCurrentScene());
+			Assert.True(sawEntry && sawLogin);
+			Assert.Equal(0, PlayerLoop.ExceptionCount);
+			Assert.Equal("COMMON_MB_001_OK", StringTable.Inst[StringTable.ID.COMMON_MB_001_OK]);
+			Assert.Equal("APPLICATION_TIMEOUT_001", StringTable.Inst[StringTable.ID.APPLICATION_TIMEOUT_001]);
+			Assert.True(File.Exists(LoginScene.DownloadInfo.STR_SAVE_PATH + "kr/table/song_desc_kr.csv"));
+			Assert.True(TDM.IsOpened);
+			Assert.True(BgmPlayer.IsPlaying("bgm/bgm_title.ogg"));
+			Assert.NotNull(GameObject.Find("btnNextSceneRect"));
+		}
+		finally
+		{
+			Application.Quit();
+			PlayerLoop.Reset();
+			Directory.Delete(data, true);
+		}
+	}
+}
