@@ -145,17 +145,14 @@ static class Program
 		return go;
 	}
 
-	// The NGUI click: the object's own widget reacts, and the scene gets SceneButton's messages.
+	// The NGUI click: the object's own widget reacts, and the scene gets SceneButton's click message
+	// (the scenes act on whichever of press, release and click a button's prefab sends, so one is sent).
 	static void Click(GameObject go)
 	{
 		if (go == null) return;
-		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		if (!UICamera.Click(go)) { Console.WriteLine("not clickable now: " + go.name); return; }
 		Scene scene = SceneManager.GetCurrentScene();
 		if (scene == null) return;
-		scene.OnMessage(SceneButton.MSG_SCENEBTN_PRESS, go);
-		scene.OnMessage(SceneButton.MSG_SCENEBTN_RELEASE, go);
 		scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
 	}
 
@@ -177,6 +174,13 @@ static class Program
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
 				sb.AppendLine("  " + label.name + ": " + label.text);
+		// In play: what the HUD's judgement texts, combo and life gauge stand for (their art is blank).
+		if (scene is IngameScene ig && ig.GetPlayer() != null && ig.GetPlayer().Program is DMQProgram p) {
+			PlayData d = p.CurrentPlayData;
+			sb.Append("  play: tick " + ig.GetPlayer().CurTick + ", combo " + d.CurCombo + ", max combo " + d.MaxCombo + ", score " + d.PlainScore + ", life " + d.LifeGauge + ", judgements");
+			for (int j = 1; j < 13; j++) if (d.JudgementCnt[j] > 0) sb.Append(" " + (j == 1 ? "BREAK" : "MAX" + (j == 2 ? 1 : (j - 2) * 10)) + "=" + d.JudgementCnt[j]);
+			sb.AppendLine();
+		}
 		Console.Write(sb.ToString());
 	}
 

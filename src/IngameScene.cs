@@ -908,7 +908,7 @@ public sealed class IngameScene : SceneUnity
 	/// </summary>
 	private void GoNextScene(int nextsceneId, float fadeOutTime, params object[] param)
 	{
-		NextsceneId = nextsceneId; Debug.Log("DBG GoNextScene " + nextsceneId + " end=" + LD.Player.End + " over=" + LD.Player.Gameover + " tick=" + LD.Player.CurTick + " ms=" + LD.Player.CurMsTime + " rt=" + Time.realtimeSinceStartup);
+		NextsceneId = nextsceneId;
 		SetState(null);
 		OpenFadeOut(fadeOutTime, 0, 0.5f, (x) => {
 			if (LD.LoadingEyecatch) {

@@ -24,7 +24,8 @@ public class QuickPlaySceneTests
 	}
 
 	// The scene prefab is not written: its blank placeholder gets pages of cells as QuickPlayPage reads them
-	// (children "1".."n" holding a MiniEyecatch, and one child that is not a cell).
+	// (children "1".."n" holding a MiniEyecatch, and one child that is not a cell). The placeholder's own blank
+	// pages have no cells, so their QuickPlayPage.Awake logs an exception; they are left out of Pages.
 	static void BuildPages(int pageCount, int cellCount)
 	{
 		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene");
