@@ -58,6 +58,7 @@ static class Program
 					break;
 				}
 			}
+			if (PlayerLoop.QuitRequested) break; // a typed click may have quit (OnApplicationQuit has run): no frame after it
 			double now = clock.Elapsed.TotalMilliseconds;
 			if (now < next) { Thread.Sleep((int)Math.Ceiling(next - now)); continue; }
 			next += frame;
@@ -68,38 +69,18 @@ static class Program
 		return 0;
 	}
 
-	// What the first Unity scene holds.
+	// What the first Unity scene holds, and quick play's pages (player/Prototype.cs).
 	static void Boot(int scene, GameDefine.BUILD_PLATFORM build, bool test, string chart, int tick)
 	{
 		PlayerLoop.LevelLoadRequested = false;
-		var screen = new GameObject("NGUIScreen");
-		screen.SetActive(false);
-		var camera = new GameObject("Camera");
-		camera.transform.parent = screen.transform;
-		var ngui = screen.AddComponent<NGUIScreen>();
-		ngui.Root = screen.AddComponent<UIRoot>();
-		ngui.RootObj = screen;
-		ngui.RootTrans = screen.transform;
-		ngui.Camera = camera.AddComponent<Camera>();
-		ngui.CameraUI = camera.AddComponent<UICamera>();
-		ngui.CameraTrans = camera.transform;
-		screen.SetActive(true);
-
-		new GameObject("kakaodelegate").AddComponent<kakaodelegate>();
-
-		var proto = new GameObject("Prototype");
-		proto.SetActive(false);
-		var startup = proto.AddComponent<Startup>();
-		startup.startScene = scene;
-		startup.build = build;
-		startup.testMode = test;
-		startup.testPatternPath = chart;
-		startup.testStartTick = tick;
-		proto.AddComponent<BeginUpdater>();
-		proto.AddComponent<PostUpdater>();
-		proto.AddComponent<PPResDelegate>();
-		proto.AddComponent<CoroutineTaskManager>();
-		proto.SetActive(true);
+		Prototype.Build(scene, build, test, chart, tick);
+		Prototype.BuildQuickPlayPages();
+		Prototype.BuildAlbum();
+		Prototype.BuildOptionScene();
+		Prototype.BuildTopBar();
+		Prototype.BuildFriendsScene();
+		Prototype.BuildMyPage();
+		Prototype.BuildRankings();
 	}
 
 	class Held { public int id; public Vector2 at; public double end; public bool begun, ended; }
@@ -162,6 +143,10 @@ static class Program
 		if (go == null) return;
 		UIInput input = go.GetComponent<UIInput>();
 		if (input != null) input.text = text;
+		// A scrolled list takes the typed position (0..1) as a drag would leave it.
+		if (go.GetComponents<UIDraggableCircularPanel>().Length > 0) go.GetComponent<UIDraggableCircularPanel>().NormalizedPos = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+		// A slider takes the typed value (0..1) as a drag would leave it.
+		if (go.GetComponents<UISlider>().Length > 0) go.GetComponent<UISlider>().sliderValue = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
 		Scene scene = SceneManager.GetCurrentScene();
 		if (scene != null) scene.OnMessage(SceneInput.MSG_SCENEINPUT_SUMMIT, new SceneInput.InputEvent { input = input, text = text });
 	}
@@ -174,10 +159,22 @@ static class Program
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
 				sb.AppendLine("  " + label.name + ": " + label.text);
+		// Pictures (news, album art, photos) and numbers drawn with digit sprites.
+		foreach (UITexture t in UnityEngine.Object.FindObjectsOfType<UITexture>())
+			if (t.enabled && t.gameObject.activeInHierarchy && t.mainTexture != null)
+				sb.AppendLine("  " + t.transform.parent?.name + "/" + t.name + ": texture " + t.mainTexture.width + "x" + t.mainTexture.height);
+		foreach (UINumber n in UnityEngine.Object.FindObjectsOfType<UINumber>())
+			if (n.gameObject.activeInHierarchy && n.NumberSprites != null && n.NumberSprites.Count > 0)
+				sb.AppendLine("  " + n.transform.parent?.name + "/" + n.name + ": " + n.Value);
+		if (TutorialPopup.IsOpened) sb.AppendLine("  tutorial popup: " + TutorialPopup.GetSingleton().CurrentImageId + (TutorialPopup.GetSingleton().IsClosing ? " (closing)" : ""));
+		foreach (UICheckbox c in UnityEngine.Object.FindObjectsOfType<UICheckbox>())
+			sb.AppendLine("  " + c.transform.parent?.name + "/" + c.name + ": " + (c.isChecked ? "on" : "off"));
+		foreach (UISlider s in UnityEngine.Object.FindObjectsOfType<UISlider>())
+			sb.AppendLine("  " + s.name + ": " + s.sliderValue);
 		// In play: what the HUD's judgement texts, combo and life gauge stand for (their art is blank).
 		if (scene is IngameScene ig && ig.GetPlayer() != null && ig.GetPlayer().Program is DMQProgram p) {
 			PlayData d = p.CurrentPlayData;
-			sb.Append("  play: tick " + ig.GetPlayer().CurTick + ", combo " + d.CurCombo + ", max combo " + d.MaxCombo + ", score " + d.PlainScore + ", life " + d.LifeGauge + ", judgements");
+			sb.Append("  play: tick " + ig.GetPlayer().CurTick + ", combo " + d.CurCombo + ", max combo " + d.MaxCombo + ", score " + d.PlainScore + ", life " + d.LifeGauge + ", calibration " + ig.GetPlayer().Calibration + ", judgements");
 			for (int j = 1; j < 13; j++) if (d.JudgementCnt[j] > 0) sb.Append(" " + (j == 1 ? "BREAK" : "MAX" + (j == 2 ? 1 : (j - 2) * 10)) + "=" + d.JudgementCnt[j]);
 			sb.AppendLine();
 		}

@@ -14,6 +14,7 @@ public sealed class OBRAZOUnityConfig : MonoBehaviour, IDMTConfig
 	public int[] JUDGEMENT_MSTIME_DELTA { get; private set; }
 	public float[] JUDGEMENT_RATE { get; private set; }
 
+	// What the prefab holds; the field defaults stand for it: a full-screen game rect, two measures a line.
 	[Serializable]
 	public sealed class Inspector
 	{

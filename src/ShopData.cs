@@ -329,7 +329,7 @@ public struct ProductInfo
                     return new Price(Price.TYPE.QPoint, sale, gameCash.ToString());
 
                 PPResDelegate.m_DicInapp.TryGetValue(platformId, out cash);
-                return new Price(Price.TYPE.RealMoney, sale, cash);
+                return new Price(Price.TYPE.RealMoney, cash, sale);
             }
             else
             {

@@ -659,13 +659,13 @@ public sealed class ShopScene : SceneUnity
             if (id != 0 &&
                 TDM.ItemTable.Items.ContainsKey(id))
             {
-                // A nonzero disc id from the caller selects that song. The loop index is stored as
-                // the selection.
+                // A nonzero disc id from the caller selects that song. The loop index is stored
+                // mirrored, as the list shows ids in reverse.
                 if (selectDiscId != 0)
                 {
                     if (id == selectDiscId)
                     {
-                        index = i;
+                        index = (int)ids.Count - 1 - i;
                         break;
                     }
                 }
@@ -674,7 +674,7 @@ public sealed class ShopScene : SceneUnity
                     ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
                     if (pi.IsDisplayorder)
                     {
-                        index = i;
+                        index = (int)ids.Count - 1 - i;
                         break;
                     }
                 }
@@ -751,7 +751,7 @@ public sealed class ShopScene : SceneUnity
 
 				// Cell idx of the flat ids array: four slots per row, left to right.
 				int idx = param.index * 4 + i;
-                int id = ids[idx];
+                int id = idx < ids.Count ? ids[idx] : 0;
                 ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
 				slot.UpdateSlot(pi, (idx == LD.SelectedIndex));
 			}
@@ -814,7 +814,7 @@ public sealed class ShopScene : SceneUnity
 				ShopSmallSlot slot = slotBase.Slots[i];
 
 				int idx = param.index * 4 + i;
-                int id = ids[idx];
+                int id = idx < ids.Count ? ids[idx] : 0;
                 ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
                 slot.UpdateSlot(pi, (idx == LD.SelectedIndex));
 			}
@@ -875,7 +875,7 @@ public sealed class ShopScene : SceneUnity
 				ShopSmallSlot slot = slotBase.Slots[i];
 
 				int idx = param.index * 4 + i;
-                int id = ids[idx];
+                int id = idx < ids.Count ? ids[idx] : 0;
                 ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
                 slot.UpdateSlot(pi, (idx == LD.SelectedIndex));
 			}

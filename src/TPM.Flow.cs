@@ -67,7 +67,7 @@ public sealed partial class TPM
 
     public static void Close()
     {
-        if (IsOpened)
+        if (State != STATE.None)
         {
             if (LoadingIndicator.IsOpened)
             {

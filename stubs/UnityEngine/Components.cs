@@ -147,7 +147,8 @@ namespace UnityEngine
 			foreach (AnimationClip c in clips) if (c && c.name == name) return c;
 			return null;
 		}
-		public AnimationClip GetClip(string name) { return Clip(name); }
+		// On a blank placeholder a clip that its missing art would hold is answered blank, as Transform.Find answers a child.
+		public AnimationClip GetClip(string name) { AnimationClip c = Clip(name); if ((object)c == null && go.placeholder) clips.Add(c = new AnimationClip { name = name }); return c; }
 		public AnimationState this[string name]
 		{
 			get

@@ -123,6 +123,7 @@ namespace UnityEngine
 					if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(HideInInspector), false)) continue;
 					if (f.GetValue(c) != null) continue;
 					Type ft = f.FieldType;
+					if (!deep && (Plain(ft) || ft.IsArray && Plain(ft.GetElementType()))) { f.SetValue(c, PlainBlank(c.go, f.Name, ft)); continue; } // [Serializable] classes: blanks under a child named after the field
 					if (ft == typeof(string[])) { string[] n = new string[ArrayCount]; for (int i = 0; i < ArrayCount; i++) n[i] = f.Name + i; f.SetValue(c, n); } // names of blank art
 					else if (ft.IsArray && (deep || !Blankable(ft.GetElementType()))) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); // serialized arrays are never null
 					else if (deep) continue;
@@ -133,8 +134,26 @@ namespace UnityEngine
 						f.SetValue(c, a);
 					}
 					else if (Blankable(ft)) f.SetValue(c, Blank(c.go, f.Name, ft));
+					// A circular list's row holder (UIDraggableCircularPanel) gets blank rows named by index, as deep as the list itself.
+					if (f.Name == "BasePositionTransfrom" && f.GetValue(c) is Transform rows && rows.childCount == 0)
+						for (int i = 0; i < ArrayCount; i++) BlankChild(rows.go, i.ToString()).depth = c.go.depth;
 					else if (ft == typeof(AnimationClip)) f.SetValue(c, new AnimationClip { name = f.Name });
 				}
+		}
+		static bool Plain(Type t) { return t.IsClass && t.IsSerializable && !t.IsAbstract && !Blankable(t) && !t.FullName.StartsWith("System.") && t.GetConstructor(Type.EmptyTypes) != null; }
+		static object PlainBlank(GameObject parent, string name, Type t)
+		{
+			if (t.IsArray)
+			{
+				Array a = Array.CreateInstance(t.GetElementType(), ArrayCount);
+				for (int i = 0; i < ArrayCount; i++) a.SetValue(PlainBlank(parent, name + i, t.GetElementType()), i);
+				return a;
+			}
+			object o = Activator.CreateInstance(t);
+			GameObject g = BlankChild(parent, name);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				if (f.GetValue(o) == null && Blankable(f.FieldType)) f.SetValue(o, Blank(g, f.Name, f.FieldType));
+			return o;
 		}
 		static bool Blankable(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 		static object Blank(GameObject parent, string name, Type t)

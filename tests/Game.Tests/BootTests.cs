@@ -28,30 +28,7 @@ public class BootTests
 		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(data, "server"));
 		PlayerLoop.Reset();
 
-		// What the first Unity scene holds (as player/Program.cs builds it).
-		var screen = new GameObject("NGUIScreen");
-		screen.SetActive(false);
-		var camera = new GameObject("Camera");
-		camera.transform.parent = screen.transform;
-		var ngui = screen.AddComponent<NGUIScreen>();
-		ngui.Root = screen.AddComponent<UIRoot>();
-		ngui.RootObj = screen;
-		ngui.RootTrans = screen.transform;
-		ngui.Camera = camera.AddComponent<Camera>();
-		ngui.CameraUI = camera.AddComponent<UICamera>();
-		ngui.CameraTrans = camera.transform;
-		screen.SetActive(true);
-		new GameObject("kakaodelegate").AddComponent<kakaodelegate>();
-		var proto = new GameObject("Prototype");
-		proto.SetActive(false);
-		var startup = proto.AddComponent<Startup>();
-		startup.startScene = GameDefine.ENUM_SCENE_ENTRY;
-		startup.build = GameDefine.BUILD_PLATFORM.iPad;
-		proto.AddComponent<BeginUpdater>();
-		proto.AddComponent<PostUpdater>();
-		proto.AddComponent<PPResDelegate>();
-		proto.AddComponent<CoroutineTaskManager>();
-		proto.SetActive(true);
+		Prototype.Build(GameDefine.ENUM_SCENE_ENTRY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
 
 		try
 		{

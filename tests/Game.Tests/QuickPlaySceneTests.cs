@@ -23,31 +23,6 @@ public class QuickPlaySceneTests
 		Assert.True(until());
 	}
 
-	// The scene prefab is not written: its blank placeholder gets pages of cells as QuickPlayPage reads them
-	// (children "1".."n" holding a MiniEyecatch, and one child that is not a cell). The placeholder's own blank
-	// pages have no cells, so their QuickPlayPage.Awake logs an exception; they are left out of Pages.
-	static void BuildPages(int pageCount, int cellCount)
-	{
-		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene");
-		var conf = (QuickPlaySceneConfig)prefab.GetComponent<SceneUnityConfig>();
-		conf.Pages = new QuickPlayPage[pageCount];
-		for (int p = 0; p < pageCount; ++p)
-		{
-			var page = new GameObject("page" + p);
-			new GameObject("bg").transform.parent = page.transform;
-			for (int c = 1; c <= cellCount; ++c)
-			{
-				var cell = new GameObject(c.ToString());
-				var eyecatch = new GameObject("eyecatch") { placeholder = true };
-				eyecatch.AddComponent<MiniEyecatch>();
-				eyecatch.transform.parent = cell.transform;
-				cell.transform.parent = page.transform;
-			}
-			conf.Pages[p] = page.AddComponent<QuickPlayPage>();
-			page.transform.parent = conf.PagePanel.BasePositionTransfrom;
-		}
-	}
-
 	[Fact]
 	public void ListOpensPatternPopupAndStartsIngame()
 	{
@@ -70,30 +45,8 @@ public class QuickPlaySceneTests
 			File.Copy(f, to);
 		}
 
-		// What the start builds (player/Program.cs), with the scene list opened on the empty scene.
-		var screen = new GameObject("NGUIScreen");
-		screen.SetActive(false);
-		var camera = new GameObject("Camera");
-		camera.transform.parent = screen.transform;
-		var ngui = screen.AddComponent<NGUIScreen>();
-		ngui.Root = screen.AddComponent<UIRoot>();
-		ngui.RootObj = screen;
-		ngui.RootTrans = screen.transform;
-		ngui.Camera = camera.AddComponent<Camera>();
-		ngui.CameraUI = camera.AddComponent<UICamera>();
-		ngui.CameraTrans = camera.transform;
-		screen.SetActive(true);
-		new GameObject("kakaodelegate").AddComponent<kakaodelegate>();
-		var proto = new GameObject("Prototype");
-		proto.SetActive(false);
-		var startup = proto.AddComponent<Startup>();
-		startup.startScene = GameDefine.ENUM_SCENE_EMPTY;
-		startup.build = GameDefine.BUILD_PLATFORM.iPad;
-		proto.AddComponent<BeginUpdater>();
-		proto.AddComponent<PostUpdater>();
-		proto.AddComponent<PPResDelegate>();
-		proto.AddComponent<CoroutineTaskManager>();
-		proto.SetActive(true);
+		// What the start builds (player/Prototype.cs), with the scene list opened on the empty scene.
+		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
 		try
 		{
 			Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
@@ -115,7 +68,7 @@ public class QuickPlaySceneTests
 			File.Copy(Path.Combine(Root(), "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", disc.Name + ".png"), disc.FullEyecatchPathFull);
 			Assert.True(disc.IsInstalled);
 
-			BuildPages(3, 4);
+			Prototype.BuildQuickPlayPages(3, 4);
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
 			var scene = (QuickPlayScene)SceneManager.GetCurrentScene();

@@ -1,0 +1,203 @@
+// The start's objects, shared by player/Program.cs and the tests: what the game's first Unity scene holds,
+// and the prefab layout that a blank placeholder cannot carry (quick play's pages of song cells).
+using UnityEngine;
+
+public static class Prototype
+{
+	/// What the first Unity scene holds: the NGUI screen with its root and camera, the Kakao receiver, and
+	/// "Prototype" with Startup (its inspector fields from the arguments) and the updaters.
+	public static Startup Build(int scene, GameDefine.BUILD_PLATFORM build, bool test, string chart, int tick)
+	{
+		var screen = new GameObject("NGUIScreen");
+		screen.SetActive(false);
+		var camera = new GameObject("Camera");
+		camera.transform.parent = screen.transform;
+		var ngui = screen.AddComponent<NGUIScreen>();
+		ngui.Root = screen.AddComponent<UIRoot>();
+		ngui.RootObj = screen;
+		ngui.RootTrans = screen.transform;
+		ngui.Camera = camera.AddComponent<Camera>();
+		ngui.CameraUI = camera.AddComponent<UICamera>();
+		ngui.CameraTrans = camera.transform;
+		screen.SetActive(true);
+
+		new GameObject("kakaodelegate").AddComponent<kakaodelegate>();
+
+		var proto = new GameObject("Prototype");
+		proto.SetActive(false);
+		var startup = proto.AddComponent<Startup>();
+		startup.startScene = scene;
+		startup.build = build;
+		startup.testMode = test;
+		startup.testPatternPath = chart;
+		startup.testStartTick = tick;
+		proto.AddComponent<BeginUpdater>();
+		proto.AddComponent<PostUpdater>();
+		proto.AddComponent<PPResDelegate>();
+		proto.AddComponent<CoroutineTaskManager>();
+		proto.SetActive(true);
+		return startup;
+	}
+
+	/// The quick play prefab is not written: its cached blank placeholder gets pages of cells as QuickPlayPage
+	/// reads them (children "1".."n" holding a MiniEyecatch, and one child that is not a cell), in place of
+	/// its blank pages and the blank rows of its page list, which have no cells.
+	public static void BuildQuickPlayPages(int pageCount = 3, int cellCount = 4)
+	{
+		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene");
+		var conf = (QuickPlaySceneConfig)prefab.GetComponent<SceneUnityConfig>();
+		Transform rows = conf.PagePanel.BasePositionTransfrom;
+		foreach (QuickPlayPage blank in conf.Pages)
+			Object.DestroyImmediate(blank.gameObject);
+		while (rows.childCount > 0)
+			Object.DestroyImmediate(rows.GetChild(0).gameObject);
+		conf.Pages = new QuickPlayPage[pageCount];
+		for (int p = 0; p < pageCount; ++p)
+		{
+			var page = new GameObject("page" + p);
+			new GameObject("bg").transform.parent = page.transform;
+			for (int c = 1; c <= cellCount; ++c)
+			{
+				var cell = new GameObject(c.ToString());
+				var eyecatch = new GameObject("eyecatch") { placeholder = true };
+				eyecatch.AddComponent<MiniEyecatch>();
+				eyecatch.transform.parent = cell.transform;
+				cell.transform.parent = page.transform;
+			}
+			conf.Pages[p] = page.AddComponent<QuickPlayPage>();
+			page.transform.parent = rows;
+		}
+	}
+
+	/// The album prefab is not written: its list's rows are the config's cells (AlbumSceneConfig.Cells), their
+	/// buttons carry the names AlbumScene matches ("cell", "btn_star"), a cell's texts sit under its enabled or
+	/// disabled look, the lyrics under their panel, and the movie page starts hidden.
+	public static void BuildAlbum()
+	{
+		var conf = (AlbumSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/AlbumScene")).GetComponent<SceneUnityConfig>();
+		Transform rows = conf.CellList.BasePositionTransfrom;
+		while (rows.childCount > 0)
+			Object.DestroyImmediate(rows.GetChild(0).gameObject);
+		foreach (AlbumSceneCell cell in conf.Cells)
+		{
+			cell.transform.parent = rows;
+			cell.BtnCell.name = "cell";
+			cell.BtnStar.name = "btn_star";
+			cell.TextName.transform.parent = cell.TextArtist.transform.parent = cell.EnableObject.transform;
+			cell.TextDisableName.transform.parent = cell.TextDisAbleArtist.transform.parent = cell.DisableObject.transform;
+		}
+		conf.LyricsLabel.transform.parent = conf.LyricsPanel.transform;
+		conf.MoviePage.gameObject.SetActive(false);
+	}
+
+	/// The option prefab is not written: its switches' check boxes carry SceneCheck, its low-spec popup starts hidden,
+	/// its policy buttons name the texts that the login downloads; the common popup's code inputs report to the popup.
+	public static void BuildOptionScene()
+	{
+		var conf = (OptionSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/OptionScene")).GetComponent<SceneUnityConfig>();
+		foreach (UISwitch s in new[] { conf.SwcVib, conf.SwcSound, conf.SwcVideo, conf.SwcKeySound, conf.SwcKakaoFeed, conf.Swc3Za })
+			s.Chk.gameObject.AddComponent<SceneCheck>();
+		conf.LowGamePopup.SetActive(false);
+		string[] texts = { "access_terms_kr", "privacy_policy_view_kr", "operating_policy_view_kr" };
+		for (int i = 0; i < texts.Length; ++i)
+			conf.DataAccessTerms[i].textPath = "policy/" + texts[i] + ".txt";
+		var popup = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/CommonPopup")).GetComponent<CommonPopup>();
+		popup.CouponCodeInput.eventReceiver = popup.RecommendCodeInput.eventReceiver = popup.gameObject;
+	}
+
+	/// The main frame prefab is not written: the top bar's points, Q points and level are UINumbers, drawn with
+	/// digit sprites that UINumber finds as children named "0".."n" at Awake. The tutorial popup's prefab carries
+	/// its TutorialPopup (GetSingleton instantiates the prefab without asking for the component).
+	public static void BuildTopBar()
+	{
+		((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/TutorialPopup")).GetComponent<TutorialPopup>();
+		var top = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/MainFrameWindow")).GetComponent<MainFrame>().TopBarFrame;
+		foreach (var (number, digits) in new[] { (top.NumMaxPoint, 7), (top.NumCash, 5), (top.DJView.NumLevel, 2) })
+			for (int i = 0; i < digits; ++i)
+			{
+				var digit = new GameObject(i.ToString());
+				digit.AddComponent<UISprite>();
+				digit.transform.parent = number.transform;
+			}
+	}
+
+	/// The friends prefabs are not written: their rows' buttons carry the names and depths the code reads:
+	/// row/frd1|frd2/panel/chk_fg_select holding check, uncheck, disable; gift row/btn_gift; memo row/base/ok/btn_m_get;
+	/// invite row/invite/btn_invite.
+	public static void BuildFriendsScene()
+	{
+		var conf = (FriendsSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/FriendsScene")).GetComponent<SceneUnityConfig>();
+		foreach (Transform row in conf.m_SendGiftPanel.BasePositionTransfrom)
+		{
+			FriendSlot slot = row.GetComponent<FriendSlot>();
+			foreach (FriendSlot.Friend f in new[] { slot.Frd1, slot.Frd2 })
+			{
+				f.m_MainPanel.transform.parent.name = f == slot.Frd1 ? "frd1" : "frd2";
+				f.m_BtnCheckBox.name = "chk_fg_select";
+				f.m_BtnCheckBox.transform.parent = f.m_MainPanel.transform;
+				f.m_Check.name = "check"; f.m_UnCheck.name = "uncheck"; f.m_Disable.name = "disable";
+				f.m_Check.transform.parent = f.m_UnCheck.transform.parent = f.m_Disable.transform.parent = f.m_BtnCheckBox.transform;
+			}
+		}
+		foreach (Transform row in conf.m_RecvGiftPanel.BasePositionTransfrom)
+		{
+			MemoSlot slot = row.GetComponent<MemoSlot>();
+			slot.BtnOk.transform.parent = slot.MemoBase.transform;
+			slot.BtnOk.transform.Find("btn_m_get");
+		}
+		foreach (Transform row in conf.Giftpopup.List.BasePositionTransfrom)
+			row.Find("btn_gift");
+		var invite = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/InviteFriendsPopup")).GetComponent<InviteFriendsPopup>();
+		foreach (Transform row in invite.FriendList.BasePositionTransfrom)
+			row.GetComponent<InviteFriendSlot>().BtnInvite.transform.Find("btn_invite");
+	}
+
+	/// The my page prefab is not written: its inventory rows hold four cells "0".."3" (MyPageInvenItemSlotRow reads them
+	/// at Awake) whose buttons are named "btn_is<n>" (MyPageInventory parses the name and the row's).
+	public static void BuildMyPage()
+	{
+		var conf = (MyPageSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/MyPageScene")).GetComponent<SceneUnityConfig>();
+		foreach (Transform row in conf.Inventory.ListPanel.BasePositionTransfrom)
+			for (int i = row.childCount; i < 4; ++i)
+			{
+				var cell = new GameObject(i.ToString()) { placeholder = true };
+				cell.transform.parent = row;
+				cell.AddComponent<MyPageInvenItemSlot>().Btn.name = "btn_is" + i;
+			}
+	}
+
+	/// The ranking prefabs are not written: each list row holds a RankingSlot as its first child, whose item buttons are
+	/// row/slot/SlotItem<n>/itembg_<n> (the scenes parse the row from the great-grandparent); ranks and scores get digits.
+	public static void BuildRankings()
+	{
+		var total = (TotalRankingSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/TotalRankingScene")).GetComponent<SceneUnityConfig>();
+		var music = ((GameObject)ResourcesLoader.Load("Prefabs/Scenes/MusicRankingScene")).GetComponent<MusicRankingScene>();
+		foreach (var (list, first, mine) in new[] { (total.RankingList, total.Rank1st, total.NumMyRanking), (music.RankingList, music.Rank1st, music.MyRankNumber) })
+		{
+			Digits(first.NumUserScore, 7);
+			Digits(mine, 3);
+			foreach (Transform row in list.BasePositionTransfrom)
+			{
+				if (row.childCount > 0) continue;
+				var cell = new GameObject("slot") { placeholder = true };
+				cell.transform.parent = row;
+				RankingSlot slot = cell.AddComponent<RankingSlot>();
+				Digits(slot.NumUserScore, 7);
+				slot.BtnSlotItem1.name = "itembg_1";
+				slot.BtnSlotItem1.transform.parent = slot.SlotItem1.transform;
+				slot.BtnSlotItem2.name = "itembg_2";
+				slot.BtnSlotItem2.transform.parent = slot.SlotItem2.transform;
+			}
+		}
+	}
+
+	static void Digits(UINumber number, int count)
+	{
+		for (int i = number.transform.childCount; i < count; ++i)
+		{
+			var digit = new GameObject(i.ToString());
+			digit.AddComponent<UISprite>();
+			digit.transform.parent = number.transform;
+		}
+	}
+}
