@@ -69,18 +69,20 @@ static class Program
 		return 0;
 	}
 
-	// What the first Unity scene holds, and quick play's pages (player/Prototype.cs).
+	// What the first Unity scene holds, and the prefab layout that blank placeholders cannot carry (player/Prototype.cs).
 	static void Boot(int scene, GameDefine.BUILD_PLATFORM build, bool test, string chart, int tick)
 	{
 		PlayerLoop.LevelLoadRequested = false;
 		Prototype.Build(scene, build, test, chart, tick);
 		Prototype.BuildQuickPlayPages();
+		Prototype.BuildPlayLayout();
 		Prototype.BuildAlbum();
 		Prototype.BuildOptionScene();
 		Prototype.BuildTopBar();
 		Prototype.BuildFriendsScene();
 		Prototype.BuildMyPage();
 		Prototype.BuildRankings();
+		Prototype.BuildShop();
 	}
 
 	class Held { public int id; public Vector2 at; public double end; public bool begun, ended; }
@@ -176,7 +178,18 @@ static class Program
 			PlayData d = p.CurrentPlayData;
 			sb.Append("  play: tick " + ig.GetPlayer().CurTick + ", combo " + d.CurCombo + ", max combo " + d.MaxCombo + ", score " + d.PlainScore + ", life " + d.LifeGauge + ", calibration " + ig.GetPlayer().Calibration + ", judgements");
 			for (int j = 1; j < 13; j++) if (d.JudgementCnt[j] > 0) sb.Append(" " + (j == 1 ? "BREAK" : "MAX" + (j == 2 ? 1 : (j - 2) * 10)) + "=" + d.JudgementCnt[j]);
-			sb.AppendLine();
+			sb.AppendLine(); if (Environment.GetEnvironmentVariable("H11DBG") != null) for (int k = 0; k < ig.GetPlayer().NoteEvents.Count; k++) { var n = ig.GetPlayer().NoteEvents[k]; sb.AppendLine("  DBGNOTE tick " + n.Tick + " ms " + ig.GetPlayer().TimeSection.CalcTickToTime(n.Tick) + " at " + n.RealPosition.x + "," + (Screen.height - n.RealPosition.y) + " nowms " + ig.GetPlayer().CurCalibrationMsTime); }
+		}
+		// In the pattern popup: the record class that each chart's icons show ("try this" when not played).
+		if (scene is QuickPlayScene qs && qs.LD != null && qs.LD.Config.PatternPopup.IsOpened)
+			foreach (QuickPlayPatternButton b in new[] { qs.LD.Config.PatternPopup.BtnPatternOriginal, qs.LD.Config.PatternPopup.BtnPatternPremium, qs.LD.Config.PatternPopup.BtnPatternSignature })
+				sb.AppendLine("  " + b.name + ": " + (b.TextTryThis.activeSelf ? "try this" : "class " + (ClassTable.Value)Array.FindIndex(b.IconClasses, g => g.activeSelf)) + (b.IsSelected ? " (selected)" : ""));
+		// On the result page: the class its art shows once revealed, and the judgement counts the game sent to the server.
+		if (scene is ResultScene rs && rs.LD != null && rs.LD.ResultData != null && rs.LD.Config.Result.RecordClassSelect != null) {
+			ResultPage page = rs.LD.Config.Result;
+			sb.Append("  result: class " + (page.RecordClassSelect.Sprite.activeSelf ? ((ClassTable.Value)Array.IndexOf(page.RecordClasses, page.RecordClassSelect)).ToString() : "(not shown yet)") + ", sent judgements");
+			for (int j = 0; j < 13; j++) sb.Append(" " + rs.LD.PlayData.JudgementCnt[j]);
+			sb.AppendLine(", lucky " + rs.LD.PlayData.LuckyCnt + ", max combo " + rs.LD.PlayData.MaxCombo);
 		}
 		Console.Write(sb.ToString());
 	}

@@ -200,4 +200,49 @@ public static class Prototype
 			digit.transform.parent = number.transform;
 		}
 	}
+
+	/// The in-game and result prefabs. The in-game buttons, named as IngameSceneConfig.OnButtonMessage reads them, each with the
+	/// UIButtonMessage that sends that to the config: pause on the screen; resume, restart and select music
+	/// on the pause popup; restart, select music and the item offer on the game-over popup. And the in-game
+	/// tutorial (the first plays): its pages turn by a finger drag, which typed input has not, so it has
+	/// one page, whose close button shows at once. The result page's life graph line holds two quads for each
+	/// of the 600 half-second slots of a play (ResultSceneGraph.MakeLine).
+	public static void BuildPlayLayout()
+	{
+		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/IngameScene");
+		var conf = (IngameSceneConfig)prefab.GetComponent<SceneUnityConfig>();
+		conf.BtnPause.name = IngameSceneConfig.STR_BTN_PAUSE;
+		SendsButtonMessage(conf, conf.BtnPause);
+		foreach (string name in new[] { IngameSceneConfig.STR_BTN_RESUME, IngameSceneConfig.STR_BTN_RESTART, IngameSceneConfig.STR_BTN_SELECTMUSIC })
+			SendsButtonMessage(conf, conf.PopupPause_.transform.Find(name).gameObject);
+		foreach (string name in new[] { IngameSceneConfig.STR_BTN_RESTART, IngameSceneConfig.STR_BTN_SELECTMUSIC, IngameSceneConfig.STR_BTN_SHOP })
+			SendsButtonMessage(conf, conf.PopupGameOver_.transform.Find(name).gameObject);
+		var tutorial = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/IngameTutorialPopup")).GetComponent<IngameTutorialPopup>();
+		tutorial.StrTutorialSpriteNames = new[] { tutorial.StrTutorialSpriteNames[0] };
+		var result = (ResultSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/ResultScene")).GetComponent<SceneUnityConfig>();
+		result.Result.Graph.GraphLines.QuadCapacity = 2 * 600;
+		// Their numbers are drawn with digit sprites (children "0".."n"): the result page's and the pattern popup's record.
+		ResultPage page = result.Result;
+		foreach (var (number, count) in new[] { (page.RecordTotalScore, 7), (page.RecordMaxCombo, 4), (page.RecordBreak, 4), (page.RecordAccuracy, 4), (page.RewardExp, 5), (page.RewardMaxPoint, 5) })
+			Digits(number, count);
+		var quickPlay = (QuickPlaySceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene")).GetComponent<SceneUnityConfig>();
+		Digits(quickPlay.PatternPopup.Score, 7);
+	}
+
+	static void SendsButtonMessage(IngameSceneConfig conf, GameObject button)
+	{
+		var message = button.AddComponent<UIButtonMessage>();
+		message.target = conf.gameObject;
+		message.functionName = "OnButtonMessage";
+	}
+
+	/// The shop prefab is not written: its rows' buttons carry the names ShopScene matches ("bp", "mp", "sm";
+	/// the item rows' cells "i0".."i3" are made by ShopSmallSlotBase's own FindChild).
+	public static void BuildShop()
+	{
+		var conf = (ShopSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/ShopScene")).GetComponent<SceneUnityConfig>();
+		foreach (Transform row in conf.BundleList.BasePositionTransfrom) row.GetComponent<ShopBundlePackSlot>().Btn.name = "bp";
+		foreach (Transform row in conf.MusicPackList.BasePositionTransfrom) row.GetComponent<ShopMusicPackSlot>().Btn.name = "mp";
+		foreach (Transform row in conf.MusicList.BasePositionTransfrom) row.GetComponent<ShopMusicSlot>().Btn.name = "sm";
+	}
 }

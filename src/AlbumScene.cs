@@ -26,7 +26,7 @@ public sealed class AlbumScene : SceneUnity {
 	private static IntPtr OnPopStateData = IntPtr.Zero;
 
 	public AlbumScene() : base(SCENE.ID) {
-		DMAudioPlayer.log_on = true;
+		DMAudioPlayer.log_on = false;
 	}
 
 	protected override bool OnOpen(object[] param) {

@@ -269,7 +269,6 @@ public sealed class AlbumSceneMoviePage : MonoBehaviour
 		//----
 
 		// Check play
-		UnityEngine.Debug.Log("DBG upd play=" + BackgroundVideo.Play + " prep=" + BackgroundVideo.IsPreparePlay + " pt=" + (int)Audio.PlayType + " id=" + AudioPCMPlayId);
 		if (!BackgroundVideo.Play && BackgroundVideo.IsPreparePlay)
 		{
 			BackgroundVideo.Play = true;
@@ -287,7 +286,6 @@ public sealed class AlbumSceneMoviePage : MonoBehaviour
 			double audio_sec = LLAudio.GetSecTime(AudioPCMPlayId);
 
 			double disparity = audio_sec - video_sec;
-			UnityEngine.Debug.Log("DBG movie v=" + video_sec + " a=" + audio_sec + " st=" + LLAudio.GetState(AudioPCMPlayId));
 
 			// Seeks the audio only when it drifts over 0.1 s from the video, so small jitter
 			// causes no seeks.

@@ -146,7 +146,7 @@ public sealed class FriendsScene : SceneUnity
 							TDM.My.ItemCollection.LoadAll();
 							MainFrame.Inst.TopBarFrame.SetPoints(TDM.My.Point, TDM.My.Cash);
 							MainFrame.Inst.SubMemuFrame.ResetBadges();
-							conf.m_RecvGiftPanel.SetItemCount(CGameSystem.GetMemolistSize(), 0, false);
+							conf.m_RecvGiftPanel.SetItemCount(CGameSystem.GetMemolistSize(), 0, true);
 
 							// Only the first gift item with a matching product id is used. Item
 							// types 7 and 8 never get a new-item mark.

@@ -42,7 +42,7 @@ public static class ItemPopupDmqExtend
 				// Shop never falls through to the equip branch below.
 				return;
 			}
-			else if(state == ItemPopup.STATE.Ok)
+			else if(state == ItemPopup.STATE.Ok || state == ItemPopup.STATE.Equip)	// BtnUse (owned, not equipped) answers Equip
 			{
 				// Equips only the clicked id, then refreshes the top bar and badges when a
 				// MainFrame exists.

@@ -364,7 +364,6 @@ public sealed class OptionScene : SceneUnity
 		case 1000002:
 			{
 				GameObject go = (GameObject)data;
-Debug.Log("DBG opt click " + go.name + " low=" + conf.LowGamePopup.activeSelf + " terms=" + (go == conf.BtnAccessTerms));
 				if (null != conf.BtnTutorial && go == conf.BtnTutorial)
 				{
 					if (null == LD.IngameTutorialPopup)
@@ -839,7 +838,6 @@ Debug.Log("DBG opt click " + go.name + " low=" + conf.LowGamePopup.activeSelf + 
 						}
 					});
 
-Debug.Log("DBG coupon open=" + CommonPopup.IsOpened + " " + CommonPopup.PopupType + " " + (GameObject.Find("CommonPopup") != null) + " " + (GameObject.Find("CommonPopup/CouponCodeInput") != null) + " " + string.Join(",", System.Linq.Enumerable.Select(GameObject.Find("CommonPopup").GetComponentsInChildren<Transform>(true), t => t.name + ":" + t.gameObject.activeSelf)));
 					return true;
 				}
 			}

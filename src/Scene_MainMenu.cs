@@ -209,7 +209,7 @@ public sealed class MainMenuScene : SceneUnity
 			return;
 		}
 
-		SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_MYPAGE, false);
+		SceneHistory.OpenSceneAndSaveHistory(GameDefine.ENUM_SCENE_MYPAGE, false, MyPageScene.PAGE.MainIntro);
 	}
 
 	public void OnClickBtnRanking()

@@ -147,14 +147,14 @@ namespace UnityEngine
 			foreach (AnimationClip c in clips) if (c && c.name == name) return c;
 			return null;
 		}
-		// On a blank placeholder a clip that its missing art would hold is answered blank, as Transform.Find answers a child.
+		// On a blank placeholder a clip (and its state) that its missing art would hold is answered blank, as Transform.Find answers a child.
 		public AnimationClip GetClip(string name) { AnimationClip c = Clip(name); if ((object)c == null && go.placeholder) clips.Add(c = new AnimationClip { name = name }); return c; }
 		public AnimationState this[string name]
 		{
 			get
 			{
 				AnimationState s;
-				AnimationClip c = Clip(name);
+				AnimationClip c = GetClip(name);
 				if ((object)c == null) return null;
 				if (!states.TryGetValue(name, out s) || s.clip != (object)c) states[name] = s = new AnimationState { owner = this, clip = c };
 				return s;

@@ -161,8 +161,8 @@ namespace UnityEngine
 		{
 			if (destroyed || dying) return;
 			dying = true;
+			for (int i = components.Count - 1; i > 0; i--) components[i].DestroyNow(); // as Unity: the object's own components, then (with its Transform) the children
 			foreach (Transform ch in transform.children.ToArray()) ch.gameObject.DestroyNow();
-			for (int i = components.Count - 1; i > 0; i--) components[i].DestroyNow();
 			if ((object)transform.parentT != null) transform.parentT.children.Remove(transform);
 			transform.parentT = null;
 			transform.destroyed = true;

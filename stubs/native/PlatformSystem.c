@@ -871,7 +871,8 @@ static int logout_ok, unregi_ok;
 void stub_sns_sink(void (*f)(const char *)) { sink = f; }
 static void post(const char *m) { if (sink) sink(m); else fprintf(stderr, "PlatformSystem: no Kakao stand-in for %s\n", m); }
 static int sns_login(int mode) { A.sns = mode; logout_ok = unregi_ok = 0; post("LoginOK"); save(); return 1; }
-int SNS_Init(void) { L(); post(A.sns == 1 ? "LoginOK" : "LoginFailed"); return 1; }
+/* GAME_GUEST set in the environment: no Kakao session on this device, so the login screen offers its buttons */
+int SNS_Init(void) { L(); post(A.sns == 1 && !getenv("GAME_GUEST") ? "LoginOK" : "LoginFailed"); return 1; }
 void SNS_Login(void) { L(); sns_login(1); }
 void SNS_GuestLogin(void) { L(); sns_login(2); }
 void SNS_Logout(void) { L(); A.sns = 0; logout_ok = 1; save(); }

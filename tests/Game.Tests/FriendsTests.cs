@@ -44,6 +44,7 @@ public class FriendsTests
 		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
 		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
 		Directory.CreateDirectory(Path.Combine(dir, "server"));
+		JavaStandIns.JavaBridge.Configure();	// the server stand-in's state in this folder, as the login's SDK start does
 		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
 		{
 			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
@@ -99,7 +100,6 @@ public class FriendsTests
 			Frames(() => conf.m_RecvGiftPanel.gameObject.activeSelf);
 			Transform memo = conf.m_RecvGiftPanel.BasePositionTransfrom.Find("1");
 			Click(memo.Find("MemoBase/BtnOk/btn_m_get").gameObject);
-			Console.WriteLine("DBG " + conf.m_RecvGiftPanel.CurrentScrollPosition + " " + memo.gameObject.activeSelf + " " + conf.m_RecvGiftPanel.ItemCount+ " " + conf.m_RecvGiftPanel.ListAlgorithm);
 			Frames(() => TDM.My.ItemCollection.FindMyItem(80002) != null);
 			Assert.False(memo.gameObject.activeSelf);
 		}

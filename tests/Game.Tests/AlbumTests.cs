@@ -1,0 +1,36 @@
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+// The album's favourites as AlbumScene keeps them (SetFavorite + SaveFavoriteList) and as the next start reads
+// them (ClearFavoriteList + LoadFavoriteList in MyDiscCollection.LoadAll): favorite.bin under the cache folder.
+public class AlbumTests
+{
+	[Fact]
+	public void FavouritesAreKeptForTheNextStart()
+	{
+		// The file's path is fixed when MyInfo is first used (maybe by an earlier test, whose folder may be gone).
+		string file = (string)typeof(MyInfo.MyDiscCollection).GetField("STR_FAVORITE_FILE", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.Delete(file);
+		try
+		{
+			var run1 = new MyInfo.MyDiscCollection();
+			run1.SetFavorite(3, true);
+			run1.SetFavorite(5, true);
+			run1.SetFavorite(3, false);
+			run1.SetFavorite(8, true);
+			run1.SaveFavoriteList();
+
+			var run2 = new MyInfo.MyDiscCollection();
+			run2.ClearFavoriteList();
+			run2.LoadFavoriteList();
+			Assert.Equal(new[] { 5, 8 }, run2.AlbumFavoriteList.ToArray());
+			Assert.True(run2.AlbumFavoriteValues[5] && run2.AlbumFavoriteValues[8] && !run2.AlbumFavoriteValues[3]);
+		}
+		finally
+		{
+			File.Delete(file);
+		}
+	}
+}

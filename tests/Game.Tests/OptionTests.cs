@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Options: the switches and the calibration kept in opt.bin and read back at the next start; a coupon
+// entered in OptionScene's popup, which the server stand-in rewards once and refuses after.
+public class OptionTests
+{
+	static string Root()
+	{
+		var dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
+			dir = dir.Parent;
+		return dir.FullName;
+	}
+
+	static string Folders()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "option_" + Guid.NewGuid().ToString("N"));
+		PlayerLoop.Reset();
+		Application.streamingAssetsPath = Path.Combine(Root(), "src", "StreamingAssets");
+		Application.temporaryCachePath = Path.Combine(dir, "cache");
+		Application.persistentDataPath = Path.Combine(dir, "persist");
+		Directory.CreateDirectory(Application.temporaryCachePath);
+		Directory.CreateDirectory(Application.persistentDataPath);
+		return dir;
+	}
+
+	static void Frames(Func<bool> until)
+	{
+		for (int i = 0; i < 600 && !until(); ++i)
+			PlayerLoop.RunFrame(1f / 60);
+		Assert.True(until());
+	}
+
+	static void Click(GameObject go)
+	{
+		Assert.True(UICamera.Click(go));
+		SceneManager.GetCurrentScene().OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
+	}
+
+	[Fact]
+	public void OptionsKeptInCacheAndReadBack()
+	{
+		Folders();
+		MyInfo.SetupOption();
+		OptionData option = MyInfo.OPTION_INSTANCE;
+		option.Speaker = false;
+		option.KeySound = false;
+		option.Calibration = -35;
+		option.SaveCache();
+		MyInfo.ShutdownOption();
+
+		// The next start: defaults first, then the file.
+		MyInfo.SetupOption();
+		Assert.Equal((false, false, true, -35), (option.Speaker, option.KeySound, option.Video, option.Calibration));
+		Assert.True(File.Exists(Application.temporaryCachePath + "/opt.bin"));
+		MyInfo.ShutdownOption();
+	}
+
+	[Fact]
+	public void CouponRewardedOnceThenRefused()
+	{
+		string dir = Folders();
+		string server = Path.Combine(Root(), "stubs", "server");
+		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
+		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
+		Directory.CreateDirectory(Path.Combine(dir, "server"));
+		JavaStandIns.JavaBridge.Configure();
+		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
+		Prototype.BuildOptionScene();
+		try
+		{
+			Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
+			SceneManager.CloseScene();
+			bool opened = false;
+			TDM.Open(() => opened = true);
+			Frames(() => opened);
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_OPTION, false);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_OPTION && SceneManager.IsStated);
+			OptionSceneConfig conf = UnityEngine.Object.FindObjectsOfType<OptionSceneConfig>()[0];
+
+			// The coupon button, the code typed in the popup, its OK: the answer comes in the game's popup.
+			CommonPopup popup = null;
+			Func<string, string> enter = code =>
+			{
+				Click(conf.BtnCoupon.transform.FindChild("btn_cell").gameObject);
+				popup = GameObject.Find("CommonPopup").GetComponent<CommonPopup>();
+				Assert.Equal(CommonPopup.POPUP_TYPE.CouponBox, CommonPopup.PopupType);
+				popup.CouponCodeInput.text = code;
+				Click(popup.TwoButtonGreen);
+				Frames(() => CommonPopup.IsOpened && CommonPopup.PopupType == CommonPopup.POPUP_TYPE.MessageBox);
+				string text = popup.DefaultBoxText.text;
+				Click(popup.OneButtonGreen);
+				return text;
+			};
+			// WELCOME2026 is product 58003: item 85004 comes into the collection.
+			Assert.Null(TDM.My.ItemCollection.FindMyItem(85004));
+			Assert.Equal("SETTINGS_COUPON_005_SUCCESS", enter("WELCOME2026"));
+			Assert.NotNull(TDM.My.ItemCollection.FindMyItem(85004));
+			Assert.Equal("SETTINGS_COUPON_006_ERROR1", enter("NOSUCHCODE"));
+			Assert.Equal(0, PlayerLoop.ExceptionCount);
+		}
+		finally
+		{
+			Application.Quit();
+			PlayerLoop.Reset();
+		}
+	}
+}
