@@ -78,7 +78,7 @@ static class Program
 		Prototype.BuildPlayLayout();
 		Prototype.BuildAlbum();
 		Prototype.BuildOptionScene();
-		Prototype.BuildTopBar();
+		Prototype.BuildMainFrame();
 		Prototype.BuildFriendsScene();
 		Prototype.BuildMyPage();
 		Prototype.BuildRankings();

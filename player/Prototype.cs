@@ -8,6 +8,7 @@ public static class Prototype
 	/// "Prototype" with Startup (its inspector fields from the arguments) and the updaters.
 	public static Startup Build(int scene, GameDefine.BUILD_PLATFORM build, bool test, string chart, int tick)
 	{
+		JavaStandIns.JavaBridge.Configure();	// the server stand-in's setting (GAME_SERVER_ROOT/SAVE), also for starts past the login
 		var screen = new GameObject("NGUIScreen");
 		screen.SetActive(false);
 		var camera = new GameObject("Camera");
@@ -96,7 +97,7 @@ public static class Prototype
 	{
 		var conf = (OptionSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/OptionScene")).GetComponent<SceneUnityConfig>();
 		foreach (UISwitch s in new[] { conf.SwcVib, conf.SwcSound, conf.SwcVideo, conf.SwcKeySound, conf.SwcKakaoFeed, conf.Swc3Za })
-			s.Chk.gameObject.AddComponent<SceneCheck>();
+			if (s.Chk.GetComponents<SceneCheck>().Length == 0) s.Chk.gameObject.AddComponent<SceneCheck>();
 		conf.LowGamePopup.SetActive(false);
 		string[] texts = { "access_terms_kr", "privacy_policy_view_kr", "operating_policy_view_kr" };
 		for (int i = 0; i < texts.Length; ++i)
@@ -105,14 +106,15 @@ public static class Prototype
 		popup.CouponCodeInput.eventReceiver = popup.RecommendCodeInput.eventReceiver = popup.gameObject;
 	}
 
-	/// The main frame prefab is not written: the top bar's points, Q points and level are UINumbers, drawn with
-	/// digit sprites that UINumber finds as children named "0".."n" at Awake. The tutorial popup's prefab carries
-	/// its TutorialPopup (GetSingleton instantiates the prefab without asking for the component).
-	public static void BuildTopBar()
+	/// The main frame prefab is not written: the top bar's points, Q points and level and the ranking frame's rank
+	/// and score are UINumbers, drawn with digit sprites that UINumber finds as children named "0".."n" at Awake.
+	/// The tutorial popup's prefab carries its TutorialPopup (GetSingleton instantiates it without asking for it).
+	public static void BuildMainFrame()
 	{
 		((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/TutorialPopup")).GetComponent<TutorialPopup>();
-		var top = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/MainFrameWindow")).GetComponent<MainFrame>().TopBarFrame;
-		foreach (var (number, digits) in new[] { (top.NumMaxPoint, 7), (top.NumCash, 5), (top.DJView.NumLevel, 2) })
+		var main = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/MainFrameWindow")).GetComponent<MainFrame>();
+		TopBarFrame top = main.TopBarFrame;
+		foreach (var (number, digits) in new[] { (top.NumMaxPoint, 7), (top.NumCash, 5), (top.DJView.NumLevel, 2), (main.RankingFrame.NumRank, 5), (main.RankingFrame.NumTotalScore, 8) })
 			for (int i = 0; i < digits; ++i)
 			{
 				var digit = new GameObject(i.ToString());
@@ -206,7 +208,7 @@ public static class Prototype
 	/// on the pause popup; restart, select music and the item offer on the game-over popup. And the in-game
 	/// tutorial (the first plays): its pages turn by a finger drag, which typed input has not, so it has
 	/// one page, whose close button shows at once. The result page's life graph line holds two quads for each
-	/// of the 600 half-second slots of a play (ResultSceneGraph.MakeLine).
+	/// of the 600 half-second slots of a play (ResultSceneGraph.MakeLine); the graph's batches draw one sprite of an atlas.
 	public static void BuildPlayLayout()
 	{
 		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/IngameScene");
@@ -221,6 +223,11 @@ public static class Prototype
 		tutorial.StrTutorialSpriteNames = new[] { tutorial.StrTutorialSpriteNames[0] };
 		var result = (ResultSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/ResultScene")).GetComponent<SceneUnityConfig>();
 		result.Result.Graph.GraphLines.QuadCapacity = 2 * 600;
+		foreach (UIBatchSprite batch in new UIBatchSprite[] { result.Result.Graph.GraphLines, result.Result.Graph.GraphBG, result.Result.Graph.GraphFever, result.Result.Graph.GraphFeverDot, result.Result.Graph.GraphFeverBG })
+		{
+			batch.Atlas = batch.GetComponent<UIAtlas>();
+			batch.SpriteNames = new[] { batch.name };
+		}
 		// Their numbers are drawn with digit sprites (children "0".."n"): the result page's and the pattern popup's record.
 		ResultPage page = result.Result;
 		foreach (var (number, count) in new[] { (page.RecordTotalScore, 7), (page.RecordMaxCombo, 4), (page.RecordBreak, 4), (page.RecordAccuracy, 4), (page.RewardExp, 5), (page.RewardMaxPoint, 5) })

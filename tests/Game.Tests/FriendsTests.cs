@@ -44,7 +44,6 @@ public class FriendsTests
 		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
 		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
 		Directory.CreateDirectory(Path.Combine(dir, "server"));
-		JavaStandIns.JavaBridge.Configure();	// the server stand-in's state in this folder, as the login's SDK start does
 		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
 		{
 			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
