@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Options: the switches and the calibration kept in opt.bin and read back at the next start; a coupon
-// entered in OptionScene's popup, which the server stand-in rewards once and refuses after.
+// entered in OptionScene's popup: one the server stand-in knows gives its reward, an unknown one the error popup.
 public class OptionTests
 {
 	static string Root()
@@ -60,7 +60,7 @@ public class OptionTests
 	}
 
 	[Fact]
-	public void CouponRewardedOnceThenRefused()
+	public void KnownCouponIsRewardedUnknownGivesTheErrorPopup()
 	{
 		string dir = Folders();
 		string server = Path.Combine(Root(), "stubs", "server");
@@ -101,9 +101,9 @@ public class OptionTests
 				Click(popup.OneButtonGreen);
 				return text;
 			};
-			// WELCOME2026 is product 58003: item 85004 comes into the collection.
+			// WELCOME2026 is product 58003: item 85004 comes into the collection, named in the popup.
 			Assert.Null(TDM.My.ItemCollection.FindMyItem(85004));
-			Assert.Equal("SETTINGS_COUPON_005_SUCCESS", enter("WELCOME2026"));
+			Assert.Equal("SETTINGS_COUPON_005_SUCCESS Coupon Note Skin", enter("WELCOME2026"));
 			Assert.NotNull(TDM.My.ItemCollection.FindMyItem(85004));
 			Assert.Equal("SETTINGS_COUPON_006_ERROR1", enter("NOSUCHCODE"));
 			Assert.Equal(0, PlayerLoop.ExceptionCount);
