@@ -232,6 +232,14 @@ public static class Prototype
 		ResultPage page = result.Result;
 		foreach (var (number, count) in new[] { (page.RecordTotalScore, 7), (page.RecordMaxCombo, 4), (page.RecordBreak, 4), (page.RecordAccuracy, 4), (page.RewardExp, 5), (page.RewardMaxPoint, 5) })
 			Digits(number, count);
+		// Its ranking list's rows hold a RankingSlot as their first child (ResultRankingPage reads GetChild(0)).
+		foreach (Transform row in result.Ranking.RankingList.BasePositionTransfrom)
+			if (row.childCount == 0)
+			{
+				var cell = new GameObject("slot") { placeholder = true };
+				cell.transform.parent = row;
+				Digits(cell.AddComponent<RankingSlot>().NumUserScore, 7);
+			}
 		var quickPlay = (QuickPlaySceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene")).GetComponent<SceneUnityConfig>();
 		Digits(quickPlay.PatternPopup.Score, 7);
 	}

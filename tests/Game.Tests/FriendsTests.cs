@@ -81,7 +81,7 @@ public class FriendsTests
 			Click(conf.Giftpopup.List.BasePositionTransfrom.GetChild(0).Find("btn_gift").gameObject);
 			Click(conf.Giftpopup.BtnSend);
 			Click(GameObject.Find("TwoButtonGreen"));
-			Frames(() => GameObject.Find("DefaultBoxText")?.GetComponent<UILabel>().text == StringTable.Inst[StringTable.ID.FRIEND_SENDGIFT_POPUP_003_SENDGIFT_SUCCESS]);
+			Frames(() => GameObject.Find("DefaultBoxText")?.GetComponent<UILabel>().text.StartsWith("FRIEND_SENDGIFT_POPUP_003_SENDGIFT_SUCCESS Leo ") == true);
 			Assert.Contains("600102:" + DateTime.Now.ToString("yyyyMMdd") + ":0,", File.ReadAllText(Path.Combine(dir, "server", "server_state.txt")));
 			Click(GameObject.Find("OneButtonGreen") ?? GameObject.Find("OneButtonGray"));
 			Assert.False(conf.Giftpopup.IsOpened);

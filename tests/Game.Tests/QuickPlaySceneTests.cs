@@ -16,17 +16,17 @@ public class QuickPlaySceneTests
 		return dir.FullName;
 	}
 
-	static void Frames(Func<bool> until)
+	internal static void Frames(Func<bool> until)
 	{
 		for (int i = 0; i < 1200 && !until(); ++i)
 			PlayerLoop.RunFrame(1f / 60);
 		Assert.True(until());
 	}
 
-	[Fact]
-	public void ListOpensPatternPopupAndStartsIngame()
+	/// Temp folders and the server stand-in, the tables as the login download leaves them in the cache, and what
+	/// the start builds (player/Prototype.cs) with the scene list opened on the empty scene; then TDM opened.
+	internal static void Boot(string dir)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "quickplay_" + Guid.NewGuid().ToString("N"));
 		PlayerLoop.Reset();
 		Application.streamingAssetsPath = Path.Combine(Root(), "src", "StreamingAssets");
 		Application.temporaryCachePath = Path.Combine(dir, "cache");
@@ -45,18 +45,23 @@ public class QuickPlaySceneTests
 			File.Copy(f, to);
 		}
 
-		// What the start builds (player/Prototype.cs), with the scene list opened on the empty scene.
 		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
+		Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
+		// The empty scene has no config to end its switch; end it as SceneUnityConfig.Start does.
+		SceneManager.CloseScene();
+
+		bool opened = false;
+		TDM.Open(() => opened = true);
+		Frames(() => opened);
+	}
+
+	[Fact]
+	public void ListOpensPatternPopupAndStartsIngame()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "quickplay_" + Guid.NewGuid().ToString("N"));
 		try
 		{
-			Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
-			// The empty scene has no config to end its switch; end it as SceneUnityConfig.Start does.
-			SceneManager.CloseScene();
-
-			bool opened = false;
-			TDM.Open(() => opened = true);
-			Frames(() => opened);
-
+			Boot(dir);
 			// Song 1, owned by the server stand-in's test account, installed: pack, video, eyecatch.
 			DiscInfo disc = TDM.DiscStock[1];
 			Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
