@@ -178,7 +178,7 @@ static class Program
 			PlayData d = p.CurrentPlayData;
 			sb.Append("  play: tick " + ig.GetPlayer().CurTick + ", combo " + d.CurCombo + ", max combo " + d.MaxCombo + ", score " + d.PlainScore + ", life " + d.LifeGauge + ", calibration " + ig.GetPlayer().Calibration + ", judgements");
 			for (int j = 1; j < 13; j++) if (d.JudgementCnt[j] > 0) sb.Append(" " + (j == 1 ? "BREAK" : "MAX" + (j == 2 ? 1 : (j - 2) * 10)) + "=" + d.JudgementCnt[j]);
-			sb.AppendLine(); if (Environment.GetEnvironmentVariable("H11DBG") != null) for (int k = 0; k < ig.GetPlayer().NoteEvents.Count; k++) { var n = ig.GetPlayer().NoteEvents[k]; sb.AppendLine("  DBGNOTE tick " + n.Tick + " ms " + ig.GetPlayer().TimeSection.CalcTickToTime(n.Tick) + " at " + n.RealPosition.x + "," + (Screen.height - n.RealPosition.y) + " nowms " + ig.GetPlayer().CurCalibrationMsTime); }
+			sb.AppendLine();
 		}
 		// In the pattern popup: the record class that each chart's icons show ("try this" when not played).
 		if (scene is QuickPlayScene qs && qs.LD != null && qs.LD.Config.PatternPopup.IsOpened)

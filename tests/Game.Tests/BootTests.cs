@@ -14,19 +14,7 @@ public class BootTests
 	[Fact]
 	public void BootsFromStartupToTheTitle()
 	{
-		var root = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(root.FullName, "Game.sln")))
-			root = root.Parent;
-		string data = Path.Combine(Path.GetTempPath(), "boot_" + Guid.NewGuid().ToString("N"));
-		Application.streamingAssetsPath = Path.Combine(root.FullName, "src", "StreamingAssets");
-		Application.temporaryCachePath = Path.Combine(data, "cache");
-		Application.persistentDataPath = Path.Combine(data, "persist");
-		Directory.CreateDirectory(Application.temporaryCachePath);
-		Directory.CreateDirectory(Application.persistentDataPath);
-		Directory.CreateDirectory(Path.Combine(data, "server"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", Path.Combine(root.FullName, "stubs", "server"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(data, "server"));
-		PlayerLoop.Reset();
+		TestGame.Fresh();
 
 		Prototype.Build(GameDefine.ENUM_SCENE_ENTRY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
 
@@ -57,9 +45,7 @@ public class BootTests
 		}
 		finally
 		{
-			Application.Quit();
-			PlayerLoop.Reset();
-			Directory.Delete(data, true);
+			TestGame.End();
 		}
 	}
 }

@@ -2,66 +2,19 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // FriendsScene through the game's own code: the server stand-in's app friends two to a row, a gift sent
 // to one (recorded by the server, the popup says so), the same friend refused a second time that day, and
 // a received gift taken into the inventory.
 public class FriendsTests
 {
-	static string Root()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return dir.FullName;
-	}
-
-	static void Frames(Func<bool> until)
-	{
-		for (int i = 0; i < 600 && !until(); ++i)
-			PlayerLoop.RunFrame(1f / 60);
-		Assert.True(until());
-	}
-
-	// A tap as the start does it: the widget's click, then the scene's button message.
-	static void Click(GameObject go)
-	{
-		Assert.True(UICamera.Click(go));
-		SceneManager.GetCurrentScene().OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
-	}
-
 	[Fact]
 	public void GiftSentOncePerDayAndMemoTaken()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "friends_" + Guid.NewGuid().ToString("N"));
-		PlayerLoop.Reset();
-		Application.streamingAssetsPath = Path.Combine(Root(), "src", "StreamingAssets");
-		Application.temporaryCachePath = Path.Combine(dir, "cache");
-		Application.persistentDataPath = Path.Combine(dir, "persist");
-		Directory.CreateDirectory(Application.temporaryCachePath);
-		Directory.CreateDirectory(Application.persistentDataPath);
-		string server = Path.Combine(Root(), "stubs", "server");
-		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
-		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
-		Directory.CreateDirectory(Path.Combine(dir, "server"));
-		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-
-		// What the start builds (player/Prototype.cs), with the scene list opened on the empty scene.
-		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
-		Prototype.BuildFriendsScene();
+		PastLogin(Prototype.BuildFriendsScene);
 		try
 		{
-			Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
-			SceneManager.CloseScene();
-			bool opened = false;
-			TDM.Open(() => opened = true);
-			Frames(() => opened);
-
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_FRIEND, false);
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_FRIEND && SceneManager.IsStated);
 			FriendsSceneConfig conf = UnityEngine.Object.FindObjectsOfType<FriendsSceneConfig>()[0];
@@ -82,7 +35,7 @@ public class FriendsTests
 			Click(conf.Giftpopup.BtnSend);
 			Click(GameObject.Find("TwoButtonGreen"));
 			Frames(() => GameObject.Find("DefaultBoxText")?.GetComponent<UILabel>().text.StartsWith("FRIEND_SENDGIFT_POPUP_003_SENDGIFT_SUCCESS Leo ") == true);
-			Assert.Contains("600102:" + DateTime.Now.ToString("yyyyMMdd") + ":0,", File.ReadAllText(Path.Combine(dir, "server", "server_state.txt")));
+			Assert.Contains("600102:" + DateTime.Now.ToString("yyyyMMdd") + ":0,", ServerState);
 			Click(GameObject.Find("OneButtonGreen") ?? GameObject.Find("OneButtonGray"));
 			Assert.False(conf.Giftpopup.IsOpened);
 
@@ -104,8 +57,7 @@ public class FriendsTests
 		}
 		finally
 		{
-			Application.Quit();
-			PlayerLoop.Reset();
+			End();
 		}
 	}
 }

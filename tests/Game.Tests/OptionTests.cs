@@ -2,48 +2,16 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // Options: the switches and the calibration kept in opt.bin and read back at the next start; a coupon
 // entered in OptionScene's popup: one the server stand-in knows gives its reward, an unknown one the error popup.
 public class OptionTests
 {
-	static string Root()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return dir.FullName;
-	}
-
-	static string Folders()
-	{
-		string dir = Path.Combine(Path.GetTempPath(), "option_" + Guid.NewGuid().ToString("N"));
-		PlayerLoop.Reset();
-		Application.streamingAssetsPath = Path.Combine(Root(), "src", "StreamingAssets");
-		Application.temporaryCachePath = Path.Combine(dir, "cache");
-		Application.persistentDataPath = Path.Combine(dir, "persist");
-		Directory.CreateDirectory(Application.temporaryCachePath);
-		Directory.CreateDirectory(Application.persistentDataPath);
-		return dir;
-	}
-
-	static void Frames(Func<bool> until)
-	{
-		for (int i = 0; i < 600 && !until(); ++i)
-			PlayerLoop.RunFrame(1f / 60);
-		Assert.True(until());
-	}
-
-	static void Click(GameObject go)
-	{
-		Assert.True(UICamera.Click(go));
-		SceneManager.GetCurrentScene().OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
-	}
-
 	[Fact]
 	public void OptionsKeptInCacheAndReadBack()
 	{
-		Folders();
+		Fresh();
 		MyInfo.SetupOption();
 		OptionData option = MyInfo.OPTION_INSTANCE;
 		option.Speaker = false;
@@ -62,27 +30,9 @@ public class OptionTests
 	[Fact]
 	public void KnownCouponIsRewardedUnknownGivesTheErrorPopup()
 	{
-		string dir = Folders();
-		string server = Path.Combine(Root(), "stubs", "server");
-		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
-		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
-		Directory.CreateDirectory(Path.Combine(dir, "server"));
-		JavaStandIns.JavaBridge.Configure();
-		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
-		Prototype.BuildOptionScene();
+		PastLogin(Prototype.BuildOptionScene);
 		try
 		{
-			Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
-			SceneManager.CloseScene();
-			bool opened = false;
-			TDM.Open(() => opened = true);
-			Frames(() => opened);
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_OPTION, false);
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_OPTION && SceneManager.IsStated);
 			OptionSceneConfig conf = UnityEngine.Object.FindObjectsOfType<OptionSceneConfig>()[0];
@@ -110,8 +60,7 @@ public class OptionTests
 		}
 		finally
 		{
-			Application.Quit();
-			PlayerLoop.Reset();
+			End();
 		}
 	}
 }

@@ -10,27 +10,14 @@ using Xunit;
 // Packs (fpack), sound (simpleal through LLAudio) and BgmPlayer, through the game's own code.
 public class PackAndSoundTests
 {
-	static string NewDir()
-	{
-		string dir = Path.Combine(Path.GetTempPath(), "packsound_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		return dir;
-	}
-
 	// A placeholder sound of the game (0.5 s by its last granule).
-	static string ShortOgg()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return Path.Combine(dir.FullName, "src", "StreamingAssets", "sfx", "com_start.ogg");
-	}
+	static readonly string ShortOgg = Path.Combine(TestGame.Root, "src", "StreamingAssets", "sfx", "com_start.ogg");
 
 	[Fact]
 	public void PackEntryIsReadThroughDiscInfoAndNfl()
 	{
-		string cache = NewDir();
-		Application.temporaryCachePath = cache;
+		TestGame.Fresh();
+		string cache = Application.temporaryCachePath;
 		Directory.CreateDirectory(Path.Combine(cache, "disc"));
 		using (var fs = File.Create(Path.Combine(cache, "disc", "packtest.fpk")))
 		using (var tar = new TarWriter(fs, TarEntryFormat.Ustar))
@@ -38,7 +25,7 @@ public class PackAndSoundTests
 			var e = new UstarTarEntry(TarEntryType.RegularFile, "lyrics.txt");
 			e.DataStream = new MemoryStream(Encoding.UTF8.GetBytes("la la la"));
 			tar.WriteEntry(e);
-			tar.WriteEntry(ShortOgg(), "packtest.a.ogg");
+			tar.WriteEntry(ShortOgg, "packtest.a.ogg");
 		}
 
 		FPackForCS.fpack_initialize(4);
@@ -77,8 +64,9 @@ public class PackAndSoundTests
 	[Fact]
 	public void BgmPlaysThenStopsAfterItsLength()
 	{
-		string dir = NewDir();
-		File.Copy(ShortOgg(), Path.Combine(dir, "short.ogg"));
+		TestGame.Fresh();
+		string dir = TestGame.Dir;
+		File.Copy(ShortOgg, Path.Combine(dir, "short.ogg"));
 		LLAudio.StartUp(false, Debug.Log, Debug.LogWarning, Debug.LogError);
 		BgmPlayer.Destroy();
 		BgmPlayer.Create(dir);

@@ -7,18 +7,11 @@ using Game.Tests;
 using TALRARA;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // A play from quick play's pattern popup through IngameScene to ResultScene, on the server stand-in.
 public class PlayFromMenuTests
 {
-	static string Root()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return dir.FullName;
-	}
-
 	static readonly string[] Played = { "angel", "rayof" };
 
 	/// The charts that the server stand-in hands out for the played songs (stubs/server/pt/<name>/<name>_<lines>_1.bytes):
@@ -38,7 +31,7 @@ public class PlayFromMenuTests
 	[Fact]
 	public void ShippedSongChartsAreWritten()
 	{
-		string server = Path.Combine(Root(), "stubs", "server");
+		string server = Path.Combine(Root, "stubs", "server");
 		foreach (string name in Played)
 			foreach (int lines in new[] { 3, 4 })
 			{
@@ -64,7 +57,7 @@ public class PlayFromMenuTests
 					entries[e.Name] = ms.ToArray();
 				}
 			entries["bgm.ogg"] = entries[name + ".a.ogg"];
-			entries["key.ogg"] = File.ReadAllBytes(Path.Combine(Root(), "src", "StreamingAssets", "sfx", "com_btn_ok_1.ogg"));
+			entries["key.ogg"] = File.ReadAllBytes(Path.Combine(Root, "src", "StreamingAssets", "sfx", "com_btn_ok_1.ogg"));
 			using (var fs = File.Create(pack))
 			using (var tar = new TarWriter(fs, TarEntryFormat.Ustar))
 				foreach (var kv in entries)
@@ -72,35 +65,44 @@ public class PlayFromMenuTests
 		}
 	}
 
+	// Frames on the clock: loading and the score run on real time.
+	static void ClockFrames(Func<bool> until)
+	{
+		for (int i = 0; i < 1800 && !until(); ++i)
+		{
+			Thread.Sleep(16);
+			PlayerLoop.RunFrame(1f / 60);
+		}
+		Assert.True(until());
+	}
+
 	/// Song 1's Original 3-line chart from its pattern popup: the chart from the server stand-in, the song's pack
 	/// (from the server) for the key sounds, a scripted play that leaves notes 2 and 7 untouched, then the result.
 	[Fact]
 	public void ScriptedPlaySendsItsCountsAndItsRecordIsReadBack()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "playmenu_" + Guid.NewGuid().ToString("N"));
 		try
 		{
-			QuickPlaySceneTests.Boot(dir);
-			// As the login registers the note skin atlas it downloads; and past the first plays' in-game tutorial.
+			QuickPlaySceneTests.Boot();
+			// As the login registers the note skin atlas it downloads.
 			UIDlcSprite.RegistDlcAtlas("d_nk01", 1, "r/atlas/d_nk01.unity3d", UIDlcSprite.MANAGE_TYPE.Unmanaged, null);
-			for (int i = 0; i < 5; i++) TDM.My.AddTotalPlayCount();
 			DiscInfo disc = TDM.DiscStock[1];
 			Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
-			File.Copy(Path.Combine(Root(), "stubs", "server", "disc", "angel.fpk"), disc.InstallPathFull);
-			File.Copy(Path.Combine(Root(), "stubs", "server", "disc", "angel.webm"), disc.BgaPathFull);
+			File.Copy(Path.Combine(Root, "stubs", "server", "disc", "angel.fpk"), disc.InstallPathFull, true);
+			File.Copy(Path.Combine(Root, "stubs", "server", "disc", "angel.webm"), disc.BgaPathFull, true);
 			Directory.CreateDirectory(Path.GetDirectoryName(disc.FullEyecatchPathFull));
-			File.Copy(Path.Combine(Root(), "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", "angel.png"), disc.FullEyecatchPathFull);
+			File.Copy(Path.Combine(Root, "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", "angel.png"), disc.FullEyecatchPathFull, true);
 
 			Prototype.BuildQuickPlayPages();
 			Prototype.BuildPlayLayout();
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
-			QuickPlaySceneTests.Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
 			var quickPlay = (QuickPlayScene)SceneManager.GetCurrentScene();
 			QuickPlayPatternPopup popup = quickPlay.LD.Config.PatternPopup;
 			quickPlay.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, quickPlay.LD.Config.Pages[0].MiniEyecatches[0].Button.gameObject);
-			QuickPlaySceneTests.Frames(() => popup.IsOpened);
+			Frames(() => popup.IsOpened);
 			quickPlay.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, popup.BtnPlayGame[0]);
-			QuickPlaySceneTests.Frames(() => SceneManager.GetCurrentScene() is IngameScene s && s.GetPlayer() != null && s.GetPlayer().State == TORVOTEC.ScorePlayerBase.STATE.Playing);
+			ClockFrames(() => SceneManager.GetCurrentScene() is IngameScene s && s.GetPlayer() != null && s.GetPlayer().State == TORVOTEC.ScorePlayerBase.STATE.Playing);
 
 			// The play on the score clock: each touched note a frame or two before its time, at its place.
 			OBRAZOScorePlayer player = ((IngameScene)SceneManager.GetCurrentScene()).GetPlayer();
@@ -120,7 +122,7 @@ public class PlayFromMenuTests
 				PlayerLoop.RunFrame(1f / 60);
 			}
 			var result = (ResultScene)SceneManager.GetCurrentScene();
-			QuickPlaySceneTests.Frames(() => result.LD.ResultData != null);
+			ClockFrames(() => result.LD.ResultData != null);
 
 			// What ResultScene sent: 18 hits and the 2 untouched notes. The server stand-in's score and class come
 			// from those counts (hits rate 0.01 for MAX1, 0.1 a step above; 10 a combo, 100 a lucky note).
@@ -141,8 +143,7 @@ public class PlayFromMenuTests
 		}
 		finally
 		{
-			Application.Quit();
-			PlayerLoop.Reset();
+			End();
 		}
 	}
 }

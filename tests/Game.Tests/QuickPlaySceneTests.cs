@@ -3,65 +3,26 @@ using System.IO;
 using System.Formats.Tar;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // QuickPlayScene through the game's own code: the list of the server stand-in's songs, a song's pattern
 // popup, and the start of its chart (TDM.PlayInfo filled, IngameScene opened with its eight parameters).
 public class QuickPlaySceneTests
 {
-	static string Root()
+	/// Past the login (TestGame.PastLogin), and past the first plays' in-game tutorial: its popup's loaded flag
+	/// is static and would outlive the test.
+	internal static void Boot()
 	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return dir.FullName;
-	}
-
-	internal static void Frames(Func<bool> until)
-	{
-		for (int i = 0; i < 1200 && !until(); ++i)
-			PlayerLoop.RunFrame(1f / 60);
-		Assert.True(until());
-	}
-
-	/// Temp folders and the server stand-in, the tables as the login download leaves them in the cache, and what
-	/// the start builds (player/Prototype.cs) with the scene list opened on the empty scene; then TDM opened.
-	internal static void Boot(string dir)
-	{
-		PlayerLoop.Reset();
-		Application.streamingAssetsPath = Path.Combine(Root(), "src", "StreamingAssets");
-		Application.temporaryCachePath = Path.Combine(dir, "cache");
-		Application.persistentDataPath = Path.Combine(dir, "persist");
-		Directory.CreateDirectory(Application.temporaryCachePath);
-		Directory.CreateDirectory(Application.persistentDataPath);
-		string server = Path.Combine(Root(), "stubs", "server");
-		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
-		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
-		Directory.CreateDirectory(Path.Combine(dir, "server"));
-		// The tables as the login download leaves them in the cache.
-		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-
-		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
-		Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
-		// The empty scene has no config to end its switch; end it as SceneUnityConfig.Start does.
-		SceneManager.CloseScene();
-
-		bool opened = false;
-		TDM.Open(() => opened = true);
-		Frames(() => opened);
+		PastLogin();
+		for (int i = 0; i < 5; i++) TDM.My.AddTotalPlayCount();
 	}
 
 	[Fact]
 	public void ListOpensPatternPopupAndStartsIngame()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "quickplay_" + Guid.NewGuid().ToString("N"));
 		try
 		{
-			Boot(dir);
+			Boot();
 			// Song 1, owned by the server stand-in's test account, installed: pack, video, eyecatch.
 			DiscInfo disc = TDM.DiscStock[1];
 			Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
@@ -70,7 +31,7 @@ public class QuickPlaySceneTests
 				tar.WriteEntry(Path.Combine(Application.streamingAssetsPath, "sfx", "com_start.ogg"), disc.Name + ".p.ogg");
 			File.WriteAllBytes(disc.BgaPathFull, new byte[16]);
 			Directory.CreateDirectory(Path.GetDirectoryName(disc.FullEyecatchPathFull));
-			File.Copy(Path.Combine(Root(), "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", disc.Name + ".png"), disc.FullEyecatchPathFull);
+			File.Copy(Path.Combine(Root, "stubs", "server", "cdn.example", "dmq", "viewImg", "eye", disc.Name + ".png"), disc.FullEyecatchPathFull, true);
 			Assert.True(disc.IsInstalled);
 
 			Prototype.BuildQuickPlayPages(3, 4);
@@ -123,8 +84,7 @@ public class QuickPlaySceneTests
 		}
 		finally
 		{
-			Application.Quit();
-			PlayerLoop.Reset();
+			End();
 		}
 	}
 }

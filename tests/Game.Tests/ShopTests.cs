@@ -2,26 +2,12 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // TPM's own purchase flow through the common popup: a song bought with MAX points is paid, owned and downloaded;
 // a too dear item ends in the shortage popup, whose charge button reaches the caller; a guest is stopped.
 public class ShopTests
 {
-	static string Root()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return dir.FullName;
-	}
-
-	static void Frames(Func<bool> until)
-	{
-		for (int i = 0; i < 600 && !until(); ++i)
-			PlayerLoop.RunFrame(1f / 60);
-		Assert.True(until());
-	}
-
 	// Waits for the popup's button, then presses it as the scene hands the click on.
 	static void Press(string button)
 	{
@@ -29,35 +15,16 @@ public class ShopTests
 		CommonPopup.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, GameObject.Find(button));
 	}
 
-	static void Start(string dir)
+	static void Start()
 	{
-		PlayerLoop.Reset();
 		TPM.Terminate();
-		Application.streamingAssetsPath = Path.Combine(Root(), "src", "StreamingAssets");
-		Application.temporaryCachePath = Path.Combine(dir, "cache");
-		Application.persistentDataPath = Path.Combine(dir, "persist");
-		Directory.CreateDirectory(Application.persistentDataPath);
-		string server = Path.Combine(Root(), "stubs", "server");
-		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", server);
-		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", Path.Combine(dir, "server"));
-		Directory.CreateDirectory(Path.Combine(dir, "server"));
-		foreach (string f in Directory.GetFiles(Path.Combine(server, "r"), "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(server, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
-		Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
-		bool opened = false;
-		TDM.Open(() => opened = true);
-		Frames(() => opened);
+		PastLogin();
 	}
 
 	[Fact]
 	public void SongBoughtWithMaxPointsIsPaidOwnedAndDownloaded()
 	{
-		Start(Path.Combine(Path.GetTempPath(), "shop_" + Guid.NewGuid().ToString("N")));
+		Start();
 		try
 		{
 			// Pulse Drive (song 6, product 1006): 1000 MAX, not owned by the test account (3000 MAX).
@@ -78,15 +45,14 @@ public class ShopTests
 		}
 		finally
 		{
-			Application.Quit();
-			PlayerLoop.Reset();
+			End();
 		}
 	}
 
 	[Fact]
 	public void ShortageAndGuestPopupsEndInTheCallback()
 	{
-		Start(Path.Combine(Path.GetTempPath(), "shop_" + Guid.NewGuid().ToString("N")));
+		Start();
 		try
 		{
 			// Note Skin Gold costs 9000 MAX: the shortage popup's charge button answers GoToCash.
@@ -110,8 +76,7 @@ public class ShopTests
 		finally
 		{
 			TPM.Terminate();
-			Application.Quit();
-			PlayerLoop.Reset();
+			End();
 		}
 	}
 }

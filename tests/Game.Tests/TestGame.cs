@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Shared by the tests: one data folder for the whole run, emptied before each test (the game fixes its cache
+// paths once a process, as on a device), the start's objects past the login, frames and a tap.
+static class TestGame
+{
+	public static readonly string Root = FindRoot();
+	public static readonly string Server = Path.Combine(Root, "stubs", "server");
+	const BindingFlags Static = BindingFlags.NonPublic | BindingFlags.Static;
+	public static readonly string Dir = Path.Combine(Path.GetTempPath(), "game_tests_" + Environment.ProcessId);
+
+	static string FindRoot()
+	{
+		var dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
+			dir = dir.Parent;
+		return dir.FullName;
+	}
+
+	// Empties the data folder and points the engine's paths and the server stand-in at it.
+	public static void Fresh()
+	{
+		PlayerLoop.Reset();
+		// A test before may have ended mid-download (see End): DlcLoader starts idle.
+		typeof(DlcLoader).GetField("IsCoroutineSleep", Static).SetValue(null, true);
+		typeof(DlcLoader).GetField("LoadList", Static).SetValue(null, null);
+		if (Directory.Exists(Dir))
+			Directory.Delete(Dir, true);
+		Application.streamingAssetsPath = Path.Combine(Root, "src", "StreamingAssets");
+		Application.temporaryCachePath = Path.Combine(Dir, "cache");
+		Application.persistentDataPath = Path.Combine(Dir, "persist");
+		Directory.CreateDirectory(Application.temporaryCachePath);
+		Directory.CreateDirectory(Application.persistentDataPath);
+		// A save folder of its own each time, so that the server stand-in loads its state anew.
+		ServerSave = Path.Combine(Dir, "server" + ++fresh);
+		Directory.CreateDirectory(ServerSave);
+		Environment.SetEnvironmentVariable("GAME_SERVER_ROOT", Server);
+		Environment.SetEnvironmentVariable("GAME_SERVER_SAVE", ServerSave);
+	}
+
+	// Past the login: the tables as its download leaves them in the cache, the start's objects on the empty
+	// scene (with what `layout` lays on the placeholders), and the tables open.
+	public static void PastLogin(Action layout = null)
+	{
+		Fresh();
+		foreach (string f in Directory.GetFiles(Path.Combine(Server, "r"), "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(Application.temporaryCachePath, Path.GetRelativePath(Server, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
+		layout?.Invoke();
+		Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
+		SceneManager.CloseScene(); // ends the empty scene's switch, as SceneUnityConfig.Start does
+		bool opened = false;
+		TDM.Open(() => opened = true);
+		Frames(() => opened);
+	}
+
+	static int fresh;
+	static string ServerSave;
+	public static string ServerState => File.ReadAllText(Path.Combine(ServerSave, "server_state.txt"));
+
+	public static void Frames(Func<bool> until, int max = 1200)
+	{
+		for (int i = 0; i < max && !until(); ++i)
+			PlayerLoop.RunFrame(1f / 60);
+		Assert.True(until());
+	}
+
+	// A tap as the start does it: the widget's click, then the scene's button message.
+	public static void Click(GameObject go)
+	{
+		Assert.True(UICamera.Click(go));
+		SceneManager.GetCurrentScene().OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
+	}
+
+	// Ends the test once DlcLoader is idle: a reset drops its coroutine, and a loader left busy never loads again.
+	public static void End()
+	{
+		var idle = typeof(DlcLoader).GetField("IsCoroutineSleep", Static);
+		for (int i = 0; i < 600 && !(bool)idle.GetValue(null); ++i)
+		{
+			Thread.Sleep(16);
+			PlayerLoop.RunFrame(1f / 60);
+		}
+		Application.Quit();
+		PlayerLoop.Reset();
+	}
+}
