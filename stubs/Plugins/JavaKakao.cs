@@ -27,7 +27,6 @@ namespace JavaStandIns
 		[DllImport("PlatformSystem")] static extern void stub_config(string root, string saveDir);
 		[DllImport("PlatformSystem")] static extern void stub_sns_sink(Sink f);
 		[DllImport("PlatformSystem")] static extern IntPtr stub_pp(string what);
-		[DllImport("PlatformSystem")] static extern int stub_pp_paid(int platformProductId, string storeProductId);
 
 		[System.Runtime.CompilerServices.ModuleInitializer]
 		internal static void Init()
@@ -49,7 +48,6 @@ namespace JavaStandIns
 		}
 
 		internal static string Server(string what) { return Marshal.PtrToStringUTF8(stub_pp(what)); }
-		internal static bool Paid(int platformProductId, string storeProductId) { return stub_pp_paid(platformProductId, storeProductId) != 0; }
 
 		/// <summary>Queues GameObject.Find(target).SendMessage(method, arg) for the next frame.</summary>
 		public static void Send(string target, string method, string arg)

@@ -7,22 +7,15 @@ namespace JavaStandIns
 	/// <summary>com.pmangplus.unity3d.PPFacade: the methods PPPlugController calls. Answers go to the GameObject named at initializePmangPlus (PPResDelegate on "Prototype").</summary>
 	public class PPFacade
 	{
-		/// <summary>Set only by a test's own call: purchases then answer paid. Otherwise billing always answers unpaid.</summary>
-		public static bool TestPurchasePaid;
 		const string UNPAID = "{\"error\":{\"code\":\"UNPAID\",\"message\":\"payment was not made\"}}";
 		string target = "Prototype";
 		int transaction;
 
 		void Answer(string method, string json) { JavaBridge.Send(target, method, json); }
 		void Log(string what) { Debug.Log("PPFacade." + what); JavaBridge.Ensure(); }
-		string Purchase(string done, string failed, int platformProductId, string storeProductId)
+		// Billing always answers unpaid.
+		string Purchase(string failed)
 		{
-			if (TestPurchasePaid && JavaBridge.Paid(platformProductId, storeProductId))
-			{
-				string tid = "T" + (++transaction);
-				Answer(done, "{\"purchase\":{\"transaction_id\":\"" + tid + "\"}}");
-				return tid;
-			}
 			Answer(failed, UNPAID);
 			return string.Empty;
 		}
@@ -67,17 +60,17 @@ namespace JavaStandIns
 		public void listInventoryItems() { Log("listInventoryItems"); }
 		public void listInventoryItemsByType(string lifeType) { Log("listInventoryItemsByType"); }
 		public void consumeProduct(int productId, int buyId) { Log("consumeProduct"); }
-		public string openPurchaseProduct(int productId, string gameAuth) { return Purchase("didOpenPurchaseProduct", "failedToOpenPurchaseProduct", productId, null); }
+		public string openPurchaseProduct(int productId, string gameAuth) { return Purchase("failedToOpenPurchaseProduct"); }
 		public void firstPurchaseOfNonconsumable(int productId) { Answer("failedToFirstPurchaseOfNonconsumable", UNPAID); }
 		public void listGameCurrencyProducts() { Answer("didListGameCurrencyProducts", "{\"products\":[]}"); }
 		public void getGameCurrencyProduct(int productId) { Log("getGameCurrencyProduct"); }
 		public void listGameCurrencyProductsByCategory(string category) { Log("listGameCurrencyProductsByCategory"); }
-		public string openPurchaseGameCurrencyProduct(int productId) { return Purchase("didOpenPurchaseGameCurrencyProduct", "failedToOpenPurchaseGameCurrencyProduct", productId, null); }
+		public string openPurchaseGameCurrencyProduct(int productId) { return Purchase("failedToOpenPurchaseGameCurrencyProduct"); }
 
-		public string openPurchase(string storeInappId, int productId, string productType, string gameAuth, int memberId) { return Purchase("didOpenPurchase", "failedToOpenPurchase", productId, storeInappId); }
-		public string purchaseProductsSingleId(int productId, int accountId, int amount, string gameAuth) { return Purchase("didPurchaseProductsSingleId", "failedToPurchaseProductsSingleId", productId, null); }
+		public string openPurchase(string storeInappId, int productId, string productType, string gameAuth, int memberId) { return Purchase("failedToOpenPurchase"); }
+		public string purchaseProductsSingleId(int productId, int accountId, int amount, string gameAuth) { return Purchase("failedToPurchaseProductsSingleId"); }
 		public string purchaseProductsMultiId(int[] productIds, int arraySize, int accountId, string gameAuth) { Answer("failedToPurchaseProductsMultiId", UNPAID); return string.Empty; }
-		public string purchaseGameCurrencyProduct(int productId, int toMemberId) { return Purchase("didPurchaseGameCurrencyProduct", "failedToPurchaseGameCurrencyProduct", productId, null); }
+		public string purchaseGameCurrencyProduct(int productId, int toMemberId) { return Purchase("failedToPurchaseGameCurrencyProduct"); }
 		public void listAccounts() { Answer("didListAccounts", JavaBridge.Server("accounts")); }
 		public void listGameCurrencyProductTransactions(int accountId, int start, int size) { Log("listGameCurrencyProductTransactions"); }
 		public void deductAccount(int accountId, int cash, int point, int mileage, string reason) { Answer("failedToDeductAccount", UNPAID); }
@@ -113,7 +106,7 @@ namespace JavaStandIns
 		public string getGeneratedTransactionID() { return "T" + (++transaction); }
 		public void setPurchaseProperties(string transactionId, string gameAuth) { Log("setPurchaseProperties"); }
 		public void finishPurchase(string transactionId) { Log("finishPurchase(" + transactionId + ")"); }
-		public void purchase(string storeInAppId) { Purchase("didPurchase", "failedToPurchase", 0, storeInAppId); }
+		public void purchase(string storeInAppId) { Purchase("failedToPurchase"); }
 		public void restoreCompletedPurchases() { Answer("failedToRestoreCompletedPurchases", UNPAID); }
 		public string getOsVersion() { return "4.4"; }
 		public string getModelName() { return "stand-in"; }

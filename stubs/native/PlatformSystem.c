@@ -925,19 +925,6 @@ const char *stub_pp(const char *what)
 	return b;
 }
 /* a purchase that a test marked paid: by platform product id or store id; Q points are taken for Q-priced products */
-int stub_pp_paid(int plat, const char *store)
-{
-	L();
-	for (int i = 0; i < nP; i++)
-		if ((plat && P[i].plat == plat) || (store && *store && !strcmp(P[i].store, store))) {
-			if (P[i].pt == 'Q') { if (A.qp < P[i].price) return 0; A.qp -= P[i].price; }
-			grant(P[i].id);
-			save();
-			return 1;
-		}
-	return 0;
-}
-
 /* ---- album music player (dmaudioplay*): play list, order, repeat, shuffle, state queue; playback is timed, not sounded ---- */
 typedef struct { int id; float len; char snd[128], pack[512]; } Node;
 typedef struct { int order, id, state; } StateData;
