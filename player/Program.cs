@@ -15,7 +15,7 @@ static class Program
 
 	static int Main(string[] args)
 	{
-		string root = FindRoot();
+		string root = Application.RepoRoot();
 		string data = Path.Combine(root, "player", "data");
 		int scene = 1;
 		var build = GameDefine.BUILD_PLATFORM.iPad;
@@ -192,12 +192,5 @@ static class Program
 			sb.AppendLine(", lucky " + rs.LD.PlayData.LuckyCnt + ", max combo " + rs.LD.PlayData.MaxCombo);
 		}
 		Console.Write(sb.ToString());
-	}
-
-	static string FindRoot()
-	{
-		for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-			if (File.Exists(Path.Combine(d.FullName, "Game.sln"))) return d.FullName;
-		return Directory.GetCurrentDirectory();
 	}
 }

@@ -295,7 +295,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		/// <summary>The folder holding Game.sln, found by walking up from the program's folder (or the current folder).</summary>
-		internal static string RepoRoot()
+		public static string RepoRoot()
 		{
 			foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)

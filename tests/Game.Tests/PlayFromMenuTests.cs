@@ -65,17 +65,6 @@ public class PlayFromMenuTests
 		}
 	}
 
-	// Frames on the clock: loading and the score run on real time.
-	static void ClockFrames(Func<bool> until)
-	{
-		for (int i = 0; i < 1800 && !until(); ++i)
-		{
-			Thread.Sleep(16);
-			PlayerLoop.RunFrame(1f / 60);
-		}
-		Assert.True(until());
-	}
-
 	/// Song 1's Original 3-line chart from its pattern popup: the chart from the server stand-in, the song's pack
 	/// (from the server) for the key sounds, a scripted play that leaves notes 2 and 7 untouched, then the result.
 	[Fact]

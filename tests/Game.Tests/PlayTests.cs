@@ -12,14 +12,7 @@ namespace Game.Tests
 	// joins them, on the score clock; the script touches chosen notes through UnityEngine.Input.
 	public class PlayTests
 	{
-		static string Repo()
-		{
-			var dir = new DirectoryInfo(AppContext.BaseDirectory);
-			while (!File.Exists(Path.Combine(dir.FullName, "Game.sln"))) dir = dir.Parent;
-			return dir.FullName;
-		}
-
-		static string TinyPath { get { return Path.Combine(Repo(), "stubs", "server", "charts", "tiny.bytes"); } }
+		static string TinyPath { get { return Path.Combine(TestGame.Root, "stubs", "server", "charts", "tiny.bytes"); } }
 
 		// stubs/server/charts/tiny.bytes is ChartWriter.Tiny(); WRITE_CHARTS=1 writes it anew.
 		[Fact]

@@ -9,18 +9,10 @@ using Xunit;
 // paths once a process, as on a device), the start's objects past the login, frames and a tap.
 static class TestGame
 {
-	public static readonly string Root = FindRoot();
+	public static readonly string Root = Application.RepoRoot();
 	public static readonly string Server = Path.Combine(Root, "stubs", "server");
 	const BindingFlags Static = BindingFlags.NonPublic | BindingFlags.Static;
 	public static readonly string Dir = Path.Combine(Path.GetTempPath(), "game_tests_" + Environment.ProcessId);
-
-	static string FindRoot()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
-			dir = dir.Parent;
-		return dir.FullName;
-	}
 
 	// Empties the data folder and points the engine's paths and the server stand-in at it.
 	public static void Fresh()
@@ -71,6 +63,17 @@ static class TestGame
 	{
 		for (int i = 0; i < max && !until(); ++i)
 			PlayerLoop.RunFrame(1f / 60);
+		Assert.True(until());
+	}
+
+	// Frames on the clock, for what runs on real time (loading, the score).
+	public static void ClockFrames(Func<bool> until)
+	{
+		for (int i = 0; i < 1800 && !until(); ++i)
+		{
+			Thread.Sleep(16);
+			PlayerLoop.RunFrame(1f / 60);
+		}
 		Assert.True(until());
 	}
 
