@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-// using Prebuild;
 
 /// <summary>
 /// Tutorial popup that pages through sprites in a circular list; opening is staged over several

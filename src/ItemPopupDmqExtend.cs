@@ -26,7 +26,7 @@ public static class ItemPopupDmqExtend
 		thiz.Open(pi.Item, myitem, popupState, delegate(ItemPopup.STATE state, int id) {
 			if(state == ItemPopup.STATE.Shop)
 			{
-				// Buying goes through TPM; GoToCash leads to the Reward scene's Point category and
+				// Buying goes through TPM; GoToCash leads to the shop's Point category and
 				// a purchase leads straight to the inventory page.
 				TPM.Open(pi, null, delegate(TPM.STATE result) {
 					switch(result)

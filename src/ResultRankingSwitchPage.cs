@@ -1,5 +1,4 @@
 using System;
-// using SWIG;
 using UnityEngine;
 
 using System.Text;

@@ -64,7 +64,7 @@ public class SceneSfxs
 		LLAudio audio = Player.AudioList[idx];
 		if(null != audio)
 		{
-			return(audio.Play(1.0f/*vol*/, 0.0f/*off*/, 0.0f/*pan*/, false));
+			return(audio.Play(1.0f/*vol*/, 0.0f/*pan*/, 0.0f/*off*/, false));
 		}
 		return(-1);
 	}
