@@ -751,7 +751,7 @@ public sealed class ShopScene : SceneUnity
 
 				// Cell idx of the flat ids array: four slots per row, left to right.
 				int idx = param.index * 4 + i;
-                int id = idx < ids.Count ? ids[idx] : 0;
+                int id = ids[idx];
                 ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
 				slot.UpdateSlot(pi, (idx == LD.SelectedIndex));
 			}
@@ -814,7 +814,7 @@ public sealed class ShopScene : SceneUnity
 				ShopSmallSlot slot = slotBase.Slots[i];
 
 				int idx = param.index * 4 + i;
-                int id = idx < ids.Count ? ids[idx] : 0;
+                int id = ids[idx];
                 ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
                 slot.UpdateSlot(pi, (idx == LD.SelectedIndex));
 			}
@@ -875,7 +875,7 @@ public sealed class ShopScene : SceneUnity
 				ShopSmallSlot slot = slotBase.Slots[i];
 
 				int idx = param.index * 4 + i;
-                int id = idx < ids.Count ? ids[idx] : 0;
+                int id = ids[idx];
                 ProductInfo pi = TDM.ItemTable.GetSimpleProductByItemId(id);
                 slot.UpdateSlot(pi, (idx == LD.SelectedIndex));
 			}

@@ -50,10 +50,13 @@ namespace System.Collections.Generic
 		public T[] ToArray() { T[] a = new T[Count]; Array.Copy(Items, a, Count); return a; }
 	}
 
+	/// Its indexer takes any index below Capacity (PlayData fills every slot after Clear, then Resize keeps them;
+	/// the shop's rows of four read the slots past the last id, which hold 0).
 	public class FastValueArray<T> : FastArray<T>
 	{
 		public FastValueArray(int capacity) : base(capacity) { }
 		public FastValueArray(int capacity, int count) : base(capacity, count) { }
+		protected override int Limit { get { return Capacity; } }
 		public static FastValueArray<T> Copy(FastValueArray<T> src)
 		{
 			var ret = new FastValueArray<T>(src.Capacity);
@@ -68,12 +71,10 @@ namespace System.Collections.Generic
 		public FixedArray(int capacity, int count) : base(capacity, count) { }
 	}
 
-	/// Its indexer takes any index below Capacity (PlayData fills every slot after Clear, then Resize keeps them).
 	public class FixedValueArray<T> : FastValueArray<T>
 	{
 		public FixedValueArray(int capacity) : base(capacity) { }
 		public FixedValueArray(int capacity, int count) : base(capacity, count) { }
-		protected override int Limit { get { return Capacity; } }
 	}
 
 	/// Objects made once by alloc and handed out again after Clear; at most capacity of them.
