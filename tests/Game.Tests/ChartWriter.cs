@@ -7,9 +7,9 @@ namespace Game.Tests
 	/// (notes/ingame.md §2): signature, header offset, instruments, 32 tracks, then the header.
 	public static class ChartWriter
 	{
-		public const byte NOTE = 1, VOLUME = 2, TEMPO = 3;
+		public const byte NOTE = 1, TEMPO = 3;
 
-		/// One event: track index, tick, type (NOTE/VOLUME/TEMPO) and its 8-byte payload.
+		/// One event: track index, tick, type (NOTE/TEMPO) and its 8-byte payload.
 		public struct Event
 		{
 			public byte Track; public uint Tick; public byte Type; public byte[] Payload;
@@ -54,20 +54,6 @@ namespace Game.Tests
 			w.Write(tempo); w.Write(endTick); w.Write(playTime); w.Write(endTick); w.Write(0u);
 			ms.Position = 4; w.Write(header);
 			return ms.ToArray();
-		}
-
-		/// The small chart shipped as stubs/server/charts/tiny.bytes: BGM and a kick, four lanes, one tap on
-		/// each lane in each of the two screen lines (ticks 192-336 and 480-624, every 48 ticks), the tempo
-		/// and the BGM at tick 0; 120 BPM, 768 ticks, 8 s.
-		public static byte[] Tiny()
-		{
-			return Write(120f, 768, 8f, new[] { "bgm.ogg", "kick.ogg" },
-				new Event(0, 192, NOTE, Note(2, 0, 6)), new Event(1, 240, NOTE, Note(2, 0, 6)),
-				new Event(2, 288, NOTE, Note(2, 0, 6)), new Event(3, 336, NOTE, Note(2, 0, 6)),
-				new Event(0, 480, NOTE, Note(2, 0, 6)), new Event(1, 528, NOTE, Note(2, 0, 6)),
-				new Event(2, 576, NOTE, Note(2, 0, 6)), new Event(3, 624, NOTE, Note(2, 0, 6)),
-				new Event(16, 0, TEMPO, Tempo(120f)),
-				new Event(19, 0, NOTE, Note(1, 150, 6)));
 		}
 	}
 }

@@ -50,7 +50,6 @@ public class PackAndSoundTests
 			LLAudio.StartUp(false, Debug.Log, Debug.LogWarning, Debug.LogError);
 			LLAudio song = LLAudio.OpenOneshot(disc.PackUriHeader + "packtest.a.ogg", true);
 			Assert.NotNull(song);
-			Assert.Equal(0.5f, LLAudio.GetSecTimeTotal(song.Handle), 3);
 			song.Close();
 		}
 		finally

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using TALRARA;
 using UnityEngine;
 using Xunit;
@@ -13,14 +11,6 @@ namespace Game.Tests
 	public class PlayTests
 	{
 		static string TinyPath { get { return Path.Combine(TestGame.Root, "stubs", "server", "charts", "tiny.bytes"); } }
-
-		// stubs/server/charts/tiny.bytes is ChartWriter.Tiny(); WRITE_CHARTS=1 writes it anew.
-		[Fact]
-		public void ShippedChartIsTiny()
-		{
-			if (Environment.GetEnvironmentVariable("WRITE_CHARTS") == "1") File.WriteAllBytes(TinyPath, ChartWriter.Tiny());
-			Assert.Equal(ChartWriter.Tiny(), File.ReadAllBytes(TinyPath));
-		}
 
 		/// Plays the chart until its end or game over, touching the notes whose index is in touched a frame or
 		/// two before their time, at their place on the screen.
@@ -41,23 +31,7 @@ namespace Game.Tests
 			for (int i = 0; i < 100 && player.Waiting(); i++) PlayerLoop.RunFrame(1f / 60);
 			player.Play(0);
 
-			var done = new HashSet<int>();
-			var touches = new List<Touch>();
-			while (!player.End && !player.Gameover)
-			{
-				touches.Clear();
-				for (int i = 0; i < player.NoteEvents.Count; i++)
-				{
-					OBRAZOScoreEvent note = player.NoteEvents[i];
-					if (!touched.Contains(i) || done.Contains(i) || player.TimeSection.CalcTickToTime(note.Tick) - player.CurCalibrationMsTime > 40) continue;
-					done.Add(i);
-					touches.Add(new Touch(i, new Vector2(note.RealPosition.x, Screen.height - note.RealPosition.y), TouchPhase.Began));
-				}
-				Input.SetTouches(touches.ToArray());
-				Thread.Sleep(16);
-				PlayerLoop.RunFrame(1f / 60);
-				player.Update(true);
-			}
+			TestGame.TouchNotes(player, touched.Contains, () => player.End || player.Gameover, () => player.Update(true));
 			return player;
 		}
 

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using TALRARA;
 using UnityEngine;
 using Xunit;
 
@@ -56,7 +58,7 @@ static class TestGame
 	}
 
 	static int fresh;
-	static string ServerSave;
+	public static string ServerSave { get; private set; }
 	public static string ServerState => File.ReadAllText(Path.Combine(ServerSave, "server_state.txt"));
 
 	public static void Frames(Func<bool> until, int max = 1200)
@@ -73,6 +75,29 @@ static class TestGame
 		{
 			Thread.Sleep(16);
 			PlayerLoop.RunFrame(1f / 60);
+		}
+		Assert.True(until());
+	}
+
+	// The play on the score clock until `until`: each note that `touch` takes is touched a frame or two before its
+	// time, at its place on the screen; `frame` runs after each frame.
+	public static void TouchNotes(OBRAZOScorePlayer player, Func<int, bool> touch, Func<bool> until, Action frame = null)
+	{
+		var done = new HashSet<int>();
+		for (int f = 0; f < 1800 && !until(); f++)
+		{
+			var touches = new List<Touch>();
+			for (int i = 0; i < player.NoteEvents.Count; i++)
+			{
+				OBRAZOScoreEvent note = player.NoteEvents[i];
+				if (!touch(i) || done.Contains(i) || player.TimeSection.CalcTickToTime(note.Tick) - player.CurCalibrationMsTime > 40) continue;
+				done.Add(i);
+				touches.Add(new Touch(i, new Vector2(note.RealPosition.x, Screen.height - note.RealPosition.y), TouchPhase.Began));
+			}
+			Input.SetTouches(touches.ToArray());
+			Thread.Sleep(16);
+			PlayerLoop.RunFrame(1f / 60);
+			frame?.Invoke();
 		}
 		Assert.True(until());
 	}
