@@ -136,7 +136,9 @@ static class Program
 		if (!UICamera.Click(go)) { Console.WriteLine("not clickable now: " + go.name); return; }
 		Scene scene = SceneManager.GetCurrentScene();
 		if (scene == null) return;
-		scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go);
+		// As the engine does for an event handler: an exception is logged, and the frames go on.
+		try { scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, go); }
+		catch (Exception e) { UnityEngine.Debug.LogException(e); }
 	}
 
 	// As SceneInput does on submit.
