@@ -40,9 +40,9 @@ public static class Prototype
 		return startup;
 	}
 
-	/// The quick play prefab is not written: its cached blank placeholder gets pages of cells as QuickPlayPage
-	/// reads them (children "1".."n" holding a MiniEyecatch, and one child that is not a cell), in place of
-	/// its blank pages and the blank rows of its page list, which have no cells.
+	/// The quick play prefab is not written: its page list gets blank rows "0".."n" (the names the list gives them) as
+	/// its pages, holding cells as QuickPlayPage reads them (children "1".."n" holding a MiniEyecatch whose texts sit
+	/// under its DataRoot, and one child that is not a cell), in place of its blank pages and rows, which have no cells.
 	public static void BuildQuickPlayPages(int pageCount = 3, int cellCount = 4)
 	{
 		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene");
@@ -55,18 +55,18 @@ public static class Prototype
 		conf.Pages = new QuickPlayPage[pageCount];
 		for (int p = 0; p < pageCount; ++p)
 		{
-			var page = new GameObject("page" + p);
+			var page = rows.Find(p.ToString()).gameObject;
 			new GameObject("bg").transform.parent = page.transform;
 			for (int c = 1; c <= cellCount; ++c)
 			{
 				var cell = new GameObject(c.ToString());
 				var eyecatch = new GameObject("eyecatch") { placeholder = true };
-				eyecatch.AddComponent<MiniEyecatch>();
+				MiniEyecatch e = eyecatch.AddComponent<MiniEyecatch>();
+				e.TitleName.transform.parent = e.ArtistName.transform.parent = e.DataRoot.transform;
 				eyecatch.transform.parent = cell.transform;
 				cell.transform.parent = page.transform;
 			}
 			conf.Pages[p] = page.AddComponent<QuickPlayPage>();
-			page.transform.parent = rows;
 		}
 	}
 
@@ -92,13 +92,15 @@ public static class Prototype
 	}
 
 	/// The option prefab is not written: its switches' check boxes carry SceneCheck, its low-spec popup starts hidden,
-	/// its policy buttons name the texts that the login downloads; the common popup's code inputs report to the popup.
+	/// its coupon button holds its "btn_cell", its policy buttons name the texts that the login downloads; the common
+	/// popup's code inputs report to the popup.
 	public static void BuildOptionScene()
 	{
 		var conf = (OptionSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/OptionScene")).GetComponent<SceneUnityConfig>();
 		foreach (UISwitch s in new[] { conf.SwcVib, conf.SwcSound, conf.SwcVideo, conf.SwcKeySound, conf.SwcKakaoFeed, conf.Swc3Za })
 			if (s.Chk.GetComponents<SceneCheck>().Length == 0) s.Chk.gameObject.AddComponent<SceneCheck>();
 		conf.LowGamePopup.SetActive(false);
+		conf.BtnCoupon.transform.Find("btn_cell");
 		string[] texts = { "access_terms_kr", "privacy_policy_view_kr", "operating_policy_view_kr" };
 		for (int i = 0; i < texts.Length; ++i)
 			conf.DataAccessTerms[i].textPath = "policy/" + texts[i] + ".txt";
@@ -115,12 +117,7 @@ public static class Prototype
 		var main = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/MainFrameWindow")).GetComponent<MainFrame>();
 		TopBarFrame top = main.TopBarFrame;
 		foreach (var (number, digits) in new[] { (top.NumMaxPoint, 7), (top.NumCash, 5), (top.DJView.NumLevel, 2), (main.RankingFrame.NumRank, 5), (main.RankingFrame.NumTotalScore, 8) })
-			for (int i = 0; i < digits; ++i)
-			{
-				var digit = new GameObject(i.ToString());
-				digit.AddComponent<UISprite>();
-				digit.transform.parent = number.transform;
-			}
+			Digits(number, digits);
 	}
 
 	/// The friends prefabs are not written: their rows' buttons carry the names and depths the code reads:
@@ -155,7 +152,8 @@ public static class Prototype
 	}
 
 	/// The my page prefab is not written: its inventory rows hold four cells "0".."3" (MyPageInvenItemSlotRow reads them
-	/// at Awake) whose buttons are named "btn_is<n>" (MyPageInventory parses the name and the row's).
+	/// at Awake) whose buttons are named "btn_is<n>" (MyPageInventory parses the name and the row's) and buy buttons
+	/// "btn_plus"; an equip slot's unuse button sits under its Used object, which an empty slot hides.
 	public static void BuildMyPage()
 	{
 		var conf = (MyPageSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/MyPageScene")).GetComponent<SceneUnityConfig>();
@@ -164,8 +162,12 @@ public static class Prototype
 			{
 				var cell = new GameObject(i.ToString()) { placeholder = true };
 				cell.transform.parent = row;
-				cell.AddComponent<MyPageInvenItemSlot>().Btn.name = "btn_is" + i;
+				MyPageInvenItemSlot slot = cell.AddComponent<MyPageInvenItemSlot>();
+				slot.Btn.name = "btn_is" + i;
+				slot.BtnPlus.name = "btn_plus";
 			}
+		foreach (MyPageInvenEquipSlot slot in conf.Inventory.ItemEquipSlot)
+			slot.BtnUnuse.transform.parent = slot.Used.transform;
 	}
 
 	/// The ranking prefabs are not written: each list row holds a RankingSlot as its first child, whose item buttons are

@@ -5,13 +5,14 @@ using Xunit;
 using static TestGame;
 
 // Equipping through MyInfo's own code: the item collection sends the slots with Req_SetSlotItem, takes
-// them on the server's answer, and the server stand-in keeps them for the next start; unequipping clears the slot.
+// them on the server's answer, and the server stand-in keeps them for the next start; unequipping clears the slot,
+// which my page shows empty.
 public class MyPageTests
 {
 	[Fact]
 	public void EquipAndUnequipAreSentAndKept()
 	{
-		PastLogin();
+		PastLogin(Prototype.BuildMyPage);
 		try
 		{
 			MyInfo.MyItemCollection items = TDM.My.ItemCollection;
@@ -32,6 +33,14 @@ public class MyPageTests
 			Frames(() => changed != null);
 			Assert.Equal(0, items.EquipAddOnId);
 			Assert.Contains("slots=30001,0,90001,100001", ServerState);
+
+			// My page's inventory: the empty add-on slot hides its unuse button; the buy cell opens the shop's partner tab.
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_MYPAGE, false, MyPageScene.PAGE.InventoryDirect);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_MYPAGE && SceneManager.IsStated);
+			Assert.Null(GameObject.Find("ItemEquipSlot1/BtnUnuse"));
+			Click(GameObject.Find("0/0/btn_plus"));
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_SHOP && SceneManager.IsStated);
+			Assert.Equal(ItemTable.CATEGORY.Partner, ((ShopScene)SceneManager.GetCurrentScene()).LD.CurrentCategory);
 		}
 		finally
 		{

@@ -40,17 +40,17 @@ public class QuickPlaySceneTests
 			var scene = (QuickPlayScene)SceneManager.GetCurrentScene();
 			QuickPlaySceneConfig conf = scene.LD.Config;
 
-			// The list holds the songs of DiscStock in id order; each cell shows its song.
+			// The list holds the songs of DiscStock in id order; a search for song 1 leaves its title alone in the cells.
 			Assert.Equal(1, scene.LD.List[0]);
-			MiniEyecatch cell = null;
+			scene.OnMessage(SceneInput.MSG_SCENEINPUT_SUMMIT, new SceneInput.InputEvent { input = conf.SearchKeyboard, text = disc.FullName });
+			var titles = new System.Collections.Generic.List<string>();
 			foreach (QuickPlayPage page in conf.Pages)
-				for (int i = 0; i < page.Locked.Length; ++i)
-					if (page.Locked[i].discId == 1) cell = page.MiniEyecatches[i];
-			Assert.NotNull(cell);
-			Assert.Equal(disc.FullName, cell.TitleName.text);
+				foreach (MiniEyecatch e in page.MiniEyecatches)
+					if (e.TitleName.gameObject.activeInHierarchy) titles.Add(e.TitleName.text);
+			Assert.Equal(new[] { disc.FullName }, titles);
 
-			// A tap on the cell fetches the line scores, then opens the pattern popup on that song.
-			scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, cell.Button.gameObject);
+			// A tap on its cell (row 0, cell 1) fetches the line scores, then opens the pattern popup on that song.
+			Click(GameObject.Find("0/1/eyecatch/Button"));
 			QuickPlayPatternPopup popup = conf.PatternPopup;
 			Frames(() => popup.IsOpened);
 			Assert.Equal(1, popup.DiscId);
