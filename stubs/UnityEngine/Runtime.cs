@@ -153,10 +153,14 @@ namespace UnityEngine
 			return any;
 		}
 
+		/// <summary>An activation (or an instantiation) wakes and enables the children before their parent, as the game's
+		/// scripts need (a profile card sets its level number at Awake); a deactivation goes from the parent down.</summary>
 		internal static void Refresh(GameObject g)
 		{
-			foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour m) Refresh(m);
+			bool act = g.activeInHierarchy;
+			if (!act) foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour m) Refresh(m);
 			foreach (Transform t in g.transform.children.ToArray()) Refresh(t.gameObject);
+			if (act) foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour m) Refresh(m);
 		}
 
 		internal static void Refresh(MonoBehaviour m)

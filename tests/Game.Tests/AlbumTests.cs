@@ -1,11 +1,35 @@
 using System.IO;
 using System.Reflection;
+using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // The album's favourites as AlbumScene keeps them (SetFavorite + SaveFavoriteList) and as the next start reads
 // them (ClearFavoriteList + LoadFavoriteList in MyDiscCollection.LoadAll): favorite.bin under the cache folder.
+// The album opened: its profile card copies the top bar's card (level icon, experience gauge) at Awake, its level number awake.
 public class AlbumTests
 {
+	[Fact]
+	public void AlbumOpensWithTheProfileCardOnThePlayersLevel()
+	{
+		PastLogin(() => { Prototype.BuildMainFrame(); Prototype.BuildAlbum(); });
+		try
+		{
+			// The frames as a scene before leaves them: the top bar's card set up on the player.
+			MainFrame.Open();
+			MainFrame.Inst.TopBarFrame.Open();
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_ALBUM, false);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_ALBUM && SceneManager.IsStated);
+			DJProfileView card = Object.FindObjectsOfType<AlbumSceneConfig>()[0].DJView;
+			Assert.Equal((DJProfileView.GetLevelIconSprName(TDM.My.DJ.Level), TDM.My.ExpRatio), (card.IconLevel.spriteName, card.GaugeExp.fillAmount));
+			Assert.Equal(0, PlayerLoop.ExceptionCount);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
 	[Fact]
 	public void FavouritesAreKeptForTheNextStart()
 	{
