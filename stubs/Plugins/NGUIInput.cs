@@ -201,7 +201,8 @@ public class UIInput : MonoBehaviour
 }
 
 /// <summary>
-/// Setting sliderValue (clamped to 0..1) to a new value calls onValueChange, from code as from the user.
+/// Setting sliderValue (clamped to 0..1) to a new value calls onValueChange, from code as from the user;
+/// Start calls it once with the value the slider starts with.
 /// isPress follows OnPress; isPressLastUpdate stays true until the LateUpdate after the release.
 /// </summary>
 public class UISlider : MonoBehaviour
@@ -226,6 +227,8 @@ public class UISlider : MonoBehaviour
 			if (onValueChange != null) onValueChange(v);
 		}
 	}
+
+	void Start() { if (onValueChange != null) onValueChange(mValue); }
 
 	void OnPress(bool pressed)
 	{

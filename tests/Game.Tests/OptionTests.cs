@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// Options: the switches and the calibration kept in opt.bin and read back at the next start; a coupon
-// entered in OptionScene's popup: one the server stand-in knows gives its reward, an unknown one the error popup.
+// Options: the switches and the calibration kept in opt.bin and read back at the next start, the calibration shown
+// on opening; a coupon entered in OptionScene's popup: one the server stand-in knows gives its reward, an unknown one the error popup.
 public class OptionTests
 {
 	[Fact]
@@ -33,9 +33,11 @@ public class OptionTests
 		PastLogin(Prototype.BuildOptionScene);
 		try
 		{
+			TDM.My.Option.Calibration = -40; // as a start reads it back (above)
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_OPTION, false);
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_OPTION && SceneManager.IsStated);
 			OptionSceneConfig conf = UnityEngine.Object.FindObjectsOfType<OptionSceneConfig>()[0];
+			Assert.Equal("-40", conf.TextCalibration.text); // the slider reports its value once it starts
 
 			// The coupon button, the code typed in the popup, its OK: the answer comes in the game's popup.
 			CommonPopup popup = null;
