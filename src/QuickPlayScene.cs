@@ -53,6 +53,7 @@ public sealed class QuickPlayScene : SceneUnity
 		MainFrame.Inst.QuickMenuFrame.Open();
 		MainFrame.Inst.QuickMenuFrame.ChangeView(SceneId);
 		MainFrame.Inst.RankingFrame.Open();
+		MainFrame.Inst.RankingFrame.SetInfo();
 		MainFrame.Inst.BackgroundFrame.Open();
 		MainFrame.EndSceneChange();
 
