@@ -72,7 +72,7 @@ public static class Prototype
 
 	/// The album prefab is not written: its list's rows are the config's cells (AlbumSceneConfig.Cells), their
 	/// buttons carry the names AlbumScene matches ("cell", "btn_star"), a cell's texts sit under its enabled or
-	/// disabled look, the lyrics under their panel, and the movie page starts hidden.
+	/// disabled look, the lyrics under their panel, the movie page starts hidden, and the card's level is drawn in digits.
 	public static void BuildAlbum()
 	{
 		var conf = (AlbumSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/AlbumScene")).GetComponent<SceneUnityConfig>();
@@ -89,6 +89,7 @@ public static class Prototype
 		}
 		conf.LyricsLabel.transform.parent = conf.LyricsPanel.transform;
 		conf.MoviePage.gameObject.SetActive(false);
+		Digits(conf.DJView.NumLevel, 2);
 	}
 
 	/// The option prefab is not written: its switches' check boxes carry SceneCheck, its low-spec popup starts hidden,
@@ -230,9 +231,9 @@ public static class Prototype
 			batch.Atlas = batch.GetComponent<UIAtlas>();
 			batch.SpriteNames = new[] { batch.name };
 		}
-		// Their numbers are drawn with digit sprites (children "0".."n"): the result page's and the pattern popup's record.
+		// Their numbers are drawn with digit sprites (children "0".."n"): the result page's, its card's level and the pattern popup's record.
 		ResultPage page = result.Result;
-		foreach (var (number, count) in new[] { (page.RecordTotalScore, 7), (page.RecordMaxCombo, 4), (page.RecordBreak, 4), (page.RecordAccuracy, 4), (page.RewardExp, 5), (page.RewardMaxPoint, 5) })
+		foreach (var (number, count) in new[] { (page.RecordTotalScore, 7), (page.RecordMaxCombo, 4), (page.RecordBreak, 4), (page.RecordAccuracy, 4), (page.RewardExp, 5), (page.RewardMaxPoint, 5), (result.DJView.NumLevel, 2) })
 			Digits(number, count);
 		// Its ranking list's rows hold a RankingSlot as their first child (ResultRankingPage reads GetChild(0)).
 		foreach (Transform row in result.Ranking.RankingList.BasePositionTransfrom)

@@ -21,7 +21,7 @@ public class AlbumTests
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_ALBUM, false);
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_ALBUM && SceneManager.IsStated);
 			DJProfileView card = Object.FindObjectsOfType<AlbumSceneConfig>()[0].DJView;
-			Assert.Equal((DJProfileView.GetLevelIconSprName(TDM.My.DJ.Level), TDM.My.ExpRatio), (card.IconLevel.spriteName, card.GaugeExp.fillAmount));
+			Assert.Equal((DJProfileView.GetLevelIconSprName(TDM.My.DJ.Level), TDM.My.ExpRatio, (uint)TDM.My.DJ.Level), (card.IconLevel.spriteName, card.GaugeExp.fillAmount, card.NumLevel.Value));
 			Assert.Equal(0, PlayerLoop.ExceptionCount);
 		}
 		finally

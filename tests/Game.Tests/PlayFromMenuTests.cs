@@ -23,6 +23,7 @@ public class PlayFromMenuTests
 
 		Prototype.BuildQuickPlayPages();
 		Prototype.BuildPlayLayout();
+		Prototype.BuildMainFrame();
 		SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
 		Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
 		var quickPlay = (QuickPlayScene)SceneManager.GetCurrentScene();
@@ -58,6 +59,13 @@ public class PlayFromMenuTests
 			Assert.Equal((true, answer.ScoreCurrent, answer.ClassCurrent), (record.WasRecorded, record.Score, record.Class));
 			Assert.True(answer.IsNewRecord);
 			Assert.False(TDM.My.RecordCollection.GetRecord(1, DiscInfo.PATTERN_TYPE._4_1).WasRecorded);
+
+			// Back at song select, its ranking frame shows the player's total score and rank, as the main menu's does.
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
+			RankingFrame frame = MainFrame.Inst.RankingFrame;
+			Assert.Equal(((uint)CGameSystem.GetMyTotalScore(), (uint)CGameSystem.GetMyTotalRank()), (frame.NumTotalScore.Value, frame.NumRank.Value));
+			Assert.NotEqual(0u, frame.NumRank.Value);
 		}
 		finally
 		{
