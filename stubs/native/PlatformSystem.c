@@ -8,6 +8,8 @@
 #include <dlfcn.h>
 #include <unistd.h>
 #include <sys/stat.h>
+#include "fpack.h"
+#include "ogg.h"
 
 #define CP(d, s) snprintf(d, sizeof d, "%s", (s) ? (s) : "")
 #define N(a) (int)(sizeof a / sizeof a[0])
@@ -108,6 +110,7 @@ typedef struct { int id, pt, tier, n, date; char kind[16], img[96]; } Ach;
 typedef struct { int id; char img[96], link[96], type[8], text[160]; } Notice;
 typedef struct { int lv, sc[3], s1, s2; char name[32], img[96]; } Player;
 typedef struct { int lv, app, guid, block, gday, inv; char uid[32], nick[32], img[96], recom[16]; } Friend;
+typedef struct { int guid, song, sc[6]; } FRec;
 typedef struct { int id, guid, prod, taken; char nick[32], text[160]; } Memo;
 typedef struct { int type, val, used; char code[32]; } Coupon;
 typedef struct { char type[8], url[160]; } Res;
@@ -122,6 +125,7 @@ static Ach AC[64]; static int nAC;
 static Notice NO[16]; static int nNO;
 static Player PL[128]; static int nPL;
 static Friend FR[64]; static int nFR;
+static FRec FRC[256]; static int nFRC;
 static Memo ME[64]; static int nME;
 static Coupon CO[32]; static int nCO;
 static Res RS[32]; static int nRS;
@@ -132,6 +136,7 @@ static struct {
 	int guid, exp, pts, qp, slot[4], ig[3], blockmsg, feed, sns, plays, inserted, rcount, rreward, rprod, iprod, invtot, invtoday, invday;
 } A;
 static int qact[3] = {-1, -1, -1}, qprog[3][5], qdone[3] = {-1, -1, -1};
+static int rk_prev[3]; /* the player's total, 3-line and 4-line ranks at the previous ranking request */
 
 static Song *song(int id) { for (int i = 0; i < nS; i++) if (S[i].id == id) return &S[i]; return 0; }
 static Item *item(int id) { for (int i = 0; i < nIT; i++) if (IT[i].id == id) return &IT[i]; return 0; }
@@ -201,6 +206,12 @@ static void rfriend(char **f)
 	CP(r->uid, f[0]); CP(r->nick, f[1]); r->lv = atoi(f[2]); r->app = atoi(f[3]); r->guid = atoi(f[4]);
 	r->block = atoi(f[5]); CP(r->img, f[6]); CP(r->recom, f[7]); r->gday = r->inv = 0;
 }
+static void rfrec(char **f)
+{
+	FRec *r = &FRC[nFRC < N(FRC) ? nFRC++ : nFRC - 1];
+	r->guid = atoi(f[0]); r->song = atoi(f[1]);
+	ints(f[2], r->sc, 6);
+}
 static void rmemo(char **f)
 {
 	Memo *m = &ME[nME < N(ME) ? nME++ : nME - 1];
@@ -241,6 +252,7 @@ static void kv(char *k, char *v)
 	else if (!strcmp(k, "block_msg")) A.blockmsg = atoi(v);
 	else if (!strcmp(k, "sns")) A.sns = !strcmp(v, "kakao") ? 1 : !strcmp(v, "guest") ? 2 : 0;
 	else if (!strcmp(k, "plays")) A.plays = atoi(v);
+	else if (!strcmp(k, "rank")) ints(v, rk_prev, 3);
 	else if (!strcmp(k, "recom_inserted")) A.inserted = atoi(v);
 	else if (!strcmp(k, "recom_count")) A.rcount = atoi(v);
 	else if (!strcmp(k, "recom_rewarded")) A.rreward = atoi(v);
@@ -288,7 +300,7 @@ static void save(void)
 	if (!f) return;
 	fprintf(f, "exp=%d\npoints=%d\nqpoint=%d\nslots=%d,%d,%d,%d\ningame=%d,%d,%d\nblock_msg=%d\nsns=%s\nplays=%d\n", A.exp, A.pts, A.qp,
 		A.slot[0], A.slot[1], A.slot[2], A.slot[3], A.ig[0], A.ig[1], A.ig[2], A.blockmsg, A.sns == 1 ? "kakao" : A.sns == 2 ? "guest" : "none", A.plays);
-	fprintf(f, "recom_inserted=%d\nrecom_rewarded=%d\ninvite=%d,%d,%d\nown=", A.inserted, A.rreward, A.invtot, A.invtoday, A.invday);
+	fprintf(f, "recom_inserted=%d\nrecom_rewarded=%d\ninvite=%d,%d,%d\nrank=%d,%d,%d\nown=", A.inserted, A.rreward, A.invtot, A.invtoday, A.invday, rk_prev[0], rk_prev[1], rk_prev[2]);
 	for (i = 0; i < nOW; i++) fprintf(f, "%d:%d,", OW[i].id, OW[i].rep);
 	fprintf(f, "\nrec=");
 	for (i = 0; i < 256; i++) for (j = 0; j < 6; j++) if (R[i][j].score) fprintf(f, "%d:%d:%d:%d:%d:%d,", i, j, R[i][j].score, R[i][j].cls, R[i][j].pf, R[i][j].ac);
@@ -311,9 +323,10 @@ static void load(void)
 	loaded = 1;
 	findroot();
 	if (!SAVE[0] && e) CP(SAVE, e);
-	nS = nIT = nP = nQ = nAC = nNO = nPL = nFR = nME = nCO = nRS = nOW = 0;
+	nS = nIT = nP = nQ = nAC = nNO = nPL = nFR = nFRC = nME = nCO = nRS = nOW = 0;
 	memset(&A, 0, sizeof A);
 	memset(R, 0, sizeof R);
+	memset(rk_prev, 0, sizeof rk_prev);
 	rows("catalogue/songs.txt", rsong);
 	rows("catalogue/items.txt", ritem);
 	rows("catalogue/products.txt", rprod);
@@ -322,6 +335,7 @@ static void load(void)
 	rows("catalogue/notices.txt", rnotice);
 	rows("catalogue/players.txt", rplayer);
 	rows("catalogue/friends.txt", rfriend);
+	rows("catalogue/friend_records.txt", rfrec);
 	rows("catalogue/memos.txt", rmemo);
 	rows("catalogue/coupons.txt", rcoupon);
 	rows("catalogue/resources.txt", rres);
@@ -422,7 +436,6 @@ int Req_GetPatternUrl(int earphone)
 	Song *s = song(cur_song);
 	if (!s) return req(1);
 	snprintf(r, sizeof r, "pt/%s/%s_%d_%d.bytes", s->name, s->name, cur_line, cur_tier + 1);
-	if (!pt_exists(r)) snprintf(r, sizeof r, "pt/%s/%s_%d_1.bytes", s->name, s->name, cur_line);
 	snprintf(pturl, sizeof pturl, "%s", url(r));
 	return req(pt_exists(r) ? 0 : 1);
 }
@@ -511,7 +524,7 @@ FI1(GetAchievementIdx, i >= 0 && i < n_ach_new ? ach_new[i] : -1)
 /* ---- rankings ---- */
 typedef struct { int score, lv, s1, s2, me; const char *name, *img; } Row;
 static Row RK[160], LS[80];
-static int nRK, nRKload, nLS, my_rank;
+static int nRK, nRKload, nLS, my_rank, rk_status;
 static int rowcmp(const void *a, const void *b) { const Row *x = a, *y = b; return y->score - x->score; }
 static int ranks(int line, Row *o)
 {
@@ -523,10 +536,13 @@ static int ranks(int line, Row *o)
 	for (int i = 0; i < n; i++) if (o[i].me) my_rank = i + 1;
 	return n;
 }
+/* a request from rank 1 compares the player's rank with the one saved at the previous such request (up > 0, down < 0) */
 int Req_GetLineTopRank(int line, int start, int end)
 {
+	int k = line == 3 ? 1 : line == 4 ? 2 : 0;
 	L();
 	nRK = ranks(line, RK);
+	if (start <= 1) { rk_status = rk_prev[k] ? rk_prev[k] - my_rank : 0; rk_prev[k] = my_rank; }
 	if (end > nRKload) nRKload = end < nRK ? end : nRK;
 	return req(0);
 }
@@ -543,23 +559,24 @@ FI1(GetRankSlotItem2, rk(i)->s2)
 FS1(GetRankNickName, rk(i)->name ? rk(i)->name : "")
 FS1(GetRankImgURL, url(rk(i)->img))
 FI(GetMyRank, my_rank)
-FI(GetMyRankStatus, 0)
+FI(GetMyRankStatus, rk_status)
 const char *GetTopRankDate(void) { char *b = rb(); snprintf(b, 16, "%d", today()); return b; }
 static int mytotal(int what) { static Row t[160]; ranks(0, t); return what ? myscore(0) : my_rank; }
 FI(GetMyTotalRank, mytotal(0))
 FI(GetMyTotalScore, mytotal(1))
-FI(GetMyTotalStatus, 0)
+FI(GetMyTotalStatus, rk_prev[0] ? rk_prev[0] - mytotal(0) : 0)
 
-/* line score of one song and line count: the app friends' scores and the player's best */
+/* line score of one song and line count: the app friends' best scores (catalogue/friend_records.txt) and the player's best */
 static void linescore(int sg, int line)
 {
 	nLS = 0;
-	for (int i = 0; i < nFR && nLS < N(LS) - 1; i++) {
-		if (!FR[i].app) continue;
-		unsigned h = (unsigned)(FR[i].guid * 2654435761u + sg * 40503u + line * 977u);
-		if (h % 3 == 0) continue;
-		Row r = {(int)(h % 800000) + 100000, FR[i].lv, 0, 0, 0, FR[i].nick, FR[i].img};
-		LS[nLS++] = r;
+	for (int i = 0; i < nFRC && nLS < N(LS) - 1; i++) {
+		Friend *f = fguid(FRC[i].guid);
+		int fbest = 0;
+		if (!f || !f->app || FRC[i].song != sg) continue;
+		for (int t = 0; t < 3; t++) if (FRC[i].sc[(line - 3) * 3 + t] > fbest) fbest = FRC[i].sc[(line - 3) * 3 + t];
+		Row r = {fbest, f->lv, 0, 0, 0, f->nick, f->img};
+		if (fbest) LS[nLS++] = r;
 	}
 	int best = 0;
 	for (int t = 0; t < 3; t++) if (rec(sg, (line - 3) * 3 + t)->score > best) best = rec(sg, (line - 3) * 3 + t)->score;
@@ -924,7 +941,6 @@ const char *stub_pp(const char *what)
 	}
 	return b;
 }
-/* a purchase that a test marked paid: by platform product id or store id; Q points are taken for Q-priced products */
 /* ---- album music player (dmaudioplay*): play list, order, repeat, shuffle, state queue; playback is timed, not sounded ---- */
 typedef struct { int id; float len; char snd[128], pack[512]; } Node;
 typedef struct { int order, id, state; } StateData;
@@ -933,38 +949,22 @@ static int nND, ORD[256], nORD, cur = -1, rep, shuf, opened = -1, playing, pause
 static float tsec;
 static StateData SQ[32];
 static int sq_h, sq_t;
-static int (*fp_open)(int, const char *, int, void *, void *);
-static int (*fp_close)(int);
 static void push(int st) { StateData s = {cur, cur >= 0 ? ND[ORD[cur]].id : -1, st}; SQ[sq_t++ & 31] = s; }
-/* the sound's length: the last granule position of the Ogg named snd inside the tar pack (44.1 kHz assumed when the rate is unread) */
-static float ogglen(const char *pack, const char *snd)
+/* the sound's length: the Ogg named snd in the opened pack (60 s when unread) */
+static float ogglen(int id, const char *snd)
 {
-	FILE *f = fopen(pack, "rb");
-	unsigned char h[512];
-	float len = 60;
-	if (!f) return len;
-	while (fread(h, 1, 512, f) == 512 && h[0]) {
-		long sz = strtol((char *)h + 124, 0, 8), at = ftell(f);
-		const char *nm = strrchr((char *)h, '/') ? strrchr((char *)h, '/') + 1 : (char *)h;
-		if (!strcmp(nm, snd) && sz > 64) {
-			unsigned char *b = malloc(sz);
-			if (fread(b, 1, sz, f) == (size_t)sz) {
-				unsigned rate = 44100;
-				for (long k = 0; k + 16 < sz; k++) if (!memcmp(b + k, "\x01vorbis", 7)) { rate = b[k + 12] | b[k + 13] << 8 | b[k + 14] << 16 | (unsigned)b[k + 15] << 24; break; }
-				for (long k = sz - 27; k >= 0; k--)
-					if (!memcmp(b + k, "OggS", 4)) { long long g = 0; for (int j = 7; j >= 0; j--) g = g << 8 | b[k + 6 + j]; if (g > 0 && rate) len = (float)g / rate; break; }
-			}
-			free(b);
-			break;
-		}
-		fseek(f, at + (sz + 511) / 512 * 512, SEEK_SET);
-	}
-	fclose(f);
-	return len;
+	char u[160];
+	int sz;
+	long rate, ch;
+	snprintf(u, sizeof u, "fpk://%d:/%s", id, snd);
+	unsigned char *b = fpack_load_any(u, &sz);
+	double sec = b ? ogg_seconds(b, sz, &rate, &ch) : 0;
+	free(b);
+	return sec > 0 ? (float)sec : 60;
 }
 static void closenode(void)
 {
-	if (fpk >= 0 && fp_close) fp_close(fpk);
+	if (fpk >= 0) fpack_close(fpk);
 	fpk = opened = -1;
 	playing = paused = 0;
 	tsec = 0;
@@ -974,17 +974,9 @@ static int opennode(void)
 	if (cur < 0 || cur >= nORD) return -1;
 	closenode();
 	Node *n = &ND[ORD[cur]];
-	if (!fp_open) {
-		Dl_info di;
-		char p[1400];
-		void *h = 0;
-		if (dladdr((void *)opennode, &di) && di.dli_fname) { snprintf(p, sizeof p, "%s", di.dli_fname); if (strrchr(p, '/')) strcpy(strrchr(p, '/') + 1, "libfpack.so"); h = dlopen(p, RTLD_NOW); }
-		if (!h) h = dlopen("libfpack.so", RTLD_NOW);
-		if (h) { fp_open = (int (*)(int, const char *, int, void *, void *))dlsym(h, "fpack_open"); fp_close = (int (*)(int))dlsym(h, "fpack_close"); }
-	}
 	if (access(n->pack, R_OK)) return -1;
-	fpk = fp_open ? fp_open((int)strlen(n->pack), n->pack, 1, 0, 0) : -1;
-	if (n->len <= 0) n->len = ogglen(n->pack, n->snd);
+	fpk = fpack_open((int)strlen(n->pack), n->pack, 1, 0, 0);
+	if (n->len <= 0) n->len = ogglen(fpk, n->snd);
 	opened = ORD[cur];
 	playing = 1;
 	push(101);

@@ -1,10 +1,10 @@
 /* Stand-in for the native simpleal audio device: buffers, plays, states and clock-driven play times; sounds nothing. */
 #include <stdlib.h>
 #include <string.h>
-#include <stdint.h>
 #include <math.h>
 #include <time.h>
 #include "fpack.h"
+#include "ogg.h"
 
 enum { PLAYING = 101, PAUSED = 102, STOPPED = 103, PREPARE = 105, T_PCM = 1, T_STREAM = 2,
 	E_NOT_INIT = -10104, E_BUF_FULL = -10101, E_BAD_BUF = -10102, E_PLAY_FULL = -10201, E_PLAY_BAD_BUF = -10202,
@@ -20,22 +20,15 @@ static int inited, bufMax, playMax, nextKey = 1, lastPlay = -1;
 
 static double now(void) { struct timespec t; clock_gettime(CLOCK_MONOTONIC, &t); return t.tv_sec + t.tv_nsec * 1e-9; }
 
-/* Length from an Ogg Vorbis: last page's granule position / rate of the identification header; else 1 s. */
+/* Length from an Ogg Vorbis (ogg.c); else 1 s. */
 static void soundinfo(const unsigned char *b, int n, INFO *in)
 {
 	long rate = 0, ch = 2;
-	int64_t gran = -1;
-	const unsigned char *p = b + 27 + (n > 27 ? b[26] : 0);
-	if (n > 27 && p + 16 <= b + n && !memcmp(b, "OggS", 4) && p[0] == 1 && !memcmp(p + 1, "vorbis", 6)) {
-		ch = p[11];
-		rate = p[12] | p[13] << 8 | p[14] << 16 | (long)p[15] << 24;
-		for (int i = n - 27; i >= 0 && gran <= 0; i--)
-			if (!memcmp(b + i, "OggS", 4) && !b[i + 4]) { gran = 0; for (int k = 7; k >= 0; k--) gran = gran << 8 | b[i + 6 + k]; }
-	}
+	double sec = ogg_seconds(b, n, &rate, &ch);
 	in->frequency = rate > 0 ? (int)rate : 44100;
 	in->channelCount = ch > 0 ? (int)ch : 2;
 	in->bitrate = 16;
-	in->secTimeLength = (rate > 0 && gran > 0) ? (float)((double)gran / rate) : 1.0f;
+	in->secTimeLength = sec > 0 ? (float)sec : 1.0f;
 	in->pcmSizePerSec = in->frequency * in->channelCount * 2;
 	in->pcmSize = (int)(in->secTimeLength * in->pcmSizePerSec);
 }
