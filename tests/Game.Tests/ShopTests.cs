@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// TPM's own purchase flow through the common popup: a song bought with MAX points is paid, owned and downloaded;
+// TPM's own purchase flow through the common popup: a song bought with MAX points (the question names it and its
+// price) is paid, owned and downloaded;
 // a too dear item ends in the shortage popup, whose charge button reaches the caller; a guest is stopped.
 public class ShopTests
 {
@@ -32,6 +33,8 @@ public class ShopTests
 			Assert.False(disc.IsHaved);
 			TPM.STATE result = TPM.STATE.None;
 			TPM.Open(TDM.ItemTable.GetSimpleProductByItemId(6), null, s => result = s);
+			Frames(() => GameObject.Find("DefaultBoxText") != null);
+			Assert.Equal("ITEMSHOP_POPUP_001_BUYITEM Pulse Drive ITEMSHOP_007_PRICE_MAX 1000", GameObject.Find("DefaultBoxText").GetComponent<UILabel>().text);
 			Press("TwoButtonGreen");	// buy
 			Press("OneButtonGreen");	// bought: download
 			Press("OneButtonGreen");	// downloaded
