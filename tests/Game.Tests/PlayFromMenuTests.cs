@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using TALRARA;
+using UnityEngine;
 using Xunit;
 using static TestGame;
 
@@ -59,6 +60,21 @@ public class PlayFromMenuTests
 			Assert.Equal((true, answer.ScoreCurrent, answer.ClassCurrent), (record.WasRecorded, record.Score, record.Class));
 			Assert.True(answer.IsNewRecord);
 			Assert.False(TDM.My.RecordCollection.GetRecord(1, DiscInfo.PATTERN_TYPE._4_1).WasRecorded);
+
+			// Past a friend (Mina's 17500 on this song's 3 lines, from the catalogue): the ranking switch page names her.
+			Assert.True(result.IsRankUp);
+			// Its buttons wait for the level-up popup (a tap anywhere) and the quest and achievement popups (their OK).
+			ClockFrames(() =>
+			{
+				GameObject tap = GameObject.Find("BtnAnythingTouch") ?? (CommonPopup.IsOpened ? GameObject.Find("OneButtonGreen") : null);
+				if (tap != null) result.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, tap);
+				return page.BtnRankingSwitchBtnComponent.isEnabled;
+			});
+			Click(page.BtnRankingSwitch);
+			Frames(() => result.LD.CurrentPageInstance == result.LD.Config.RankingSwitch);
+			Assert.Equal("Mina", result.LD.Config.RankingSwitch.TextOtherName.text);
+			// The level-up reached the result's profile card, with no exception on the way.
+			Assert.Equal(((uint)TDM.My.DJ.Level, 0), (result.LD.Config.DJView.NumLevel.Value, PlayerLoop.ExceptionCount));
 
 			// Back at song select, its ranking frame shows the player's total score and rank, as the main menu's does.
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
