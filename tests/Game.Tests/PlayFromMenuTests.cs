@@ -71,7 +71,7 @@ public class PlayFromMenuTests
 				return page.BtnRankingSwitchBtnComponent.isEnabled;
 			});
 			Click(page.BtnRankingSwitch);
-			Frames(() => result.LD.CurrentPageInstance == result.LD.Config.RankingSwitch);
+			Frames(() => result.LD.CurrentPageInstance == (ResultScene.IPageInterface)result.LD.Config.RankingSwitch);
 			Assert.Equal("Mina", result.LD.Config.RankingSwitch.TextOtherName.text);
 			// The level-up reached the result's profile card, with no exception on the way.
 			Assert.Equal(((uint)TDM.My.DJ.Level, 0), (result.LD.Config.DJView.NumLevel.Value, PlayerLoop.ExceptionCount));
