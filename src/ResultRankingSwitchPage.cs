@@ -193,7 +193,7 @@ public class ResultRankingSwitchPage : MonoBehaviour	, ISceneMessage , ResultSce
 					// If the chosen friend matches this condition, the blocked notice is shown and
 					// no message is sent.
 					if(TextOtherName.text.CompareTo(friendName) == 0 &&
-					   (!CGameSystem.GetAppFriendBlockedFeed(i) || CGameSystem.GetAppFriendIsBlockedMsg(i)))
+					   (CGameSystem.GetAppFriendBlockedFeed(i) || CGameSystem.GetAppFriendIsBlockedMsg(i)))
 					{
 						//해당 친구는 스토리를 차단했습니다.
 						//스토리를 보낼 수 없습니다

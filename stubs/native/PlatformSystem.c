@@ -904,7 +904,15 @@ void SNS_sendMsg(int i, const char *uid)
 		if (uid && !strcmp(FR[k].uid, uid) && !FR[k].block && A.sns == 1) { post("InviteFriendSuccessed"); return; }
 	post("InviteFriendFailed");
 }
-void SNS_sendItem(int i, const char *uid, const char *msg) {}
+/* a message to a friend: what Kakao delivers is kept in $GAME_SERVER_SAVE/kakao_sent.txt, a "user id|text" line each */
+void SNS_sendItem(int i, const char *uid, const char *msg)
+{
+	char p[1400];
+	FILE *f;
+	L();
+	snprintf(p, sizeof p, "%s/kakao_sent.txt", SAVE);
+	if (SAVE[0] && A.sns == 1 && (f = fopen(p, "a"))) { fprintf(f, "%s|%s\n", uid ? uid : "", msg ? msg : ""); fclose(f); }
+}
 FS1(GetNickName, A.sns == 2 ? "Guest" : A.nick)
 FS1(GetUserImgUrl, A.sns == 2 ? "" : url(A.img))
 FS1(GetUserID, A.sns == 2 ? "guest" : A.uid)

@@ -72,7 +72,19 @@ public class PlayFromMenuTests
 			});
 			Click(page.BtnRankingSwitch);
 			Frames(() => result.LD.CurrentPageInstance == (ResultScene.IPageInterface)result.LD.Config.RankingSwitch);
-			Assert.Equal("Mina", result.LD.Config.RankingSwitch.TextOtherName.text);
+			ResultRankingSwitchPage rankUp = result.LD.Config.RankingSwitch;
+			Assert.Equal("Mina", rankUp.TextOtherName.text);
+			// A boast to her (she blocks nothing) asks the story question, and its OK sends the story through Kakao.
+			Frames(() => rankUp.BtnBoastBtnComponent.isEnabled);
+			Click(rankUp.BtnBoast);
+			CommonPopup popup = GameObject.Find("CommonPopup").GetComponent<CommonPopup>();
+			Frames(() => CommonPopup.IsOpened);
+			Assert.Equal("KAKAO_MESSAGE_006_KAKAOSTORY Mina", popup.DefaultBoxText.text);
+			Click(popup.TwoButtonGreen);
+			Frames(() => CommonPopup.IsOpened && popup.DefaultBoxText.text.StartsWith("KAKAO_MESSAGE_010"));
+			Assert.Equal(("KAKAO_MESSAGE_010_KAKAORANKCHANGEFEED Mina", false), (popup.DefaultBoxText.text, rankUp.BtnBoast.activeSelf));
+			Assert.StartsWith("k2001|KAKAO_MESSAGE_003_RANKCHANGE ", File.ReadAllText(Path.Combine(ServerSave, "kakao_sent.txt")));
+			Click(popup.OneButtonGreen);
 			// The level-up reached the result's profile card, with no exception on the way.
 			Assert.Equal(((uint)TDM.My.DJ.Level, 0), (result.LD.Config.DJView.NumLevel.Value, PlayerLoop.ExceptionCount));
 
