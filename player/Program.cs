@@ -83,6 +83,8 @@ static class Program
 		Prototype.BuildMyPage();
 		Prototype.BuildRankings();
 		Prototype.BuildShop();
+		Prototype.BuildNumbers();
+		Prototype.BuildCommonPopup();
 	}
 
 	class Held { public int id; public Vector2 at; public double end; public bool begun, ended; }

@@ -72,7 +72,7 @@ public static class Prototype
 
 	/// The album prefab is not written: its list's rows are the config's cells (AlbumSceneConfig.Cells), their
 	/// buttons carry the names AlbumScene matches ("cell", "btn_star"), a cell's texts sit under its enabled or
-	/// disabled look, the lyrics under their panel, the movie page starts hidden, and the card's level is drawn in digits.
+	/// disabled look, the lyrics under their panel, and the movie page starts hidden.
 	public static void BuildAlbum()
 	{
 		var conf = (AlbumSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/AlbumScene")).GetComponent<SceneUnityConfig>();
@@ -89,7 +89,6 @@ public static class Prototype
 		}
 		conf.LyricsLabel.transform.parent = conf.LyricsPanel.transform;
 		conf.MoviePage.gameObject.SetActive(false);
-		Digits(conf.DJView.NumLevel, 2);
 	}
 
 	/// The option prefab is not written: its switches' check boxes carry SceneCheck, its low-spec popup starts hidden,
@@ -109,16 +108,10 @@ public static class Prototype
 		popup.CouponCodeInput.eventReceiver = popup.RecommendCodeInput.eventReceiver = popup.gameObject;
 	}
 
-	/// The main frame prefab is not written: the top bar's points, Q points and level and the ranking frame's rank
-	/// and score are UINumbers, drawn with digit sprites that UINumber finds as children named "0".."n" at Awake.
 	/// The tutorial popup's prefab carries its TutorialPopup (GetSingleton instantiates it without asking for it).
 	public static void BuildMainFrame()
 	{
 		((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/TutorialPopup")).GetComponent<TutorialPopup>();
-		var main = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/MainFrameWindow")).GetComponent<MainFrame>();
-		TopBarFrame top = main.TopBarFrame;
-		foreach (var (number, digits) in new[] { (top.NumMaxPoint, 7), (top.NumCash, 5), (top.DJView.NumLevel, 2), (main.RankingFrame.NumRank, 5), (main.RankingFrame.NumTotalScore, 8) })
-			Digits(number, digits);
 	}
 
 	/// The friends prefabs are not written: their rows' buttons carry the names and depths the code reads:
@@ -172,38 +165,90 @@ public static class Prototype
 	}
 
 	/// The ranking prefabs are not written: each list row holds a RankingSlot as its first child, whose item buttons are
-	/// row/slot/SlotItem<n>/itembg_<n> (the scenes parse the row from the great-grandparent); ranks and scores get digits.
+	/// row/slot/SlotItem<n>/itembg_<n> (the scenes parse the row from the great-grandparent).
 	public static void BuildRankings()
 	{
 		var total = (TotalRankingSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/TotalRankingScene")).GetComponent<SceneUnityConfig>();
 		var music = ((GameObject)ResourcesLoader.Load("Prefabs/Scenes/MusicRankingScene")).GetComponent<MusicRankingScene>();
-		foreach (var (list, first, mine) in new[] { (total.RankingList, total.Rank1st, total.NumMyRanking), (music.RankingList, music.Rank1st, music.MyRankNumber) })
-		{
-			Digits(first.NumUserScore, 7);
-			Digits(mine, 3);
+		foreach (UIDraggableCircularPanel list in new[] { total.RankingList, music.RankingList })
 			foreach (Transform row in list.BasePositionTransfrom)
 			{
 				if (row.childCount > 0) continue;
 				var cell = new GameObject("slot") { placeholder = true };
 				cell.transform.parent = row;
 				RankingSlot slot = cell.AddComponent<RankingSlot>();
-				Digits(slot.NumUserScore, 7);
 				slot.BtnSlotItem1.name = "itembg_1";
 				slot.BtnSlotItem1.transform.parent = slot.SlotItem1.transform;
 				slot.BtnSlotItem2.name = "itembg_2";
 				slot.BtnSlotItem2.transform.parent = slot.SlotItem2.transform;
 			}
-		}
 	}
 
-	static void Digits(UINumber number, int count)
+	/// Each UINumber of the prefabs that the scenes set is drawn with digit sprites, children "0".."9" that UINumber
+	/// collects at Awake: ten, the digits of the largest value that its setter counts. The rows that the scenes fill
+	/// with numbers get their cells first (a scene adds a cell to a blank row only once the row is awake), and a number
+	/// that a scene shows and hides with another object sits under it. It runs after the other layouts, whose rows it reaches.
+	public static void BuildNumbers()
 	{
-		for (int i = number.transform.childCount; i < count; ++i)
+		var main = Prefab<MainFrame>("CommonWindow/MainFrameWindow");
+		var quickPlay = (QuickPlaySceneConfig)Prefab<SceneUnityConfig>("Scenes/QuickPlayScene");
+		var result = (ResultSceneConfig)Prefab<SceneUnityConfig>("Scenes/ResultScene");
+		var quest = (QuestSceneConfig)Prefab<SceneUnityConfig>("Scenes/QuestScene");
+		var myPage = (MyPageSceneConfig)Prefab<SceneUnityConfig>("Scenes/MyPageScene");
+		var ingame = (IngameSceneConfig)Prefab<SceneUnityConfig>("Scenes/IngameScene");
+		foreach (Transform row in quickPlay.PatternPopup.FriendRankingList.BasePositionTransfrom)
+			row.GetComponent<QuickPlayFriendListCell>();
+		foreach (Transform row in myPage.Achievement.ListPanel.BasePositionTransfrom)
 		{
-			var digit = new GameObject(i.ToString());
-			digit.AddComponent<UISprite>();
-			digit.transform.parent = number.transform;
+			MyPageAchiSlot slot = row.GetComponent<MyPageAchiSlot>();
+			slot.NumCompleted.transform.parent = slot.BaseCompleted.transform;
+			slot.NumNotCompleted.transform.parent = slot.BaseNotCompleted.transform;
 		}
+		// The quest menu has a slot for each of the three categories, on its page, and the detail's rewards are on the detail page.
+		for (int i = 3; i < quest.MenuSlots.Length; ++i)
+			Object.DestroyImmediate(quest.MenuSlots[i].gameObject);
+		quest.MenuSlots = new[] { quest.MenuSlots[0], quest.MenuSlots[1], quest.MenuSlots[2] };
+		foreach (QuestMenuSlot slot in quest.MenuSlots)
+		{
+			slot.transform.parent = quest.MenuBase.transform;
+			slot.NumMaxPoint.transform.parent = slot.ImgMaxPoint.transform;
+			slot.NumQPoint.transform.parent = slot.ImgQPoint.transform;
+		}
+		quest.DetailMaxPointNum.transform.parent = quest.DetailMaxPointImg.transform;
+		quest.DetailQPointNum.transform.parent = quest.DetailQPointImg.transform;
+		quest.DetailMaxPointImg.transform.parent = quest.DetailQPointImg.transform.parent = quest.DetailBase.transform;
+		main.RankingFrame.NumStatusUp.transform.parent = main.RankingFrame.StatusUpBase.transform;
+		main.RankingFrame.NumStatusDown.transform.parent = main.RankingFrame.StatusDownBase.transform;
+		result.Ranking.NumMyRank.transform.parent = result.Ranking.ImgMyRank.transform;
+		ingame.obrazoRenderer.FeverTextBonusNum.transform.parent = ingame.obrazoRenderer.FeverTextBonus_.transform;
+		var roots = new Component[] { main, quickPlay, result, quest, myPage, ingame.obrazoRenderer, Prefab<LevelupPopup>("CommonWindow/LevelupPopup"),
+			Prefab<SceneUnityConfig>("Scenes/AlbumScene"), Prefab<SceneUnityConfig>("Scenes/TotalRankingScene"), Prefab<MusicRankingScene>("Scenes/MusicRankingScene") };
+		foreach (Component root in roots)
+			foreach (UINumber number in root.GetComponentsInChildren<UINumber>(true))
+				for (int i = number.transform.childCount; i < 10; ++i)
+				{
+					var digit = new GameObject(i.ToString());
+					digit.AddComponent<UISprite>();
+					digit.transform.parent = number.transform;
+				}
+	}
+
+	static T Prefab<T>(string path) where T : Component { return ((GameObject)ResourcesLoader.Load("Prefabs/" + path)).GetComponent<T>(); }
+
+	/// The common popup prefab is not written: each text and button sits under the box or the button row that
+	/// CommonPopup shows with it, so that an open popup shows none of the texts of the boxes that it hides.
+	public static void BuildCommonPopup()
+	{
+		var p = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/CommonPopup")).GetComponent<CommonPopup>();
+		foreach (var (box, parts) in new[] {
+			(p.DefaultBoxBase, new Component[] { p.DefaultBoxText }), (p.TitleBoxBase, new Component[] { p.TitleBoxTitle, p.TitleBoxText }),
+			(p.AchieveBase, new Component[] { p.AchieveText }), (p.CouponBase, new Component[] { p.CouponCodeInput }),
+			(p.DownloadBase, new Component[] { p.DownloadText, p.DownloadDetail }), (p.RecommendBase, new Component[] { p.RecommendCount, p.RecommendCodeInput }),
+			(p.ScrollBoxBase, new Component[] { p.ScrollBoxTitle, p.ScrollBoxTextList }),
+			(p.OneButtonBase, new Component[] { p.OneButtonGray.transform, p.OneButtonGreen.transform, p.OneButtonText }),
+			(p.TwoButtonBase, new Component[] { p.TwoButtonGray.transform, p.TwoButtonGreen.transform, p.TwoButtonGrayText, p.TwoButtonGreenText }) })
+			foreach (Component part in parts)
+				part.transform.parent = box.transform;
 	}
 
 	/// The in-game and result prefabs. The in-game buttons, named as IngameSceneConfig.OnButtonMessage reads them, each with the
@@ -231,20 +276,14 @@ public static class Prototype
 			batch.Atlas = batch.GetComponent<UIAtlas>();
 			batch.SpriteNames = new[] { batch.name };
 		}
-		// Their numbers are drawn with digit sprites (children "0".."n"): the result page's, its card's level and the pattern popup's record.
-		ResultPage page = result.Result;
-		foreach (var (number, count) in new[] { (page.RecordTotalScore, 7), (page.RecordMaxCombo, 4), (page.RecordBreak, 4), (page.RecordAccuracy, 4), (page.RewardExp, 5), (page.RewardMaxPoint, 5), (result.DJView.NumLevel, 2) })
-			Digits(number, count);
 		// Its ranking list's rows hold a RankingSlot as their first child (ResultRankingPage reads GetChild(0)).
 		foreach (Transform row in result.Ranking.RankingList.BasePositionTransfrom)
 			if (row.childCount == 0)
 			{
 				var cell = new GameObject("slot") { placeholder = true };
 				cell.transform.parent = row;
-				Digits(cell.AddComponent<RankingSlot>().NumUserScore, 7);
+				cell.AddComponent<RankingSlot>();
 			}
-		var quickPlay = (QuickPlaySceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene")).GetComponent<SceneUnityConfig>();
-		Digits(quickPlay.PatternPopup.Score, 7);
 	}
 
 	static void SendsButtonMessage(IngameSceneConfig conf, GameObject button)

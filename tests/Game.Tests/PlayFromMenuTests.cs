@@ -25,6 +25,7 @@ public class PlayFromMenuTests
 		Prototype.BuildQuickPlayPages();
 		Prototype.BuildPlayLayout();
 		Prototype.BuildMainFrame();
+		Prototype.BuildNumbers();
 		SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
 		Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
 		var quickPlay = (QuickPlayScene)SceneManager.GetCurrentScene();
@@ -73,7 +74,7 @@ public class PlayFromMenuTests
 			Click(page.BtnRankingSwitch);
 			Frames(() => result.LD.CurrentPageInstance == (ResultScene.IPageInterface)result.LD.Config.RankingSwitch);
 			ResultRankingSwitchPage rankUp = result.LD.Config.RankingSwitch;
-			Assert.Equal("Mina", rankUp.TextOtherName.text);
+			Assert.Equal(("Mina", 17500u), (rankUp.TextOtherName.text, rankUp.NumOtherScore.Value));
 			// A boast to her (she blocks nothing) asks the story question, and its OK sends the story through Kakao.
 			Frames(() => rankUp.BtnBoastBtnComponent.isEnabled);
 			Click(rankUp.BtnBoast);

@@ -38,7 +38,8 @@ static class TestGame
 	}
 
 	// Past the login: the tables as its download leaves them in the cache, the start's objects on the empty
-	// scene (with what `layout` lays on the placeholders), and the tables open.
+	// scene (with what `layout` lays on the placeholders, then the numbers and the common popup as the start lays them),
+	// and the tables open.
 	public static void PastLogin(Action layout = null)
 	{
 		Fresh();
@@ -50,6 +51,8 @@ static class TestGame
 		}
 		Prototype.Build(GameDefine.ENUM_SCENE_EMPTY, GameDefine.BUILD_PLATFORM.iPad, false, null, 0);
 		layout?.Invoke();
+		Prototype.BuildNumbers();
+		Prototype.BuildCommonPopup();
 		Frames(() => SceneManager.IsAlive && SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_EMPTY);
 		SceneManager.CloseScene(); // ends the empty scene's switch, as SceneUnityConfig.Start does
 		bool opened = false;
