@@ -45,8 +45,7 @@ public static class Prototype
 	/// under its DataRoot, and one child that is not a cell), in place of its blank pages and rows, which have no cells.
 	public static void BuildQuickPlayPages(int pageCount = 3, int cellCount = 4)
 	{
-		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/QuickPlayScene");
-		var conf = (QuickPlaySceneConfig)prefab.GetComponent<SceneUnityConfig>();
+		var conf = (QuickPlaySceneConfig)Prefab<SceneUnityConfig>("Scenes/QuickPlayScene");
 		Transform rows = conf.PagePanel.BasePositionTransfrom;
 		foreach (QuickPlayPage blank in conf.Pages)
 			Object.DestroyImmediate(blank.gameObject);
@@ -75,7 +74,7 @@ public static class Prototype
 	/// disabled look, the lyrics under their panel, and the movie page starts hidden.
 	public static void BuildAlbum()
 	{
-		var conf = (AlbumSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/AlbumScene")).GetComponent<SceneUnityConfig>();
+		var conf = (AlbumSceneConfig)Prefab<SceneUnityConfig>("Scenes/AlbumScene");
 		Transform rows = conf.CellList.BasePositionTransfrom;
 		while (rows.childCount > 0)
 			Object.DestroyImmediate(rows.GetChild(0).gameObject);
@@ -92,11 +91,10 @@ public static class Prototype
 	}
 
 	/// The option prefab is not written: its switches' check boxes carry SceneCheck, its low-spec popup starts hidden,
-	/// its coupon button holds its "btn_cell", its policy buttons name the texts that the login downloads; the common
-	/// popup's code inputs report to the popup.
+	/// its coupon button holds its "btn_cell", and its policy buttons name the texts that the login downloads.
 	public static void BuildOptionScene()
 	{
-		var conf = (OptionSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/OptionScene")).GetComponent<SceneUnityConfig>();
+		var conf = (OptionSceneConfig)Prefab<SceneUnityConfig>("Scenes/OptionScene");
 		foreach (UISwitch s in new[] { conf.SwcVib, conf.SwcSound, conf.SwcVideo, conf.SwcKeySound, conf.SwcKakaoFeed, conf.Swc3Za })
 			if (s.Chk.GetComponents<SceneCheck>().Length == 0) s.Chk.gameObject.AddComponent<SceneCheck>();
 		conf.LowGamePopup.SetActive(false);
@@ -104,14 +102,12 @@ public static class Prototype
 		string[] texts = { "access_terms_kr", "privacy_policy_view_kr", "operating_policy_view_kr" };
 		for (int i = 0; i < texts.Length; ++i)
 			conf.DataAccessTerms[i].textPath = "policy/" + texts[i] + ".txt";
-		var popup = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/CommonPopup")).GetComponent<CommonPopup>();
-		popup.CouponCodeInput.eventReceiver = popup.RecommendCodeInput.eventReceiver = popup.gameObject;
 	}
 
 	/// The tutorial popup's prefab carries its TutorialPopup (GetSingleton instantiates it without asking for it).
 	public static void BuildMainFrame()
 	{
-		((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/TutorialPopup")).GetComponent<TutorialPopup>();
+		Prefab<TutorialPopup>("CommonWindow/TutorialPopup");
 	}
 
 	/// The friends prefabs are not written: their rows' buttons carry the names and depths the code reads:
@@ -119,7 +115,7 @@ public static class Prototype
 	/// invite row/invite/btn_invite.
 	public static void BuildFriendsScene()
 	{
-		var conf = (FriendsSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/FriendsScene")).GetComponent<SceneUnityConfig>();
+		var conf = (FriendsSceneConfig)Prefab<SceneUnityConfig>("Scenes/FriendsScene");
 		foreach (Transform row in conf.m_SendGiftPanel.BasePositionTransfrom)
 		{
 			FriendSlot slot = row.GetComponent<FriendSlot>();
@@ -140,7 +136,7 @@ public static class Prototype
 		}
 		foreach (Transform row in conf.Giftpopup.List.BasePositionTransfrom)
 			row.Find("btn_gift");
-		var invite = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/InviteFriendsPopup")).GetComponent<InviteFriendsPopup>();
+		var invite = Prefab<InviteFriendsPopup>("CommonWindow/InviteFriendsPopup");
 		foreach (Transform row in invite.FriendList.BasePositionTransfrom)
 			row.GetComponent<InviteFriendSlot>().BtnInvite.transform.Find("btn_invite");
 	}
@@ -150,7 +146,7 @@ public static class Prototype
 	/// "btn_plus"; an equip slot's unuse button sits under its Used object, which an empty slot hides.
 	public static void BuildMyPage()
 	{
-		var conf = (MyPageSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/MyPageScene")).GetComponent<SceneUnityConfig>();
+		var conf = (MyPageSceneConfig)Prefab<SceneUnityConfig>("Scenes/MyPageScene");
 		foreach (Transform row in conf.Inventory.ListPanel.BasePositionTransfrom)
 			for (int i = row.childCount; i < 4; ++i)
 			{
@@ -168,8 +164,8 @@ public static class Prototype
 	/// row/slot/SlotItem<n>/itembg_<n> (the scenes parse the row from the great-grandparent).
 	public static void BuildRankings()
 	{
-		var total = (TotalRankingSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/TotalRankingScene")).GetComponent<SceneUnityConfig>();
-		var music = ((GameObject)ResourcesLoader.Load("Prefabs/Scenes/MusicRankingScene")).GetComponent<MusicRankingScene>();
+		var total = (TotalRankingSceneConfig)Prefab<SceneUnityConfig>("Scenes/TotalRankingScene");
+		var music = Prefab<MusicRankingScene>("Scenes/MusicRankingScene");
 		foreach (UIDraggableCircularPanel list in new[] { total.RankingList, music.RankingList })
 			foreach (Transform row in list.BasePositionTransfrom)
 			{
@@ -236,10 +232,12 @@ public static class Prototype
 	static T Prefab<T>(string path) where T : Component { return ((GameObject)ResourcesLoader.Load("Prefabs/" + path)).GetComponent<T>(); }
 
 	/// The common popup prefab is not written: each text and button sits under the box or the button row that
-	/// CommonPopup shows with it, so that an open popup shows none of the texts of the boxes that it hides.
+	/// CommonPopup shows with it, so that an open popup shows none of the texts of the boxes that it hides; its code
+	/// inputs report to the popup.
 	public static void BuildCommonPopup()
 	{
-		var p = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/CommonPopup")).GetComponent<CommonPopup>();
+		var p = Prefab<CommonPopup>("CommonWindow/CommonPopup");
+		p.CouponCodeInput.eventReceiver = p.RecommendCodeInput.eventReceiver = p.gameObject;
 		foreach (var (box, parts) in new[] {
 			(p.DefaultBoxBase, new Component[] { p.DefaultBoxText }), (p.TitleBoxBase, new Component[] { p.TitleBoxTitle, p.TitleBoxText }),
 			(p.AchieveBase, new Component[] { p.AchieveText }), (p.CouponBase, new Component[] { p.CouponCodeInput }),
@@ -259,17 +257,16 @@ public static class Prototype
 	/// of the 600 half-second slots of a play (ResultSceneGraph.MakeLine); the graph's batches draw one sprite of an atlas.
 	public static void BuildPlayLayout()
 	{
-		var prefab = (GameObject)ResourcesLoader.Load("Prefabs/Scenes/IngameScene");
-		var conf = (IngameSceneConfig)prefab.GetComponent<SceneUnityConfig>();
+		var conf = (IngameSceneConfig)Prefab<SceneUnityConfig>("Scenes/IngameScene");
 		conf.BtnPause.name = IngameSceneConfig.STR_BTN_PAUSE;
 		SendsButtonMessage(conf, conf.BtnPause);
 		foreach (string name in new[] { IngameSceneConfig.STR_BTN_RESUME, IngameSceneConfig.STR_BTN_RESTART, IngameSceneConfig.STR_BTN_SELECTMUSIC })
 			SendsButtonMessage(conf, conf.PopupPause_.transform.Find(name).gameObject);
 		foreach (string name in new[] { IngameSceneConfig.STR_BTN_RESTART, IngameSceneConfig.STR_BTN_SELECTMUSIC, IngameSceneConfig.STR_BTN_SHOP })
 			SendsButtonMessage(conf, conf.PopupGameOver_.transform.Find(name).gameObject);
-		var tutorial = ((GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/IngameTutorialPopup")).GetComponent<IngameTutorialPopup>();
+		var tutorial = Prefab<IngameTutorialPopup>("CommonWindow/IngameTutorialPopup");
 		tutorial.StrTutorialSpriteNames = new[] { tutorial.StrTutorialSpriteNames[0] };
-		var result = (ResultSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/ResultScene")).GetComponent<SceneUnityConfig>();
+		var result = (ResultSceneConfig)Prefab<SceneUnityConfig>("Scenes/ResultScene");
 		result.Result.Graph.GraphLines.QuadCapacity = 2 * 600;
 		foreach (UIBatchSprite batch in new UIBatchSprite[] { result.Result.Graph.GraphLines, result.Result.Graph.GraphBG, result.Result.Graph.GraphFever, result.Result.Graph.GraphFeverDot, result.Result.Graph.GraphFeverBG })
 		{
@@ -297,7 +294,7 @@ public static class Prototype
 	/// the item rows' cells "i0".."i3" are made by ShopSmallSlotBase's own FindChild).
 	public static void BuildShop()
 	{
-		var conf = (ShopSceneConfig)((GameObject)ResourcesLoader.Load("Prefabs/Scenes/ShopScene")).GetComponent<SceneUnityConfig>();
+		var conf = (ShopSceneConfig)Prefab<SceneUnityConfig>("Scenes/ShopScene");
 		foreach (Transform row in conf.BundleList.BasePositionTransfrom) row.GetComponent<ShopBundlePackSlot>().Btn.name = "bp";
 		foreach (Transform row in conf.MusicPackList.BasePositionTransfrom) row.GetComponent<ShopMusicPackSlot>().Btn.name = "mp";
 		foreach (Transform row in conf.MusicList.BasePositionTransfrom) row.GetComponent<ShopMusicSlot>().Btn.name = "sm";
