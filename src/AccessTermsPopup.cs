@@ -31,9 +31,8 @@ public sealed class AccessTermsPopup : MonoBehaviour
 
 	public static void Open(bool useAnim, OnStateCallback callback)
 	{
-		// An already visible popup is not created twice. Because the popup becomes active only
-		// after its texts load, a second call in that gap creates another instance.
-		if (IsOpened) { return; }
+		// A popup that is already visible, or still loading its texts, is not created twice.
+		if (null != Inst) { return; }
 
 		// 약관 팝업 로드 생성
 		GameObject go = (GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/AccessTermsPopup");
