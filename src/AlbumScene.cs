@@ -226,9 +226,10 @@ public sealed class AlbumScene : SceneUnity {
 				if(o == ac.BtnBack)
 					return OnBack();
 				else if(o == ac.BtnPlay) {
-					// SelectedId of -1 means nothing has played yet, so the first press builds the
-					// play list and starts at the first track instead of resuming.
-					if(LD.SelectedId != -1)
+					// SelectedId of -1 means nothing has played yet, and a missing audio task means
+					// playback was stopped, so the press builds the play list and starts at the
+					// first track instead of resuming.
+					if(LD.SelectedId != -1 && SceneManager.IsAddedGlobalTask(OnUpdateDMAudio))
 						ResumeAudio();
 					else
 						FirstPlayAudio();

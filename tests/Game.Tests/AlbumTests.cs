@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -6,7 +7,8 @@ using static TestGame;
 
 // The album's favourites as AlbumScene keeps them (SetFavorite + SaveFavoriteList) and as the next start reads
 // them (ClearFavoriteList + LoadFavoriteList in MyDiscCollection.LoadAll): favorite.bin under the cache folder.
-// The album opened: its profile card copies the top bar's card (level icon, experience gauge) at Awake, its level number awake.
+// The album opened: its profile card copies the top bar's card (level icon, experience gauge) at Awake, its level number awake;
+// its Play after a song not owned was picked plays the owned songs.
 public class AlbumTests
 {
 	[Fact]
@@ -22,6 +24,29 @@ public class AlbumTests
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_ALBUM && SceneManager.IsStated);
 			DJProfileView card = Object.FindObjectsOfType<AlbumSceneConfig>()[0].DJView;
 			Assert.Equal((DJProfileView.GetLevelIconSprName(TDM.My.DJ.Level), TDM.My.ExpRatio, (uint)TDM.My.DJ.Level), (card.IconLevel.spriteName, card.GaugeExp.fillAmount, card.NumLevel.Value));
+			Assert.Equal(0, PlayerLoop.ExceptionCount);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void PlayAfterPickingASongNotOwnedPlaysTheOwnedSongs()
+	{
+		PastLogin(() => { Prototype.BuildMainFrame(); Prototype.BuildAlbum(); });
+		try
+		{
+			InstallSong1();
+			MainFrame.Open();
+			MainFrame.Inst.TopBarFrame.Open();
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_ALBUM, false);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_ALBUM && SceneManager.IsStated);
+			AlbumSceneConfig ac = Object.FindObjectsOfType<AlbumSceneConfig>()[0];
+			Click(ac.Cells.First(c => c.DiscId > 0 && !TDM.DiscStock[c.DiscId].IsPurchased).BtnCell);
+			Click(ac.BtnPlay);
+			Frames(() => ac.BtnPause.activeSelf, 60);
 			Assert.Equal(0, PlayerLoop.ExceptionCount);
 		}
 		finally

@@ -15,12 +15,7 @@ public class PlayFromMenuTests
 		QuickPlaySceneTests.Boot();
 		// As the login registers the note skin atlas it downloads.
 		UIDlcSprite.RegistDlcAtlas("d_nk01", 1, "r/atlas/d_nk01.unity3d", UIDlcSprite.MANAGE_TYPE.Unmanaged, null);
-		DiscInfo disc = TDM.DiscStock[1];
-		Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
-		File.Copy(Path.Combine(Server, "disc", "angel.fpk"), disc.InstallPathFull, true);
-		File.Copy(Path.Combine(Server, "disc", "angel.webm"), disc.BgaPathFull, true);
-		Directory.CreateDirectory(Path.GetDirectoryName(disc.FullEyecatchPathFull));
-		File.Copy(Path.Combine(Server, "cdn.example", "dmq", "viewImg", "eye", "angel.png"), disc.FullEyecatchPathFull, true);
+		InstallSong1();
 
 		Prototype.BuildQuickPlayPages();
 		Prototype.BuildPlayLayout();

@@ -105,6 +105,17 @@ static class TestGame
 		Assert.True(until());
 	}
 
+	// Song 1 installed as its download leaves it: the pack, the video and the eyecatch from the server stand-in.
+	public static void InstallSong1()
+	{
+		DiscInfo disc = TDM.DiscStock[1];
+		Directory.CreateDirectory(Path.GetDirectoryName(disc.InstallPathFull));
+		File.Copy(Path.Combine(Server, "disc", "angel.fpk"), disc.InstallPathFull, true);
+		File.Copy(Path.Combine(Server, "disc", "angel.webm"), disc.BgaPathFull, true);
+		Directory.CreateDirectory(Path.GetDirectoryName(disc.FullEyecatchPathFull));
+		File.Copy(Path.Combine(Server, "cdn.example", "dmq", "viewImg", "eye", "angel.png"), disc.FullEyecatchPathFull, true);
+	}
+
 	// A tap as the start does it: the widget's click, then the scene's button message.
 	public static void Click(GameObject go)
 	{
