@@ -185,6 +185,7 @@ public const string PluginName = "PlatformSystem";
         if (m_iLogin == LOGIN_FAILED)
         {
             PPPlugController.autoLogin();
+            m_iLogin = LOGIN_WAIT;
             currentCallResult = c;
         }
         else
@@ -1440,6 +1441,7 @@ public const string PluginName = "PlatformSystem";
         if(m_iLogin == LOGIN_FAILED)
         {
 			PPPlugController.autoLogin();
+			m_iLogin = LOGIN_WAIT;
 			currentCall = c;
         }
         else
@@ -1500,7 +1502,7 @@ public const string PluginName = "PlatformSystem";
 		    m_iLogin = CGameSystem.LOGIN_OK;
 		}
 
-        if (currentCall != null)
+        if (currentCall != null && m_iLogin == CGameSystem.LOGIN_OK)
 		{
 			currentCall();
 			currentCall = null;
@@ -1544,7 +1546,7 @@ public const string PluginName = "PlatformSystem";
             m_iLogin = CGameSystem.LOGIN_OK;
         }
 
-        if (currentCallResult != null)
+        if (currentCallResult != null && m_iLogin == CGameSystem.LOGIN_OK)
         {
             currentCallResult(iNone,
                               iBreak,
