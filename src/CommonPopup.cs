@@ -169,7 +169,11 @@ public class CommonPopup : MonoBehaviour
 		Transform childTrans	= NGUIScreen.Inst.CameraTrans.Find("CommonPopup");
 		if(childTrans)
 		{
-			return Inst = childTrans.GetComponent<CommonPopup>();
+			Inst					= childTrans.GetComponent<CommonPopup>();
+			if(null == Inst.TempData)		{ Inst.TempData = new PopupData(); }
+			if(null == Inst.TempDataSender)	{ Inst.TempDataSender = new PopupData(); }
+			Inst.AnimState			= Inst.Anim[Inst.Anim.clip.name];
+			return Inst;
 		}
 
 		GameObject loadPrefab	= (GameObject)ResourcesLoader.Load("Prefabs/CommonWindow/CommonPopup");
