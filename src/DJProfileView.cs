@@ -82,7 +82,7 @@ public class DJProfileView : MonoBehaviour
 
 	public void Copy(DJProfileView rhs)
 	{
-		WWWImage.Result.Assign(ref ImgRamCache, ImgRamCache);
+		WWWImage.Result.Assign(ref ImgRamCache, rhs.ImgRamCache);
 
 		ImgPhoto.mainTexture = rhs.ImgPhoto.mainTexture;
 
