@@ -209,7 +209,7 @@ public static class DlcLoader
                 {
                     // A null url means "not ready yet": poll again each tick. An empty string is a
                     // failure.
-                    while (null == (url = loadInfo.onetimeUrlCallback(loadInfo.ret)))
+                    while (null == (url = GetOnetimeUrl(loadInfo)))
                     {
                         yield return wfs;
 
@@ -302,6 +302,11 @@ public static class DlcLoader
                 }
             }
 
+            if (null == www)
+            {
+                loadInfo.ret.WWW = null;
+            }
+
             // Pre-download reports only whether the file was saved. A normal load reports success
             // as "www survived" and hands over the bytes.
             if (loadInfo.isPreDownloadOnly)
@@ -361,6 +366,19 @@ public static class DlcLoader
         }
 
         bytes = null;
+    }
+
+    private static string GetOnetimeUrl(LoadInfo loadInfo)
+    {
+        try
+        {
+            return loadInfo.onetimeUrlCallback(loadInfo.ret);
+        }
+        catch (Exception e)
+        {
+            Debug.LogWarning(e);
+            return string.Empty;
+        }
     }
 
     /// <summary>
@@ -495,7 +513,14 @@ public static class DlcLoader
 
             if (null != callback)
             {
-                callback(ret);
+                try
+                {
+                    callback(ret);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning(e);
+                }
             }
         }
     }
