@@ -48,16 +48,21 @@ public static class UriQuery
             var separateBy_3 = bodyText.Split(DELIMITER_2);
             string[] tmp;
             for (int i = 0, iend = separateBy_3.Length; i < iend; ++i) {
-                // Each pair must contain '='; a pair with no '=' (or an empty pair from "a=1&&b=2"
-                // or a trailing '&') leaves tmp[1] missing or tmp[0] empty and throws. Only the
-                // first two '='-separated parts are kept.
-                tmp = separateBy_3[i].Split(DELIMITER_3);
+                // Empty pieces (from "a=1&&b=2" or a trailing '&') are skipped, and a pair with no
+                // '=' gets an empty value. Only the first '=' separates the key from the value.
+                if (separateBy_3[i].Length == 0) {
+                    continue;
+                }
+                tmp = separateBy_3[i].Split(new char[] { DELIMITER_3 }, 2);
+                if (tmp.Length < 2) {
+                    tmp = new string[] { tmp[0], string.Empty };
+                }
                 // Quote stripping drops the first and last character, e.g. "\"key\"" becomes
                 // "key"; the last character is assumed to be the closing quote.
-                if (tmp[0][0] == '"') {
+                if (0 < tmp[0].Length && tmp[0][0] == '"') {
                     tmp[0] = tmp[0].Substring(1, tmp[0].Length - 2);
                 }
-                if (tmp[1][0] == '"') {
+                if (0 < tmp[1].Length && tmp[1][0] == '"') {
                     tmp[1] = tmp[1].Substring(1, tmp[1].Length - 2);
                 }
                 // Dictionary.Add throws on a repeated key, whether it repeats within the query or
