@@ -42,10 +42,10 @@ public class FriendSlot : MonoBehaviour
 		WWWImage.Result.Assign(ref this.ImgRamCache1, null);
 		Frd1.m_UserImg.gameObject.SetActive(false);
 		Frd1.m_UserImg.mainTexture = null;
+		this.PhotoUrl = photoUrl;
 		if(false == string.IsNullOrEmpty(photoUrl))
 		{
 			int sceneId = SceneManager.CurrentSceneId;
-			this.PhotoUrl = photoUrl;
 			WWWImage.LoadFrom_RAM_or_WWW(photoUrl, 0, isMe, delegate(WWWImage.Result ret){
 				// Replies are ignored after a scene change or once a newer URL for this half
 				// replaced the request.
@@ -69,10 +69,10 @@ public class FriendSlot : MonoBehaviour
 		WWWImage.Result.Assign(ref this.ImgRamCache2, null);
 		Frd2.m_UserImg.gameObject.SetActive(false);
 		Frd2.m_UserImg.mainTexture = null;
+		this.PhotoUrl2 = photoUrl;
 		if(false == string.IsNullOrEmpty(photoUrl))
 		{
 			int sceneId = SceneManager.CurrentSceneId;
-			this.PhotoUrl2 = photoUrl;
 			WWWImage.LoadFrom_RAM_or_WWW(photoUrl, 0, isMe, delegate(WWWImage.Result ret){
 				if(sceneId == SceneManager.CurrentSceneId && ret.Key.CompareTo(this.PhotoUrl2) == 0)
 				{
