@@ -346,7 +346,7 @@ public class GPUVForCS
         /// <summary>数据源类型</summary>
         public GPUI sourceType;
         /// <summary>数据源Path-用于各种Load</summary>
-        [MarshalAs (UnmanagedType.ByValTStr, SizeConst = GPUV_SOURCE_PATH_CAPACITY)]
+        [MarshalAs (UnmanagedType.ByValArray, SizeConst = GPUV_SOURCE_PATH_CAPACITY)]
         public SByte[] path;
         /// <summary>数据源Path长度</summary>
         public GPUI pathLen;
@@ -776,6 +776,7 @@ public class GPUVForCS
         // and loop are passed as 1 or 0, and offset is the start time handed to the player.
         if (0 > (b = gpuv_play_open_advanced (sId, GPUV_PLAY_TYPE_VPX, (byte)(autoStart?1:0), (byte)(loop?1:0), offset))) {
             Debug.LogWarning ("gpuv_play_open_advanced(" + r + ", "+GPUV_PLAY_TYPE_VPX+", " + (byte)(autoStart ? 1 : 0) + ", " + (byte)(loop ? 1 : 0) + ", " + offset + ") = " + b);
+            gpuv_source_close (sId);
             return null;
         }
         GPUV_PLAY_INFO pi;
@@ -810,6 +811,8 @@ public class GPUVForCS
             } catch (Exception e) {
                 Debug.LogWarning (e);
             }
+            gpuv_play_close (b);
+            gpuv_source_close (sId);
             return null;
         }
         // The Video constructor adds itself to VideoList, so Update polls it from then on.
