@@ -69,7 +69,7 @@ public class LLAudioPlayer
 	/// プレイヤーを閉じる
 	public static bool ClosePlayer(int idx)
 	{
-		if (idx < PlayerList.Count)
+		if (PlayerList != null && idx < PlayerList.Count)
 		{
 			if (PlayerList[idx] != null)
 			{
@@ -112,6 +112,9 @@ public class LLAudioPlayer
 	//このプレイヤーを閉じる
 	public void Close()
 	{
-		ClosePlayer(this.Idx);
+		if (GetPlayer(this.Idx) == this)
+		{
+			ClosePlayer(this.Idx);
+		}
 	}
 }
