@@ -131,7 +131,7 @@ public class LoadingIndicator : MonoBehaviour
 		Inst.Blind.SetActive(useBlind);
 		// Z of -1 draws the circle in front.
 		Inst.Circle.localPosition = new Vector3(0f, 0f, -1f);
-		Inst.ClickLock.SetActive(useLock);
+		Inst.ClickLock.SetActive(useLock || (isAlreadyOpened && Inst.ClickLock.activeSelf));
 
 		if (useLock && !isAlreadyOpened)
 			SceneUnity.LockInput(true);
@@ -150,7 +150,7 @@ public class LoadingIndicator : MonoBehaviour
 		Inst.Blind.SetActive(useBlind);
 		Inst.Circle.localPosition = new Vector3(pos.x, pos.y, -1f);
 		NGUIScreen.Inst.Reposition(Inst.Circle, NGUIScreen.Inst.RootPosition, GameDefine.ScreenOption);
-		Inst.ClickLock.SetActive(useLock);
+		Inst.ClickLock.SetActive(useLock || (isAlreadyOpened && Inst.ClickLock.activeSelf));
 		
 		if (useLock && !isAlreadyOpened)
 			SceneUnity.LockInput(true);
