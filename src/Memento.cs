@@ -46,13 +46,13 @@ public sealed class Memento
 	private void CheckLimit(int addCount)
 	{
 		// Drops the oldest entries so Count plus addCount fits Limit, moving Focus back by the
-		// same amount. E.g. Limit 5, Count 5, Push: one entry removed, Focus 5 to 4, then the push
+		// same amount, but not below zero. E.g. Limit 5, Count 5, Push: one entry removed, Focus 5 to 4, then the push
 		// makes it 5.
 		int c = this.Count + addCount;
 		if (this.Limit == -1) return;
 		if (c <= this.Limit) return;
 		int r = c - this.Limit;
-		this.Focus -= r;
+		this.Focus = System.Math.Max(0, this.Focus - r);
 		this.List.RemoveRange(0, r);
 	}
 	public Capture Redo()
