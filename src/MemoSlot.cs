@@ -39,9 +39,10 @@ public class MemoSlot : MonoBehaviour
         ImageTarget.gameObject.SetActive(false);
         ImageTarget.mainTexture = null;
 
+        PhotoUrl                = photoUrl;
+
         if(string.IsNullOrEmpty(photoUrl) == false)
         {
-            PhotoUrl            = photoUrl;
             int sceneId         = SceneManager.CurrentSceneId;
 
             WWWImage.LoadFrom_RAM_or_WWW(photoUrl, 0, isMe, delegate (WWWImage.Result ret) {
