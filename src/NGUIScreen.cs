@@ -179,10 +179,9 @@ public class NGUIScreen : MonoBehaviour
 		Vector3 v = t.position - cenPos;
 		v.x *= scaleVector.x;
 		v.y *= scaleVector.y;
-		Quaternion inv = t.parent	? t.parent.rotation : Quaternion.identity;
-		// The new position is rotated by the parent's rotation; with no parent the identity leaves
-		// it unchanged.
-		t.position = inv * (cenPos + v);
+		// The new position is already in world space, so the parent's rotation is not applied to
+		// it.
+		t.position = cenPos + v;
 	}
 	
 
