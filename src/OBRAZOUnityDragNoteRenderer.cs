@@ -214,8 +214,8 @@ public class OBRAZOUnityDragNoteRenderer : MonoBehaviour
 
 		UIBatchPolySprite.PolyCache polyCache = DragLineBatchPolySprite.RenderSprite(uniqueId) as UIBatchPolySprite.PolyCache;
 		Vector2[] poly = polyCache.UpdatePoly();
-		// Points are copied in reverse order, filling indices from afterTickNum up.
-		for(int i=afterTickNum; i<curve.points.Count; ++i)
+		// Points not yet passed are copied in reverse order, filling indices from zero up.
+		for(int i=0; i<curve.points.Count - afterTickNum; ++i)
 			poly[i] = curve.points[curve.points.Count - i - 1];
 
 		// UV setting
