@@ -2196,9 +2196,9 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 			if(OBRAZODefine.EFFECT_FADE.FadeIn == this.FadeEffectId || OBRAZODefine.EFFECT_FADE.FadeIn2 == this.FadeEffectId)
 			{
 				float val;
-				// uint arithmetic: if tick < NoteFadeTick, the subtraction wraps to a large value,
-				// so this branch is taken and the note stays hidden.
-				if(tick - this.NoteFadeTick > scorePlayer.CurTick)
+				// Signed arithmetic, so a tick smaller than NoteFadeTick gives a negative start
+				// instead of wrapping.
+				if((long)tick - (long)this.NoteFadeTick > (long)scorePlayer.CurTick)
 				{
 					val = 0.0f;
 				}
@@ -2253,7 +2253,7 @@ public sealed class OBRAZOUnityRenderer : MonoBehaviour, IDMTRenderer
 			if(OBRAZODefine.EFFECT_FADE.FadeIn == this.FadeEffectId)
 			{
 				float val;
-				float left = startTick - this.NoteFadeTick;
+				float left = (float)startTick - (float)this.NoteFadeTick;
 				// The line fades in from NoteFadeTick before its start until a quarter fade span
 				// before its end. Example: fade 480 with end 2000 is fully shown at 1880.
 				float right = endTick - (this.NoteFadeTick * 0.25f);
