@@ -207,9 +207,9 @@ public sealed class OBRAZOUnityScore : OBRAZOScore
 					catch(Exception exp)
 					{
 						Debug.LogError(exp);
-						// An error while opening one key sound stops loading the remaining sounds;
-						// only the inner catch breaks the loop.
-						break;
+						// An error while opening one key sound is logged and loading moves on to
+						// the remaining sounds.
+						continue;
 					}
 				}
 
