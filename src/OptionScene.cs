@@ -180,10 +180,11 @@ public sealed class OptionScene : SceneUnity
 			{
 				if (null != LD.IngameTutorialPopup)
 				{
-					// Closing the tutorial popup does not return, so base.OnBack also runs on the
-					// same back press.
+					// Closing the tutorial popup consumes the back press, so base.OnBack does not
+					// also run.
 					LD.IngameTutorialPopup.CloseByAnimate();
 					LD.IngameTutorialPopup = null;
+					return true;
 				}
 				else if (conf.LowGamePopup.activeSelf)
 				{

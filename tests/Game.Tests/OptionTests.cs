@@ -5,7 +5,8 @@ using Xunit;
 using static TestGame;
 
 // Options: the switches and the calibration kept in opt.bin and read back at the next start, the calibration shown
-// on opening; a coupon entered in OptionScene's popup: one the server stand-in knows gives its reward, an unknown one the error popup.
+// on opening; a coupon entered in OptionScene's popup: one the server stand-in knows gives its reward, an unknown one the error popup;
+// the back key with the tutorial open closes the tutorial and stays on the options.
 public class OptionTests
 {
 	[Fact]
@@ -58,6 +59,28 @@ public class OptionTests
 			Assert.Equal("SETTINGS_COUPON_005_SUCCESS Coupon Note Skin", enter("WELCOME2026"));
 			Assert.NotNull(TDM.My.ItemCollection.FindMyItem(85004));
 			Assert.Equal("SETTINGS_COUPON_006_ERROR1", enter("NOSUCHCODE"));
+			Assert.Equal(0, PlayerLoop.ExceptionCount);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void BackWithTheTutorialOpenClosesOnlyTheTutorial()
+	{
+		PastLogin(Prototype.BuildOptionScene);
+		try
+		{
+			SceneManager.OpenScene(GameDefine.ENUM_SCENE_OPTION, false);
+			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_OPTION && SceneManager.IsStated);
+			var scene = (OptionScene)SceneManager.GetCurrentScene();
+			Click(UnityEngine.Object.FindObjectsOfType<OptionSceneConfig>()[0].BtnTutorial);
+			Frames(() => scene.LD.IngameTutorialPopup != null && scene.LD.IngameTutorialPopup.IsOpenCompleted && !SceneUnity.LockInputState);
+			Input.SetKeyDown(KeyCode.Escape);
+			Frames(() => !IngameTutorialPopup.IsLoaded);
+			Assert.Equal(GameDefine.ENUM_SCENE_OPTION, SceneManager.CurrentSceneId);
 			Assert.Equal(0, PlayerLoop.ExceptionCount);
 		}
 		finally
