@@ -181,7 +181,7 @@ public class PPResDelegate : PPDelegate
 	{
 		base.didListPromotionBanners(msg);
 
-		ArrayList data = (ArrayList)JSON.JsonDecode(msg);
+		ArrayList data = JSON.JsonDecode(msg) as ArrayList;
 
 		Hashtable req = new Hashtable();
 
