@@ -245,6 +245,7 @@ public sealed class QuestScene : SceneUnity
 		
 		if( QuestInfo.IsExists( TDM.My.Quests.LevelQuest ) )
 		{
+			config.MenuSlots[2].gameObject.SetActive( true );
 			config.MenuSlots[2].SetInfo( QuestInfo.CATEGORY.Level, TDM.My.Quests.LevelQuest );
 		}
 		else
