@@ -66,10 +66,8 @@ public sealed class QuickPlayFriendListCell : MonoBehaviour
         {
             WWWImage.Result.Assign( ref this.ImgRamCache, null );
 
-            // badge_1 is only turned on here, never off.
-            if (rank == 1) {
-                this.badge_1.SetActive(true);
-            }
+            // badge_1 is shown only for rank 1.
+            this.badge_1.SetActive(rank == 1);
 
             this.NumScore.gameObject.SetActive(true);
             // Frames are chosen by rank: rank 1 uses frame 0, and ranks beyond the array use the
@@ -98,9 +96,9 @@ public sealed class QuickPlayFriendListCell : MonoBehaviour
 
 		try
 		{
+			this.PhotoUrl = photoUrl;
 	        if( false == String.IsNullOrEmpty(photoUrl) )
 	        {
-				this.PhotoUrl = photoUrl;
 
 				// The scene id is captured so a callback that arrives after a scene change is
 				// ignored.

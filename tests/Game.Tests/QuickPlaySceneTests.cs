@@ -55,6 +55,12 @@ public class QuickPlaySceneTests
 			Frames(() => popup.IsOpened);
 			Assert.Equal(1, popup.DiscId);
 			Assert.Equal(3, popup.PatternLine);
+			// First place shows its badge; the friends' rows under it show none.
+			var badges = new System.Collections.Generic.List<bool>();
+			foreach (Transform row in popup.FriendRankingList.BasePositionTransfrom)
+				if (row.gameObject.activeSelf) badges.Add(row.GetComponent<QuickPlayFriendListCell>().badge_1.activeSelf);
+			Assert.Equal(new[] { false }, badges);
+			Assert.True(popup.Rank1st.badge_1.activeSelf);
 
 			// Its play button: SelectPatternType and PlayGameStart, then IngameScene.
 			scene.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, popup.BtnPlayGame[0]);
