@@ -490,6 +490,7 @@ public class QuickPlayPatternPopup : MonoBehaviour
 													// completed
 													if( 0 == reqResult )
 													{
+														scene.SetState( null );
 														LoadingIndicator.Close();
 														SetPatternLine( 3 );
 														// The same type name is re-applied on the new line
@@ -502,6 +503,7 @@ public class QuickPlayPatternPopup : MonoBehaviour
 													// error: assume as failed
 													if( CGameSystem.IsError(reqResult) )
 													{
+														scene.SetState( null );
 														LoadingIndicator.Close();
 														SetPatternLine( 3 );
 														SetPatternTypeName( DiscInfo.ToPatternTypeName( PatternType ) );
@@ -527,6 +529,7 @@ public class QuickPlayPatternPopup : MonoBehaviour
 													// completed
 													if( 0 == reqResult )
 													{
+														scene.SetState( null );
 														LoadingIndicator.Close();
 														SetPatternLine( 4 );
 														SetPatternTypeName( DiscInfo.ToPatternTypeName( PatternType ) );
@@ -536,6 +539,7 @@ public class QuickPlayPatternPopup : MonoBehaviour
 													// error: assume as failed
 													if( CGameSystem.IsError(reqResult) )
 													{
+														scene.SetState( null );
 														LoadingIndicator.Close();
 														SetPatternLine( 4 );
 														SetPatternTypeName( DiscInfo.ToPatternTypeName( PatternType ) );
