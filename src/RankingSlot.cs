@@ -164,6 +164,7 @@ public class RankingSlot : MonoBehaviour
 		try
 		{
 			this.SetUserEmptyImage();
+			this.PhotoUrl = null;
 			if(false == string.IsNullOrEmpty(photoUrl) && isOpenProfDlg)
 			{
 				// Replies are dropped if the scene changed or the slot was destroyed while
