@@ -384,6 +384,7 @@ public class ResultPage : MonoBehaviour, ISceneMessage, ResultScene.IPageInterfa
 				Debug.Log( "ks" );
 
 				// KakaoStoryに投稿するスクリーンショットを取得
+				System.IO.File.Delete(STR_KAKAOSTORY_SCREENSHOT_READ);
 				Application.CaptureScreenshot(STR_KAKAOSTORY_SCREENSHOT_WRITE);
 
 				SceneUnity.LockInput(true);
