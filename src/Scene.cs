@@ -214,6 +214,8 @@ public partial class Scene
 
 			// it's time
 			data.even(data.param);
+			if (n >= DelayEvents.Count || DelayEvents[n] != data)
+				break;
 			DelayEvents[n] = null;
 		}
 
