@@ -429,7 +429,7 @@ public abstract class SceneUnity : Scene
 		if (IsFadeOut) return;
 
 		// 共通設定
-		FadeOutLockInputSave = LockInputState;
+		FadeOutLockInputSave = false;
 		LockInput(true);
 		FadeOutPanel.SetActive(true);
 		Black.animation.Play();
@@ -512,8 +512,8 @@ public abstract class SceneUnity : Scene
 		OnFadeOutCompleted = null;
 		OnFadeOutCompletedParam = null;
 		FadeOutCloseFrame = -1;
-		// Input lock is restored to the saved state rather than just unlocked.
-		LockInput(FadeOutLockInputSave);
+		// The fade's own lock is released unless the close asked to keep input locked.
+		if (!FadeOutLockInputSave) LockInput(false);
 		SceneManager.RemoveGlobalTask(OnFadeOutTask);
 	}
 
