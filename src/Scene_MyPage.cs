@@ -145,11 +145,11 @@ public class MyPageAchievement : MonoBehaviour, ISceneMessage, MyPageScene.IPage
 		ImgAchiTotalRate.transform.localPosition = rateNub_pos ;
 
 		int n = 0 ;
-		// Counts leading thresholds below the current points: 0 points gives n 0, 100 points
-		// passes 0 and 77 so n is 2. Above 3097, n would reach 10 and run past the table.
+		// Counts leading thresholds reached by the current points: 0 points gives n 1, 100 points
+		// reaches 0 and 77 so n is 2. The title index is n-1, so 3097 or more uses the last title.
 		for( int i = 0, end = N_POINT_TITLE.Length ; i < end ; ++i )
 		{
-			if( N_POINT_TITLE[i] < pointCurrent )
+			if( N_POINT_TITLE[i] <= pointCurrent )
 			{
 				++n;
 			}
@@ -160,7 +160,7 @@ public class MyPageAchievement : MonoBehaviour, ISceneMessage, MyPageScene.IPage
 		}
 
 		// Sprite 이름으로 DLC 리소스 로드
-		ImgAchiTitle.SetDlcSpriteName(STR_POINT_TITLE[n]);
+		ImgAchiTitle.SetDlcSpriteName(STR_POINT_TITLE[Mathf.Max( n - 1, 0 )]);
 
 		// Remembers the achievement page in the scene parameter so the page can be restored.
 		SceneManager.SceneParam[0] = MyPageScene.PAGE.Achievement;
