@@ -385,13 +385,13 @@ public sealed class ShopScene : SceneUnity
 	                                  LoadingIndicator.Close();
 	                              }
 
-	                              LD.downloadList.Clear();
 	                              if (0 < LD.downloadList.Count)
 	                              {
 	                                  TPM.OpenCustomDownloadProcess(LD.downloadList,
 	                                                         delegate(TPM.STATE state)
 	                                                         {
 	                                                             TDM.My.DiscCollection.LoadAll();
+	                                                             LD.downloadList.Clear();
 	                                                             switch (state)
 	                                                             {
 	                                                                 case TPM.STATE.Complete:
