@@ -560,8 +560,8 @@ public sealed class SimpleALForCS
 	{
 		int ret = simpleal_streaming_play(playId, (byte)(loop ? 1 : 0), volume, secOffset);
 		if (ret != playId) {
-			if (playId == SAL_ERR_PLAY_FULL || playId == SAL_ERR_PLAY_BAD_CONTEXT) {
-				return playId;
+			if (ret == SAL_ERR_PLAY_FULL || ret == SAL_ERR_PLAY_BAD_CONTEXT) {
+				return ret;
 			}
 			throw new System.Exception("ERROR: SimpleALForCS.simpleal_streaming_play(" + playId + ") = " + ret);
 		}
@@ -886,7 +886,7 @@ public sealed class SimpleALForCS
 	public static float GetPanning(int playId)
 	{
 		float ret = simpleal_get_panning(playId);
-		if (0.0f > ret) {
+		if (-1.0f > ret) {
 			int iret = (int)(ret);
 			if (iret == SAL_ERR_PLAY_NOT_PLAYING) { return (int)(ret); }
 			throw new System.Exception("ERROR: SimpleALForCS.simpleal_volume(" + playId + ") = " + iret);
@@ -903,7 +903,7 @@ public sealed class SimpleALForCS
 	{
 		float ret = simpleal_get_normalized_time(playId);
 		if (0.0f > ret) {
-			int iret = (int)(ret + 0.5f);
+			int iret = (int)(ret);
 			if (iret == SAL_ERR_PLAY_NOT_PLAYING) { return 0.0f; }
 			throw new System.Exception("ERROR: SimpleALForCS.simpleal_get_normalized_time(" + playId + ") = " + iret);
 		}
