@@ -2174,7 +2174,7 @@ namespace TALRARA
 				for( uint i = 0;i < PlayTrackCnt;i++ )
 				{
 					OBRAZOScoreEvent	noteEvent	= Internal.NextTouchNoteEvents[i];
-					if( noteEvent != null && Input.IsPressIn( (int)GameDefine.CONTROLLER_ID.User, i ) )
+					if( noteEvent != null && Input != null && Input.IsPressIn( (int)GameDefine.CONTROLLER_ID.User, i ) )
 					{
 						//注意：ドラッグだった場合は、そのトラックのドラッグハンドルを見て判定再設定だけする
 
