@@ -20,6 +20,7 @@ public sealed class	TDM
 	/// each step to stop early.
 	/// </summary>
 	public static bool IsOpened { get; private set; }
+	private static int openCount;
 	/// <summary>
 	/// Starts the load as a coroutine and returns before it finishes. Opening again without Close
 	/// throws. The callback runs only if every step completes while still open.
@@ -33,6 +34,7 @@ public sealed class	TDM
 
 		IsOpened = true;
 		IsDone = false;
+		openCount++;
 
 		CoroutineTaskManager.AddTask(OpenDatas(callback));
 	}
@@ -66,6 +68,7 @@ public sealed class	TDM
 	/// </summary>
 	private static System.Collections.IEnumerator	OpenDatas(System.Action callback)
 	{
+		int openId = openCount;
 		yield return NFLU.LoadListYield(new[]{
 			new NFL.List(1, 0, "r/kr/table/item_desc_kr.csv"),
 			}, (ret) =>
@@ -74,7 +77,7 @@ public sealed class	TDM
 					ItemTable.Open(ret[0].Bytes);
 				});
 		
-		if (IsOpened == false)
+		if (IsOpened == false || openId != openCount)
 		{
 			yield break;
 		}
@@ -86,7 +89,7 @@ public sealed class	TDM
 					DiscStock.Open(ret[0].Bytes);
 				});
 
-		if (IsOpened == false)
+		if (IsOpened == false || openId != openCount)
 		{
 			yield break;
 		}
@@ -98,7 +101,7 @@ public sealed class	TDM
 					AchieveTable.Open(ret[0].Bytes);
 				});
 
-		if (IsOpened == false)
+		if (IsOpened == false || openId != openCount)
 		{
 			yield break;
 		}
@@ -112,7 +115,7 @@ public sealed class	TDM
 					QuestTable.Open(ret[0].Bytes, ret[1].Bytes);
 				});
 
-		if (IsOpened == false)
+		if (IsOpened == false || openId != openCount)
 		{
 			yield break;
 		}
@@ -121,7 +124,7 @@ public sealed class	TDM
 		My = new MyInfo();
 
 		yield return My.Open();
-		if (IsOpened == false)
+		if (IsOpened == false || openId != openCount)
 		{
 			yield break;
 		}
@@ -134,7 +137,7 @@ public sealed class	TDM
 		while (false == My.ItemCollection.IsLoadDone)
 		{
 			yield return new WaitForSeconds(0.1f);
-			if (IsOpened == false)
+			if (IsOpened == false || openId != openCount)
 			{
 				yield break;
 			}
