@@ -206,8 +206,8 @@ public sealed class TotalRankingScene : SceneUnity
 
         TotalRankingSceneConfig config = LD.Config;
 
-        // config.ItemPopup is used here without the null check that OnOpen and OnBack make.
-        if( config.ItemPopup.OnMessage( what, data ) ) {
+        // config.ItemPopup is checked for null here, as in OnOpen and OnBack.
+        if( (null != config.ItemPopup) && config.ItemPopup.OnMessage( what, data ) ) {
             return true;
         }
 
