@@ -156,6 +156,8 @@ public sealed class UIDlcSprite
             if (null != Bundle)
             {
                 //already opend
+                IsOpened = true;
+                IsSucceed = true;
                 Load(completeCallback);
                 return;
             }
@@ -234,9 +236,8 @@ public sealed class UIDlcSprite
                 NativeFileLoaderResult = null;
             }
 
-            // Register entries pointing at this atlas are removed only while a load is pending,
-            // and without lowering UseCount.
-            if (IsWait)
+            // Register entries pointing at this atlas are removed, and without lowering UseCount.
+            if (IsWait || 0 < Waits.Count)
             {
                 for (int i = 0, cnt = Waits.Count; i < cnt; ++i)
                 {
@@ -254,6 +255,15 @@ public sealed class UIDlcSprite
                 }
 
                 Waits.Clear();
+            }
+
+            List<int> sprIds = new List<int>(SpriteRegister.Keys);
+            foreach (int sprId in sprIds)
+            {
+                if (SpriteRegister[sprId].dlcData == this)
+                {
+                    SpriteRegister.Remove(sprId);
+                }
             }
 
             UseCount_ = 0;
