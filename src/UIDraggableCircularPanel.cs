@@ -121,7 +121,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
 		UpdateItemTransforms ();
 	}
 
-	public bool IsScrollEnabled { get { return this.ViewSize <= this.MaximumScrollBounds; } }
+	public bool IsScrollEnabled { get { return 0.0f < this.MaximumScrollBounds; } }
 
 	// for OnUpdateItem
 	protected FixedArray<ChangeBuffer> ChangeBuffers;
