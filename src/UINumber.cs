@@ -82,7 +82,7 @@ public class UINumber : UnityEngine.MonoBehaviour
             if (NumberSprites.Count > ValueLength && 0 != FillZero)
             {
                 if (FillZero > ValueLength)
-                    ZeroLength = FillZero - ValueLength;
+                    ZeroLength = Math.Min(FillZero, NumberSprites.Count) - ValueLength;
                 else
                     ZeroLength = 0;
             }
