@@ -308,7 +308,8 @@ public class UISwitch : MonoBehaviour
 	/// </summary>
 	protected void UpdateColor(Color color, bool body)
 	{
-		// ButtonWidgets is null until Awake finds a Button, so this loop needs one to be assigned.
+		// ButtonWidgets is null until Awake finds a Button, so this loop is skipped without one.
+		if(ButtonWidgets != null)
 		for(int i = 0, max = ButtonWidgets.Length; i != max; ++i)
 		{
 			UIWidget sp = ButtonWidgets[i];
@@ -324,7 +325,7 @@ public class UISwitch : MonoBehaviour
 			}
 		}
 
-		if(body)
+		if(body && ChkWidgets != null)
 		{
 			for(int i = 0, max = ChkWidgets.Length; i != max; ++i)
 			{
