@@ -287,7 +287,7 @@ public class MusicRankingScene : MonoBehaviour
 		MusicRankingScene scene = MusicRankingScene.Inst;
 		// An open item popup gets the message first. Whatever it handles does not reach the scene
 		// buttons.
-		if (scene.ItemPopup.OnMessage(what, data) == true)
+		if (null != scene.ItemPopup && scene.ItemPopup.OnMessage(what, data) == true)
 		{
 			return true;
 		}
