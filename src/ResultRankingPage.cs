@@ -155,7 +155,7 @@ public class ResultRankingPage : MonoBehaviour	, ISceneMessage , ResultScene.IPa
 		if( !IsOpened ) { return false; }
 
 		// An open item popup gets the message first, so clicks behind it do not reach this page.
-		if(this.ItemPopup.OnMessage(what, data)){
+		if(null != this.ItemPopup && this.ItemPopup.OnMessage(what, data)){
 			return true;
 		}
 
