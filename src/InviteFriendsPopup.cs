@@ -49,10 +49,9 @@ public class InviteFriendSlot : MonoBehaviour
 
 		try
 		{
+			PhotoUrl = photoUrl;
 			if (string.IsNullOrEmpty(photoUrl) == false)
 			{
-				PhotoUrl = photoUrl;
-
 				// Make CurrentScene for onRam check
 				int	curSceneId = SceneManager.CurrentSceneId;
 
