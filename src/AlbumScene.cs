@@ -219,9 +219,9 @@ public sealed class AlbumScene : SceneUnity {
 		if(ac.MoviePage.IsOpen) return ac.MoviePage.OnMessage(what, data);
 
 		switch(what) {
-		case 1000000:
-		case 1000001:
-		case 1000002: {
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_CLICK: {
 				GameObject o = (GameObject)data;
 				if(o == ac.BtnBack)
 					return OnBack();

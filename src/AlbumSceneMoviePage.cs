@@ -199,9 +199,9 @@ public sealed class AlbumSceneMoviePage : MonoBehaviour
 		switch (what)
 		{
 			// ChangeFrame
-			case 1000000:
-			case 1000001:
-			case 1000002:
+			case SceneButton.MSG_SCENEBTN_PRESS:
+			case SceneButton.MSG_SCENEBTN_RELEASE:
+			case SceneButton.MSG_SCENEBTN_CLICK:
 			{
 				var go = (GameObject)data;
 

@@ -114,9 +114,9 @@ public sealed class FriendsScene : SceneUnity
 
 		switch (what)
 		{
-		case 1000000:
-		case 1000001:
-		case 1000002:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_CLICK:
 			{
 				GameObject go = (GameObject)data;
 				if ( "btn_m_get".CompareTo(go.name) == 0)

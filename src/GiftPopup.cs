@@ -81,9 +81,9 @@ public sealed class GiftPopup : MonoBehaviour
 
 		switch (what)
 		{
-			case 1000000:
-			case 1000001:
-			case 1000002:
+			case SceneButton.MSG_SCENEBTN_PRESS:
+			case SceneButton.MSG_SCENEBTN_RELEASE:
+			case SceneButton.MSG_SCENEBTN_CLICK:
 				GameObject go = (GameObject)data;
 				if (BtnSend == go)
 				{

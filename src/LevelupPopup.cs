@@ -131,9 +131,9 @@ public class LevelupPopup : MonoBehaviour, ISceneMessage
 
 		switch(what)
 		{
-			case 1000000:
-			case 1000001:
-			case 1000002:
+			case SceneButton.MSG_SCENEBTN_PRESS:
+			case SceneButton.MSG_SCENEBTN_RELEASE:
+			case SceneButton.MSG_SCENEBTN_CLICK:
 			{
 				GameObject obj = (GameObject)data;
 				if(obj == this.BtnAnythingTouch)

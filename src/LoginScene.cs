@@ -106,9 +106,9 @@ public sealed class LoginScene : SceneUnity
 
         switch (what)
         {
-            case 1000000:
-            case 1000001:
-            case 1000002:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
+            case SceneButton.MSG_SCENEBTN_CLICK:
                 {
                     GameObject target = (GameObject)data;
 

@@ -222,16 +222,16 @@ public sealed class OptionScene : SceneUnity
 		var option = TDM.My.Option;
 		switch (what)
 		{
-		case 1000200:
-		case 1000201:
-		case 1000202:
-		case 1000203:
+		case SceneCheck.MSG_SCENECHK_CHECKED:
+		case SceneCheck.MSG_SCENECHK_UNCHECKED:
+		case SceneCheck.MSG_SCENECHK_AUTO_CHECKED:
+		case SceneCheck.MSG_SCENECHK_AUTO_UNCHECKED:
 			{
 				GameObject go = (GameObject)data;
-				// The four ids encode two flags: 1000200 and 1000202 mean checked, and 1000202 and
-				// 1000203 are not user pushes, so no click sound plays for them.
-				bool chked = 1000200 == what || 1000202 == what;
-				bool push = 1000202 != what && 1000203 != what;
+				// The four messages encode two flags: the checked ones mean checked, and the auto ones
+				// are not user pushes, so no click sound plays for them.
+				bool chked = SceneCheck.MSG_SCENECHK_CHECKED == what || SceneCheck.MSG_SCENECHK_AUTO_CHECKED == what;
+				bool push = SceneCheck.MSG_SCENECHK_AUTO_CHECKED != what && SceneCheck.MSG_SCENECHK_AUTO_UNCHECKED != what;
 
 				// Sound
 				if (push)
@@ -360,9 +360,9 @@ public sealed class OptionScene : SceneUnity
 			}
 			break;
 
-		case 1000000:
-		case 1000001:
-		case 1000002:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_CLICK:
 			{
 				GameObject go = (GameObject)data;
 				if (null != conf.BtnTutorial && go == conf.BtnTutorial)

@@ -333,9 +333,9 @@ public class ResultPage : MonoBehaviour, ISceneMessage, ResultScene.IPageInterfa
 
 		switch (what) {
 		// These three message codes all carry the clicked button GameObject as data.
-		case 1000000:
-		case 1000001:
-		case 1000002:
+		case SceneButton.MSG_SCENEBTN_PRESS:
+		case SceneButton.MSG_SCENEBTN_RELEASE:
+		case SceneButton.MSG_SCENEBTN_CLICK:
 		{
 			GameObject obj = (GameObject)data;
 			if (null == obj) { return false; }

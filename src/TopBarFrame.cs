@@ -79,9 +79,9 @@ public class TopBarFrame : FrameBase
 	{
 		if ( IsOpened == false ) return false;
 		switch ( what ) {
-			case 1000000 : 
-			case 1000001 : 
-			case 1000002 : {
+			case SceneButton.MSG_SCENEBTN_PRESS : 
+			case SceneButton.MSG_SCENEBTN_RELEASE : 
+			case SceneButton.MSG_SCENEBTN_CLICK : {
 				GameObject go = (GameObject)data;
 				if ( go == BtnCharge ) {
 					CommonSfxs.Play(CommonSfxs.ID.Ok1);

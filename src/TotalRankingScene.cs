@@ -213,9 +213,9 @@ public sealed class TotalRankingScene : SceneUnity
 
         switch (what)
         {
-            case 1000000:
-            case 1000001:
-            case 1000002:
+            case SceneButton.MSG_SCENEBTN_PRESS:
+            case SceneButton.MSG_SCENEBTN_RELEASE:
+            case SceneButton.MSG_SCENEBTN_CLICK:
                 {
                     GameObject button = (GameObject)data;
 
