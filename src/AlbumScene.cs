@@ -972,8 +972,8 @@ public sealed class AlbumScene : SceneUnity {
 	}
 
 	private static class SCENE {
-		public const int ID = 9;
-		public const int ITEM_SHOP_ID = 10;
+		public const int ID = GameDefine.ENUM_SCENE_ALBUM;
+		public const int ITEM_SHOP_ID = GameDefine.ENUM_SCENE_SHOP;
 		public const int LYRICS_REQID = 2;
 
 		public const int GET_ORDER_OF_IDX = 6;

@@ -8,7 +8,7 @@ public sealed class FriendsScene : SceneUnity
 {
 	// Constructor
 	public FriendsScene()
-		: base(11)
+		: base(GameDefine.ENUM_SCENE_FRIEND)
 	{
 	}
 	/// <summary>

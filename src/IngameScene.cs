@@ -106,7 +106,7 @@ public sealed class IngameScene : SceneUnity
 
 
 	public IngameScene()
-		: base(6)
+		: base(GameDefine.ENUM_SCENE_INGAME)
 	{
 	}
 

@@ -41,7 +41,7 @@ public sealed class MyPageScene : SceneUnity
     bool[] PreloadCheckArr = new bool[1];
 
     public MyPageScene()
-        : base(8)
+        : base(GameDefine.ENUM_SCENE_MYPAGE)
     {
     }
 

@@ -31,7 +31,7 @@ public sealed class OptionScene : SceneUnity
 	///
 	/// OptionScene
 	///
-	public OptionScene() : base(12)
+	public OptionScene() : base(GameDefine.ENUM_SCENE_OPTION)
 	{
 	}
 

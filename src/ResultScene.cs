@@ -58,7 +58,7 @@ public sealed class ResultScene : SceneUnity
 
 	public LoadedData LD;
 	public bool IsRankUp { get; private set; }
-	public ResultScene(): base(7)
+	public ResultScene(): base(GameDefine.ENUM_SCENE_RESULT)
 	{
 	}
 
@@ -115,7 +115,7 @@ public sealed class ResultScene : SceneUnity
 
 		BgmPlayer.Stop("bgm/bgm_result.ogg");
 
-		if (SceneManager.NextSceneId == 6 && TDM.PlayInfo.DiscId != -1)
+		if (SceneManager.NextSceneId == GameDefine.ENUM_SCENE_INGAME && TDM.PlayInfo.DiscId != -1)
 		{
 			DiscInfo pack = TDM.DiscStock[TDM.PlayInfo.DiscId];
 
@@ -171,7 +171,7 @@ public sealed class ResultScene : SceneUnity
 	public void OnLeave()
 	{
 		SceneHistory.ClearHistory();
-		SceneManager.OpenScene(5, false, true);
+		SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false, true);
 	}
 
 	void LoadDatasStep1()
@@ -322,7 +322,7 @@ public sealed class ResultScene : SceneUnity
 						else
 						{
 							SceneHistory.ClearHistory();
-							SceneManager.OpenScene(5, true, true);		// 메뉴씬
+							SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, true, true);		// 메뉴씬
 
 						}
 					}

@@ -27,7 +27,7 @@ public static class SceneHistory
 	/// <summary>
 	/// 履歴の起点となるシーン
 	/// </summary>
-	private const int SCENEID_ROOT = 4;
+	private const int SCENEID_ROOT = GameDefine.ENUM_SCENE_MAIN_MENU;
 
 	/// <summary>
 	/// シーンの履歴

@@ -128,7 +128,7 @@ public abstract class SceneUnity : Scene
 	/// <summary>
 	/// このシーンから戻ったときにタイムアウトを判定するシーン
 	/// </summary>
-	private const int SCENEID_TIMEOUT_CHECK = 9;
+	private const int SCENEID_TIMEOUT_CHECK = GameDefine.ENUM_SCENE_ALBUM;
 
 
 	/// <summary>
@@ -193,7 +193,7 @@ public abstract class SceneUnity : Scene
 		// タイムアウト判定
 		if (SCENEID_TIMEOUT_CHECK == SceneManager.PrevSceneId)
 		{
-			// Only returning from scene 9 checks the background timeout here; other returns rely
+			// Only returning from the album checks the background timeout here; other returns rely
 			// on OnResume.
 			CheckSuspendedTimeout();
 		}
