@@ -1210,12 +1210,12 @@ public sealed class LoginScene : SceneUnity
 
         conf.TextStatus.text = StringTable.Inst[StringTable.ID.PMANGPLUS_LOADING_007];
 
-        // On platform 0 the title scene opens under a fade-out, and on the other platforms it
+        // On a tablet the title scene opens under a fade-out, and on the other platforms it
         // opens directly.
         AddDelayEvent(null, 1000, 5, delegate {
 
 
-            if ((int)GameDefine.MajorPlatform == 0)
+            if (GameDefine.MajorPlatform == GameDefine.MAJOR_PLATFORM.Tablet)
             {
                 SceneUnity.OpenFadeOut(0.19f, 0.0f, 0.1f, delegate {
 
