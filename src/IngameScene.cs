@@ -677,9 +677,9 @@ public sealed class IngameScene : SceneUnity
 		var fp = CGameSystem.GetFPValue();
 		var ac = CGameSystem.GetABCount();
 		var ab = (byte)CGameSystem.GetABValue();
-		var gr = (float)CGameSystem.GetGRValue();
-		var lp = (float)CGameSystem.GetLPValue();
-		var rp = (float)CGameSystem.GetRPValue();
+		var gr = CGameSystem.GetGRValue();
+		var lp = CGameSystem.GetLPValue();
+		var rp = CGameSystem.GetRPValue();
 
 		// パーツ情報の読み込み
 		TDM.My.ItemCollection.LoadEquipItem();

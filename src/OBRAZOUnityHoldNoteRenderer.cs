@@ -175,7 +175,7 @@ public class OBRAZOUnityHoldNoteRenderer : MonoBehaviour
 
         // The note's UniqueId is its base depth; depth+1 is the timing effect and depth+2 the
         // fever effect.
-        int depth = (int)noteEvent.UniqueId;
+        int depth = noteEvent.UniqueId;
         UIBatchSprite.DefaultSpriteCache sprite
             = HoldNoteBatchSprite.RenderSprite(depth) 
               as UIBatchSprite.DefaultSpriteCache;
@@ -305,7 +305,7 @@ public class OBRAZOUnityHoldNoteRenderer : MonoBehaviour
 
         // 4부터 시작하는건, hold end에서 1 ~ 3까지 사용중이기 때문에.
         // 라인이 덜렉되는걸 막기 위해 줄, tail 순서대로 출력 보장을 시킴.
-        int depth = (int)noteEvent.UniqueId - 3 - (int)lineNum * 2 + depthOffset;
+        int depth = noteEvent.UniqueId - 3 - (int)lineNum * 2 + depthOffset;
         UIBatchSprite.DefaultSpriteCache sprite
                 = batchSprite.RenderSprite(depth) 
                   as UIBatchSprite.DefaultSpriteCache;
@@ -433,7 +433,7 @@ public class OBRAZOUnityHoldNoteRenderer : MonoBehaviour
             batchSprite.SpriteNames.Length);
 
         // Tail depth is UniqueId-2, between the start note and the line segments.
-        int depth = (int)noteEvent.UniqueId - 2;
+        int depth = noteEvent.UniqueId - 2;
         UIBatchSprite.DefaultSpriteCache sprite
                 = batchSprite.RenderSprite(depth) 
                   as UIBatchSprite.DefaultSpriteCache;

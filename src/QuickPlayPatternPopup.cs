@@ -1176,7 +1176,7 @@ public class QuickPlayPatternPopup : MonoBehaviour
 		RecordData	m	= TDM.My.RecordCollection.GetRecord( DiscId, PatternType );
 		if( m.WasRecorded )
 		{
-			OnSetScore( (uint)m.Score );
+			OnSetScore( m.Score );
 			OnSetMedalView( m.IsPerfect, m.IsAllcombo );
 		}
 		else

@@ -741,7 +741,7 @@ public class ResultPage : MonoBehaviour, ISceneMessage, ResultScene.IPageInterfa
 		// The displayed score starts at 0, and the target is kept for the count-up in
 		// RecordAnimation.
 		RecordTotalScore.Value	= 0;
-		RecordTotalScoreValue	= (uint)(rd.ScoreCurrent);
+		RecordTotalScoreValue	= rd.ScoreCurrent;
 
 		bool isNewRecord = rd.IsNewRecord;
 

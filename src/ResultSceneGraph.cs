@@ -260,7 +260,7 @@ public class ResultSceneGraph : MonoBehaviour
 		if (dx < 0)
 			prevRandom += dx * 5 * 0.01f;
 		else
-			prevRandom += (int)(dx % 6 / 2) * Random.Range(1, 2) * 0.01f;
+			prevRandom += (dx % 6 / 2) * Random.Range(1, 2) * 0.01f;
 
 		return Mathf.Clamp(prevRandom, 0, 1);
 	}

@@ -759,7 +759,7 @@ public sealed class TotalRankingScene : SceneUnity
             if( false == isOutOfRank )
             {
                 config.NumMyRanking.Value = rank;
-                config.TextMyRankOrdinal.text = CalcOrdinalNumberStr((uint)rank);
+                config.TextMyRankOrdinal.text = CalcOrdinalNumberStr(rank);
 
                 // All three status markers are hidden first, so only the one that matches the sign
                 // of statusValue stays on.

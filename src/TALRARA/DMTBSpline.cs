@@ -53,7 +53,7 @@ namespace TALRARA
 			{
 				// Knots are spread evenly over 0..1; for 4 stored points, times are 0, 1/3, 2/3
 				// and 1. A single point gives 0/0.
-				var t = (float)((float)i / (float)(pointCount - 1));
+				var t = (float)i / (float)(pointCount - 1);
 				Times[i] = t;
 			}
 

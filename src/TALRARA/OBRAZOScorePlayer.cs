@@ -1355,7 +1355,7 @@ namespace TALRARA
 			float	oneLinePos			= (float)( this.CurTick % oneLineMeasureTick ) / (float)( oneLineMeasureTick );
 			uint	calcLine			= ( 0.1f <= oneLinePos ) ? (uint)1 : (uint)0;	//小節が代わったので描画行を一つ下げる
 			uint	endLine				= nextLineMeasure + calcLine;
-			return	(uint)( endLine * oneLineMeasureTick ) - 1;
+			return	( endLine * oneLineMeasureTick ) - 1;
 		}
 
 		//-----------------------------------------------------------------------------------------
@@ -2018,7 +2018,7 @@ namespace TALRARA
 							float	now		= LLAudio.GetSecTime( temp.AudioPlayId );
 							int		frame	= (int)( ( total - now ) * 20f );
 							if( 20 < frame ) frame = 20;
-							temp.FadeOutSpeed	= (float)temp.Volume / frame;
+							temp.FadeOutSpeed	= temp.Volume / frame;
 						}
 						else
 						{
