@@ -158,7 +158,7 @@ public static class BgmPlayer
 	}
 	
 	
-	public static bool PlayCustomFolder(string name)
+	public static bool PreloadCustomFolder(string name)
 	{
 		SB.Length = 0;
 		return PreloadInternal(name, name, true);
