@@ -3,8 +3,8 @@ using System.Text;
 
 namespace Game.Tests
 {
-	/// Writes a chart in the binary layout that TORVOTEC.ScoreLoadDataBytesParser4Mobile reads
-	/// (notes/ingame.md §2): signature, header offset, instruments, 32 tracks, then the header.
+	/// Writes a chart in the binary layout that TORVOTEC.ScoreLoadDataBytesParser4Mobile reads:
+	/// signature, header offset, instruments, 32 tracks, then the header.
 	public static class ChartWriter
 	{
 		public const byte NOTE = 1, TEMPO = 3;
