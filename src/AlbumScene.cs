@@ -88,7 +88,7 @@ public sealed class AlbumScene : SceneUnity {
 		var current = SceneManager.GetCurrentScene();
 		// Runs as a global task, so it must ignore frames where another scene is current or this
 		// one is suspended; otherwise the cast below would fail or touch a closed scene.
-		if(null == current || SCENE.ID != current.SceneId || current.IsSuspeneded) return;
+		if(null == current || SCENE.ID != current.SceneId || current.IsSuspended) return;
 
 		var scene = (AlbumScene)current;
 		var ac = scene.LD.Config;
@@ -103,7 +103,7 @@ public sealed class AlbumScene : SceneUnity {
 
 	private static void OnUpdateDMAudio() {
 		var current = SceneManager.GetCurrentScene();
-		if(null == current || SCENE.ID != current.SceneId || current.IsSuspeneded) return;
+		if(null == current || SCENE.ID != current.SceneId || current.IsSuspended) return;
 
 		var scene = (AlbumScene)current;
 		var ac = scene.LD.Config;
@@ -300,7 +300,7 @@ public sealed class AlbumScene : SceneUnity {
 	public void OnUpdateAudioControl() {
 		var ac = LD.Config;
 
-		if(IsSuspeneded) return;
+		if(IsSuspended) return;
 		bool isPlaying = (1 == DMAudioPlayer.cs_dmaudioplay(SCENE.IS_PLAYING, 0, false));
 		bool isPause = (1 == DMAudioPlayer.cs_dmaudioplay(SCENE.IS_PAUSE, 0, false));
 		if(isPlaying || isPause) {

@@ -793,7 +793,7 @@ public sealed class IngameScene : SceneUnity
 	/// </summary>
 	private void OnReady()
 	{
-		if (IsSuspeneded) {
+		if (IsSuspended) {
 			LD.SkipFrame = 0;
 			return;
 		}

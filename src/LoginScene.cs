@@ -646,7 +646,7 @@ public sealed class LoginScene : SceneUnity
             }
         }
 
-        public bool IsUpating
+        public bool IsUpdating
         {
             get { return Result != null ? Result.IsUpdating : false; }
         }
@@ -1006,7 +1006,7 @@ public sealed class LoginScene : SceneUnity
             DownloadInfo download = LD.DownloadList[i];
             if (download.Result == null && download.Load(true))
             {
-                if (download.IsUpating)
+                if (download.IsUpdating)
                     ++LD.DlcUpdateMaxNum;
             }
         }
@@ -1044,7 +1044,7 @@ public sealed class LoginScene : SceneUnity
                         // Only entries that really updated are written to the version file and
                         // counted toward the progress text. Entries that were already current are
                         // just released.
-                        if (downloadInfo.IsUpating)
+                        if (downloadInfo.IsUpdating)
                         {
                             WriteAppendVersionFile(downloadInfo);
                             ++updateCount;
@@ -1112,7 +1112,7 @@ public sealed class LoginScene : SceneUnity
 
             if (downloadInfo.Result.IsDone && downloadInfo.Result.IsSucceed)
             {
-                if (downloadInfo.IsUpating)
+                if (downloadInfo.IsUpdating)
                 {
                     WriteAppendVersionFile(downloadInfo);
                     ++updateCount;

@@ -33,7 +33,7 @@ public abstract partial class Scene : ISceneEvent, ISceneMessage, IScenePost
 
 	public int SceneId { get; private set; }
 	public bool IsStated { get; private set; }
-	public bool IsSuspeneded { get; private set; }
+	public bool IsSuspended { get; private set; }
 
 	///////////////////////////////////////////////////////////
 
@@ -128,7 +128,7 @@ public abstract partial class Scene : ISceneEvent, ISceneMessage, IScenePost
 		AndroidJavaClass pluginClass = new AndroidJavaClass("com.kakao.inter.KakaoInterface");
 		pluginClass.CallStatic("OnPause", activity);
 
-		IsSuspeneded = true;
+		IsSuspended = true;
 		OnSuspend();	
 	}
 
@@ -140,7 +140,7 @@ public abstract partial class Scene : ISceneEvent, ISceneMessage, IScenePost
 		AndroidJavaClass pluginClass = new AndroidJavaClass("com.kakao.inter.KakaoInterface");
 		pluginClass.CallStatic("OnResume", activity);
 
-		IsSuspeneded = false;
+		IsSuspended = false;
 		OnResume();
 	}
 

@@ -294,7 +294,7 @@ public class UIDragAndDrop : MonoBehaviour
 	/// when that same touch is let go.
 	/// </summary>
 	protected int DragId = -10;
-	protected Vector2 CurrrntTouchPos;
+	protected Vector2 CurrentTouchPos;
 	
 	public void OnPress(bool pressed)
 	{
@@ -315,7 +315,7 @@ public class UIDragAndDrop : MonoBehaviour
 				if (0f < DragHoldDistance)
 				{
 					IsDragHold = true;
-					CurrrntTouchPos = NGUIPosition.GamePosToNGUILocalPos(UICamera.currentTouch.pos);
+					CurrentTouchPos = NGUIPosition.GamePosToNGUILocalPos(UICamera.currentTouch.pos);
 				}
 				
 				IsDragStart = true;
@@ -357,7 +357,7 @@ public class UIDragAndDrop : MonoBehaviour
 		// ドラッグ開始を一度スルーする
 		if (IsDragHold)
 		{
-			var pos = NGUIPosition.GamePosToNGUILocalPos(UICamera.currentTouch.pos) - CurrrntTouchPos;
+			var pos = NGUIPosition.GamePosToNGUILocalPos(UICamera.currentTouch.pos) - CurrentTouchPos;
 			var dis = pos.magnitude;
 			if (dis < DragHoldDistance)
 			{
