@@ -12,15 +12,11 @@ public class PlayFromMenuTests
 	/// (from the server) for the key sounds, a scripted play that leaves notes 2 and 7 untouched, then the result.
 	internal static ResultScene Play()
 	{
-		QuickPlaySceneTests.Boot();
+		QuickPlaySceneTests.Boot(() => { Prototype.BuildQuickPlayPages(); Prototype.BuildPlayLayout(); Prototype.BuildMainFrame(); });
 		// As the login registers the note skin atlas it downloads.
 		UIDlcSprite.RegistDlcAtlas("d_nk01", 1, "r/atlas/d_nk01.unity3d", UIDlcSprite.MANAGE_TYPE.Unmanaged, null);
 		InstallSong1();
 
-		Prototype.BuildQuickPlayPages();
-		Prototype.BuildPlayLayout();
-		Prototype.BuildMainFrame();
-		Prototype.BuildNumbers();
 		SceneManager.OpenScene(GameDefine.ENUM_SCENE_QUICK_PLAY, false);
 		Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_QUICK_PLAY && SceneManager.IsStated);
 		var quickPlay = (QuickPlayScene)SceneManager.GetCurrentScene();

@@ -11,9 +11,9 @@ public class QuickPlaySceneTests
 {
 	/// Past the login (TestGame.PastLogin), and past the first plays' in-game tutorial: its popup's loaded flag
 	/// is static and would outlive the test.
-	internal static void Boot()
+	internal static void Boot(Action layout = null)
 	{
-		PastLogin();
+		PastLogin(layout);
 		for (int i = 0; i < 5; i++) TDM.My.AddTotalPlayCount();
 	}
 
