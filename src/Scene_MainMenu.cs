@@ -214,20 +214,21 @@ public sealed class MainMenuScene : SceneUnity
 
 	public void OnClickBtnRanking()
 	{
-		// Clearing the state first stops any pending poll, such as the reward request, from taking
-		// this request's result.
-		SetState( null );
-
 		CommonSfxs.Play(CommonSfxs.ID.Ok2);
 
 		if( TPM.GuestLogin ) {
 			return;
 		}
 
-		// A visible indicator means a request is already in flight, so a second tap sends nothing.
+		// A visible indicator means a request is already in flight, so a second tap sends nothing
+		// and leaves that request's poll running.
 		if( LoadingIndicator.IsOpened ) {
 			return;
 		}
+
+		// Clearing the state before the request stops any earlier poll from taking this request's
+		// result.
+		SetState( null );
 		
 		LoadingIndicator.Open(true, true);
 		

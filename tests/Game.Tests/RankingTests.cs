@@ -16,6 +16,9 @@ public class RankingTests
 			SceneManager.OpenScene(GameDefine.ENUM_SCENE_MAIN_MENU, false);
 			Frames(() => CommonPopup.IsOpened); // the test account's referral reward
 			CommonPopup.OnMessage(SceneButton.MSG_SCENEBTN_CLICK, GameObject.Find("OneButtonGreen"));
+			// A tap while the reward request is in flight sends nothing and leaves that request to end.
+			Assert.True(LoadingIndicator.IsOpened);
+			Click(((MainMenuScene)SceneManager.GetCurrentScene()).LD.Config.BtnRanking);
 			Frames(() => !LoadingIndicator.IsOpened);
 			Click(((MainMenuScene)SceneManager.GetCurrentScene()).LD.Config.BtnRanking);
 			Frames(() => SceneManager.CurrentSceneId == GameDefine.ENUM_SCENE_TOTAL_RANKING && SceneManager.IsStated);
