@@ -65,9 +65,9 @@ public static class UriQuery
                 if (0 < tmp[1].Length && tmp[1][0] == '"') {
                     tmp[1] = tmp[1].Substring(1, tmp[1].Length - 2);
                 }
-                // Dictionary.Add throws on a repeated key, whether it repeats within the query or
-                // is already in outResult.
-                outResult.Add(tmp[0], tmp[1]);
+                // A repeated key keeps its last value, whether it repeats within the query or is
+                // already in outResult.
+                outResult[tmp[0]] = tmp[1];
             }
             
             // Returns the number of '&' pieces, not the number of entries added to outResult.

@@ -221,6 +221,11 @@ public static class WWWImage
             get;
             private set;
         }
+        /// <summary>
+        /// Callbacks of RAM hits made while this load was still running; they run when it
+        /// completes.
+        /// </summary>
+        public Action OnDone;
         public Data(CACHE_FLAG flags)
         {
             this.CacheFlags = flags;
@@ -263,11 +268,16 @@ public static class WWWImage
             LoadList = new LinkedList<LoadInfo>();
         }
         var ret = new Result();
-        // A RAM hit calls the callback at once, inside Load, before Load returns.
+        // A RAM hit calls the callback at once, inside Load, before Load returns; a hit on a load
+        // still running is called back when that load completes.
         if ((cacheFlag & CACHE_FLAG.Ram) != 0 && RamCacheMap != null &&
             ret.Commit(url, RamCacheMap)) {
             if (callback != null) {
-                callback(ret);
+                if (ret.Value.IsDone) {
+                    callback(ret);
+                } else {
+                    ret.Value.OnDone += () => callback(ret);
+                }
             }
         } else {
             // Dictionary 登録
@@ -733,6 +743,9 @@ public static class WWWImage
             }
             if (callback != null) {
                 callback(ret);
+            }
+            if (ret.Value.OnDone != null) {
+                ret.Value.OnDone();
             }
         }
     }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -21,6 +23,29 @@ namespace Game.Tests
 			d.Add("c", "C", 60);
 			Assert.True(d.Commit("b", out v));
 			Assert.Equal("B", v);
+		}
+
+		// A second request for a picture that is still loading is answered with the picture, when it arrives.
+		[Fact]
+		public void RamHitOnALoadStillRunningIsAnsweredWithItsPicture()
+		{
+			TestGame.Fresh();
+			WWWImage.Terminate();
+			new GameObject("Prototype").AddComponent<CoroutineTaskManager>();
+			string url = MakeFileUrl.Rebuild(Path.Combine(TestGame.Server, "images", "user", "me.png"));
+			var answers = new List<bool>();
+			WWWImage.LoadFrom_RAM_or_WWW_Solo(url, 0, r => answers.Add(r.Value.IsSucceed));
+			WWWImage.LoadFrom_RAM_or_WWW_Solo(url, 0, r => answers.Add(r.Value.IsSucceed));
+			TestGame.Frames(() => answers.Count == 2);
+			Assert.Equal(new[] { true, true }, answers);
+			PlayerLoop.Reset();
+		}
+
+		// The item table's description queries: a key given twice keeps its last value.
+		[Fact]
+		public void UriQueryKeepsTheLastValueOfARepeatedKey()
+		{
+			Assert.Equal("2", UriQuery.Parse("Pack?mb=1&mb=2")["mb"]);
 		}
 	}
 }
