@@ -120,8 +120,8 @@ public class UINumber : UnityEngine.MonoBehaviour
         }
     }
     /// <summary>
-    /// Lays digits out from the right edge leftward. Center and Right shift by the width of the
-    /// unused slots (all of it for Right, half for Center) so the visible digits line up.
+    /// Lays digits out from the right edge leftward. Center and Left shift by the width of the
+    /// unused slots (all of it for Left, half for Center) so the visible digits line up.
     /// </summary>
     protected void UpdatePivotPosition()
     {
@@ -139,7 +139,7 @@ public class UINumber : UnityEngine.MonoBehaviour
         {
             posX -= width * 0.5f;
         }
-        else if (this.Pivot == PivotType.Right)
+        else if (this.Pivot == PivotType.Left)
         {
             posX -= width;
         }
