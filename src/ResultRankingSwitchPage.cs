@@ -72,11 +72,11 @@ public class ResultRankingSwitchPage : MonoBehaviour	, ISceneMessage , ResultSce
 		TextMyName.text = TDM.My.DJ.Name;
 
 		// 추월 - [Other]는 내가 보는 결과에서 한단계 위의 유저, [My]는 나
+		this.UserID = null;
 		if((ulong)CGameSystem.GetLineScoreSize() > myRank){
 			TextOtherName.text = CGameSystem.ToStr(CGameSystem.GetLineScore_NickName((int)myRank));
 
-			// UserID is found by matching nickname. If no friend matches, UserID keeps its
-			// previous value.
+			// UserID is found by matching nickname. If no friend matches, UserID stays null.
 			for(int i = 0; i < CGameSystem.GetAppFriendsSize(); ++i){
 				string friendName = CGameSystem.ToStr(CGameSystem.GetAppFirendNickName(i));
 				if(friendName.Equals(TextOtherName.text)){
