@@ -746,6 +746,8 @@ public static class WWWImage
             }
             if (ret.Value.OnDone != null) {
                 ret.Value.OnDone();
+                // The entry stays cached; the waiters' callbacks are not kept with it.
+                ret.Value.OnDone = null;
             }
         }
     }
